@@ -1,0 +1,12 @@
+namespace ZalviTo.DalsanoRemoting
+{
+    using System;
+
+    [Serializable]
+    public enum TypeByVal
+    {
+        Default,
+        Ref,
+        Out
+    }
+}

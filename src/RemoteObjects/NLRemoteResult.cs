@@ -1,0 +1,14 @@
+namespace ZalviTo.RemoteObjects
+{
+    using System;
+
+    [Serializable]
+    public enum NLRemoteResult
+    {
+        OK,
+        Error,
+        ErrorPermission,
+        QuestionRewrite,
+        Complete
+    }
+}
