@@ -5,7 +5,7 @@ using System.Text;
 
 namespace ZalviTo
 {
-    public class NLExcepts
+    public static class NLExcepts
     {
         public static bool ThrowSystemException = false;
 
@@ -107,7 +107,7 @@ namespace ZalviTo
         /// </summary>
         /// <param name="ex">Exception</param>
         /// <returns>Exception string</returns>
-        public static String GetExceptionString(Exception ex)
+        public static String GetExceptionString(this Exception ex)
         {
             if (ex == null)
                 return "[No exception]";

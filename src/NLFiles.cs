@@ -673,7 +673,7 @@ namespace ZalviTo
             /// <summary>
             /// Podmíněné zavření logu (text pokud null je automatická tvorba text)
             /// </summary>
-            public void CloseLog(string closeText, params object[] args)
+            public void CloseLog(string closeText = null, params object[] args)
             {
                 EXC_Clear();
                 if (closeText == null) closeText = String.Format("LOG UZAVREN v {0}", DateTime.Now);

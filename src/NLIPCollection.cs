@@ -56,7 +56,7 @@ namespace ZalviTo
         #endregion
 
 
-        public NLIPCollection(string ip, char? separator = null)
+        public NLIPCollection(string ip = null, char? separator = null)
         {
             SetIpCollection(ip, separator);
         }

@@ -527,7 +527,7 @@ namespace ZalviTo
 		/// <summary>
 		/// Returns item attribute as DateTime from current selected element.
 		/// </summary>
-		public DateTime GetAttrDateTime( string attr, DateTime defaultValue )
+		public DateTime GetAttrDateTime( string attr, DateTime defaultValue = default(DateTime) )
 		{
 			string vals = GetAttr( attr );
 			if( string.IsNullOrEmpty( vals ) )

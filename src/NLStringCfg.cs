@@ -360,7 +360,7 @@ namespace ZalviTo {
     /// <summary>
     /// Loaded cfg: Have key -- and get value in Int, or default value if don't have key
     /// </summary>
-    public int GetCfgInt(string key, int def_value) {
+    public int GetCfgInt(string key, int def_value = 0) {
       if (string.IsNullOrEmpty(key)) { return def_value; }
 
       // have value

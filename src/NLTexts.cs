@@ -2000,7 +2000,7 @@ namespace ZalviTo
   /// <param name="fileName"></param>
   /// <param name="withPoint">pokud je true, tak je soucastí returnu i znak bodu na konci</param>
   /// <returns></returns>
-  public static string GetFileWithoutExt( string fileName, bool withPoint )
+  public static string GetFileWithoutExt( string fileName, bool withPoint = false )
   {
    if ( fileName == null )
    {

@@ -151,7 +151,7 @@ namespace ZalviTo
             // PAK head + data
             string plnFN = fileName;
             fileName = NLTexts.ReplaceNoCaseSensitive( fileName, rootPath, "" );
-            if ( fileName.StartsWith( "\\" ) ) fileName = fileName.Remove( 0, 1 );
+            if ( fileName.StartsWith( "\\" ) || fileName.StartsWith( "/" ) ) fileName = fileName.Remove( 0, 1 );
 
             var item = new VPAPackItem( fileName, plnFN, true );
 

@@ -1475,7 +1475,7 @@ namespace ZalviTo
             }
             // The type is guessed from the first non-empty cell in the column only. Later cells
             // are not checked. Empty-only columns fall through to String.
-            if (sortBy == SortDataTypes.Guessed)
+            if (sortBy == SortDataTypes.Autodetect)
             {
                 string firstval = string.Empty;
                 string oneval = string.Empty;
@@ -1538,7 +1538,7 @@ namespace ZalviTo
                     sortBy = SortDataTypes.String;
                 }
             }
-            // SortDataTypes.Guessed never reaches here unresolved. Any other value not listed
+            // SortDataTypes.Autodetect never reaches here unresolved. Any other value not listed
             // leaves the previous sorter in place.
             switch (sortBy)
             {

@@ -87,7 +87,7 @@ namespace ZalviTo.DalsanoRemoting
                 {
                     continue;
                 }
-                if (item.CallType == TypeByVal.Input)
+                if (item.CallType == TypeByVal.Default)
                 {
                     if (removes == null)
                     {

@@ -3,7 +3,6 @@ using System.Text;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Collections.Generic;
 
-using EvrenorEngine;
 using ZalviTo;
 using ZalviTo.DalsanoSerializer;
 using System.Drawing;

@@ -8,11 +8,6 @@ using System.Xml;
 using System.Collections;
 
 using ZalviTo.DalsanoSerializer;
-using ZalviTo.NLUtils;
-using ZalviTo.NLWinForms;
-using ZalviTo.NLExtends;
-using ZalviTo.NLComProtocol;
-using ZalviTo.NLFiles;
 
 namespace ZalviTo.DalsanoSerializer
 {

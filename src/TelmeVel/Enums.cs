@@ -71,6 +71,7 @@ namespace ZalviTo.TelmeVel
         Editor,
         Manager,
         AppManager,
+        Executor,
         Administrator = 9
     }
 }

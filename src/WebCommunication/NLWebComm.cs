@@ -112,6 +112,7 @@ namespace ZalviTo.WebCommunication {
 		public const string DOWNLOAD_STATUS_OK = "[OK";
 		public const string DOWNLOAD_STATUS_ERR = "[ERR";
 		public const string DOWNLOAD_STATUS_EXCEPTION = "[EXCEPTION";
+		public const string DOWNLOAD_STATUS_REQ = "[REQ";
 		public const string DEFAULT_SCRIPT = "online_zalvito.aspx";
 		/// <summary>
 		/// If not NUll or not empty, changes default (if ex. mode = 'mypage') request as:
@@ -198,6 +199,7 @@ namespace ZalviTo.WebCommunication {
 			case NLWebContentStatus.OK: testSentence = NLWebComm.DOWNLOAD_STATUS_OK; break;
 			case NLWebContentStatus.ERR: testSentence = NLWebComm.DOWNLOAD_STATUS_ERR; break;
 			case NLWebContentStatus.EXCEPTION: testSentence = NLWebComm.DOWNLOAD_STATUS_EXCEPTION; break;
+			case NLWebContentStatus.REQ: testSentence = NLWebComm.DOWNLOAD_STATUS_REQ; break;
 			}// switch
 			if(String.IsNullOrEmpty(testSentence)) { return false; }
 			content = getSafeContent(content);
@@ -237,6 +239,7 @@ namespace ZalviTo.WebCommunication {
 			if(safeContent.StartsWith(NLWebComm.DOWNLOAD_STATUS_OK)) { returnStatus = NLWebContentStatus.OK; }
 			if(safeContent.StartsWith(NLWebComm.DOWNLOAD_STATUS_ERR)) { returnStatus = NLWebContentStatus.ERR; }
 			if(safeContent.StartsWith(NLWebComm.DOWNLOAD_STATUS_EXCEPTION)) { returnStatus = NLWebContentStatus.EXCEPTION; }
+			if(safeContent.StartsWith(NLWebComm.DOWNLOAD_STATUS_REQ)) { returnStatus = NLWebContentStatus.REQ; }
 						
 			string[] getPars = packedConts.Split(new char[]{':'});
 			try { 
@@ -287,6 +290,7 @@ namespace ZalviTo.WebCommunication {
 			case NLWebContentStatus.OK: stateS = NLWebComm.DOWNLOAD_STATUS_OK; break;
 			case NLWebContentStatus.ERR: stateS = NLWebComm.DOWNLOAD_STATUS_ERR; break;
 			case NLWebContentStatus.EXCEPTION: stateS = NLWebComm.DOWNLOAD_STATUS_EXCEPTION; break;
+			case NLWebContentStatus.REQ: stateS = NLWebComm.DOWNLOAD_STATUS_REQ; break;
 			}// switch
 			
 			// Values are clamped to the width of the fixed fields. Example: vId 1234 becomes 999

@@ -8,6 +8,7 @@ namespace ZalviTo.WebCommunication
         _Unknown,
         OK,
         ERR,
-        EXCEPTION
+        EXCEPTION,
+        REQ
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using ZalviTo;
-using ZalviTo.NLFiles;
+using static ZalviTo.NLFiles;
 using ZalviTo.TelmeVel;
 using ZalviTo.DalsanoSerializer;
 using ZalviTo.VPA;
@@ -414,7 +414,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         private bool restoreBackup()
         {
             bool ok = true;
-            string[] fall = NLFiles.GetAllFiles(folderBACKUP, "*.*");
+            string[] fall = NLFiles.GetAllFiles(folderBACKUP, "*.*").ToArray();
             foreach (string f in fall)
             {
                 string fx = NLTexts.RemoveFolderFromFile(folderBACKUP, f);
@@ -460,7 +460,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
                 return false;
             }
 
-            if (string.IsNullOrEmpty(value.PString()))
+            if (string.IsNullOrEmpty(NLConvs.PString(value)))
             {
                 return false;
             }

@@ -8,7 +8,6 @@ using System.Web.Services;
 using System.Web.Services.Protocols;
 
 using ZalviTo.SQL;
-using ZalviTo.Support.Britetix.ArxTexts;
 using ZalviTo.DalsanoRemoting;
 
 namespace ZalviTo.Support.Britetix.ArxTextsOnline
@@ -155,14 +154,14 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
 			h.AddColumn("UserId");
 			h.AddColumn("UserName");
 			h.AddColumn("Changed");
-			h.AddColumn("ArxTexts", NLSqlHelper.TypeApostrophUsing.Autodetect, true);
+			h.AddColumn("ArxTexts", null, NLSqlHelper.TypeApostrophUsing.Autodetect, true);
 			return h;
 		}
 
 		private NLSqlHelper get_ArxTextsLog()
 		{
 			NLSqlHelper h = new NLSqlHelper("ArxTextsLog", NLSqlHelper.TypeSql.UPDATE);
-			h.AddColumn( "ArxTextsLog", NLSqlHelper.TypeApostrophUsing.Autodetect, true);
+			h.AddColumn( "ArxTextsLog", null, NLSqlHelper.TypeApostrophUsing.Autodetect, true);
 			h.AddColumn( "Datum" );
 			h.AddColumn( "Login" );
 			h.AddColumn( "UserId" );
