@@ -257,7 +257,7 @@ namespace ZalviTo
             string szc = cislo.ToString();
             if (szc == string.Empty) { return def; }
 
-            if (PInt(szc, 0) > 0) { return true; }
+            if (Int32.TryParse(szc, out int n)) { return n > 0; }
 
             bool vysl = def;
             if (!Boolean.TryParse(szc, out vysl)) { vysl = def; }

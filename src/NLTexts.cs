@@ -40,14 +40,9 @@ namespace ZalviTo
    {
     return string.Empty;
    }
-   // The leading "where", "and" and "or" are removed in this order, so "WHERE AND x" becomes " x".
-   // The match ignores case and is not bound to a whole word.
-   RemoveIfStart( ref sql1, "where" );
-   RemoveIfStart( ref sql2, "where" );
-   RemoveIfStart( ref sql1, "and" );
-   RemoveIfStart( ref sql2, "and" );
-   RemoveIfStart( ref sql1, "or" );
-   RemoveIfStart( ref sql2, "or" );
+   // A leading "where", then "and" or "or", is removed as a whole word, so "WHERE AND x" becomes "x".
+   sql1 = Regex.Replace( sql1, @"^(where\b)?\s*(and\b|or\b)?\s*", "", RegexOptions.IgnoreCase );
+   sql2 = Regex.Replace( sql2, @"^(where\b)?\s*(and\b|or\b)?\s*", "", RegexOptions.IgnoreCase );
    if ( string.IsNullOrEmpty( sql1 ) )
    {
     return sql2;
@@ -95,12 +90,8 @@ namespace ZalviTo
    {
     return string.Empty;
    }
-   RemoveIfStart( ref select, "where" );
-   RemoveIfStart( ref where, "where" );
-   RemoveIfStart( ref select, "and" );
-   RemoveIfStart( ref where, "and" );
-   RemoveIfStart( ref select, "or" );
-   RemoveIfStart( ref where, "or" );
+   select = Regex.Replace( select, @"^(where\b)?\s*(and\b|or\b)?\s*", "", RegexOptions.IgnoreCase );
+   where = Regex.Replace( where, @"^(where\b)?\s*(and\b|or\b)?\s*", "", RegexOptions.IgnoreCase );
    if ( string.IsNullOrEmpty( select ) )
    {
     return where;
@@ -633,13 +624,7 @@ namespace ZalviTo
     {
      if ( sParVal[0].ToLower() == parName )
      {
-      int ii = fullUrl.IndexOf( sParVal[0] );
-      ii = ii + parName.Length + 1;
-      if ( ii != -1 )
-      {
-       int ix = fullUrl.IndexOf( "&", ii );
-       return fullUrl.Substring( ii, ix - ii );
-      }
+      return pars[i].Substring( parName.Length + 1 );
      }
     }// if (sParVal.Length >= 2)
    }
@@ -930,7 +915,7 @@ namespace ZalviTo
    // zadna ?
    if ( _otaznik == -1 )
    {
-    return String.Format( "{0}?{1}" , url, newParVal);
+    return UrlAddAnchor( String.Format( "{0}?{1}" , url, newParVal), _anchor, false );
    }
    // ... ? tam je
    string webPath = url.Substring(0, _otaznik );
@@ -1206,12 +1191,6 @@ namespace ZalviTo
    {
     return baseUrl;
    }
-   // Quick exit when "par=" occurs nowhere in the URL. With several names joined by the separator,
-   // the full joined text is what is searched for here.
-   if ( baseUrl.IndexOf( String.Format("{0}=", par)) == -1)
-   {
-    return baseUrl;
-   }
    // izolace kotvy
    string anchor = UrlGetAnchor( ref baseUrl, true, false );
    string allPars = GetUrlParameters( baseUrl, false, false );
@@ -1236,9 +1215,9 @@ namespace ZalviTo
      {
       continue;
      }
-     // Matching is by prefix, so removing "id" also drops "idx=1" and "id=2". Empty names from
-     // doubled separators are skipped.
-     if ( partsPars[j].StartsWith( searchPar ) )
+     // The whole name is matched, so removing "id" keeps "idx=1". Empty names from doubled
+     // separators are skipped.
+     if ( partsPars[j].StartsWith( searchPar + "=" ) )
      {
       nalezeno = true;
       break;
@@ -1497,11 +1476,11 @@ namespace ZalviTo
     protocol = url.Substring( 0, i );
     url = url.Remove( 0, i );
    }
-   // The host is cut at the first "/". A URL with no path after the host gives an empty result.
-   url = RemoveTo( url, "/" );
+   // The host is cut at the first "/". A URL with no path after the host gives the new host alone.
+   url = url.IndexOf( "/" ) < 0 ? string.Empty : RemoveTo( url, "/" );
    if ( string.IsNullOrEmpty( url ) )
    {
-    return url;
+    return protocol + new_domain;
    }
    url = PathWebCombine( protocol + new_domain, url );
    return url;
@@ -2393,7 +2372,7 @@ namespace ZalviTo
    {
     str = NLTexts.GetPureText( str );
    }
-   str = str.Remove( 0, len);
+   str = str.Substring( str.Length - ( len - startString.Length ) );
    return startString + str;
   }
 
@@ -2554,8 +2533,8 @@ namespace ZalviTo
   /// <returns></returns>
   public static string RemoveBetween( string obsah, string beginWord, string endWord, ref int startPoz, bool caseSensitive = false )
   {
-   // startPoz returns where the removed part began, or -1. RemoveBetweenAll repeats while this is
-   // above 0, so a match at position 0 ends the loop.
+   // startPoz returns where the removed part began, or -1. RemoveBetweenAll repeats until it is -1
+   // or nothing more is removed.
    startPoz = 0;
    if ( obsah == null || beginWord == null || endWord == null )
    {
@@ -2602,12 +2581,13 @@ namespace ZalviTo
   public static string RemoveBetweenAll( string obsah, string beginWord, string endWord, bool caseSensitive = false )
   {
    int startPoz = 0;
-   string result = obsah;
+   string result = obsah, before;
    do
    {
+    before = result;
     result = RemoveBetween( result, beginWord, endWord, ref startPoz, caseSensitive );
    }
-   while ( startPoz > 0 );
+   while ( startPoz >= 0 && result != before );
    return result;
   }
   #endregion

@@ -1,0 +1,132 @@
+using System;
+using Xunit;
+using ZalviTo;
+
+namespace ZalviTo.Tests
+{
+    // J19: texts, conversions, numbers, dates.
+    public class TextsTests
+    {
+        [Fact]
+        public void UrlHelpersReadAndChangeAnAddress()
+        {
+            string url = "http://localhost/list.aspx?id=5&name=x#top";
+            Assert.Equal("5", NLTexts.GetUrlParam(url, "ID"));
+            Assert.Equal("http://localhost/list.aspx?id=7&name=x#top", NLTexts.UrlCompose(url, "id", 7));
+            Assert.Equal("http://localhost/list.aspx?name=x#top", NLTexts.UrlRemovePar(url, "id"));
+            Assert.Equal("list.aspx", NLTexts.GetUrlScript(url, false));
+        }
+
+        [Theory]
+        [InlineData("http://localhost/p?xid=1&id=2", "id", "2")]      // a name inside another name
+        [InlineData("http://localhost/p?a=1&b=x=y", "b", "x=y")]      // the value keeps its own "="
+        [InlineData("http://localhost/p?a=1", "b", "")]
+        public void GetUrlParamReadsTheWholeName(string url, string name, string value)
+        {
+            Assert.Equal(value, NLTexts.GetUrlParam(url, name));
+        }
+
+        [Theory]
+        [InlineData("http://localhost/p#top", "a=1", "http://localhost/p?a=1#top")]   // no query yet
+        [InlineData("http://localhost/p?idx=1", "id=2", "http://localhost/p?idx=1&id=2")]
+        public void UrlComposeAddsAPairAndKeepsTheAnchor(string url, string pair, string expected)
+        {
+            Assert.Equal(expected, NLTexts.UrlCompose(url, pair));
+        }
+
+        [Theory]
+        [InlineData("http://localhost/p?id=1&idx=2", "id", "http://localhost/p?idx=2")]     // whole names only
+        [InlineData("http://localhost/p?a=1&b=2&c=3", "a&c", "http://localhost/p?b=2")]   // several names
+        public void UrlRemoveParDropsOnlyTheNamedParameters(string url, string pars, string expected)
+        {
+            Assert.Equal(expected, NLTexts.UrlRemovePar(url, pars));
+        }
+
+        [Theory]
+        [InlineData("http://a.cz/x/y.aspx?q=1", "http://b.cz/x/y.aspx?q=1")]
+        [InlineData("http://a.cz", "http://b.cz")]
+        public void ChangeWebDomainSwapsTheHost(string url, string expected)
+        {
+            Assert.Equal(expected, NLTexts.ChangeWebDomain(url, "b.cz"));
+        }
+
+        [Fact]
+        public void CutsKeepTheGivenLengthFromEitherSide()
+        {
+            Assert.Equal("012345 ...", NLTexts.StringCut("0123456789ABC", 10));
+            Assert.Equal(" ...9ABC", NLTexts.StringCutRight("0123456789ABC", 8));
+            Assert.Equal("short", NLTexts.StringCutRight("short", 8));
+        }
+
+        [Theory]
+        [InlineData("[1]a[2]b[3]", "ab")]   // a match at position 0 first
+        [InlineData("a[1]b[2", "ab")]       // an open end cuts to the end
+        [InlineData("ab", "ab")]
+        public void RemoveBetweenAllRemovesEveryPart(string text, string expected)
+        {
+            Assert.Equal(expected, NLTexts.RemoveBetweenAll(text, "[", "]"));
+        }
+
+        [Theory]
+        [InlineData("WHERE a=1", "and b=2", "(a=1)AND(b=2)")]
+        [InlineData("orders=1", "", "orders=1")]                    // "or" inside a word stays
+        [InlineData("andx=1", "origin=2", "(andx=1)AND(origin=2)")]
+        [InlineData("", "OR b=2", "b=2")]
+        public void AddTwoSqlWheresJoinsConditions(string a, string b, string expected)
+        {
+            Assert.Equal(expected, NLTexts.AddTwoSqlWheres(a, b));
+        }
+
+        [Fact]
+        public void AddSqlWhereKeepsWordsThatStartLikeOperators()
+        {
+            Assert.Equal("ordered=1 AND (x=2)", NLTexts.AddSqlWhere("ordered=1", "where x=2"));
+            Assert.Equal("x=2", NLTexts.AddSqlWhere("", "AND x=2"));
+        }
+
+        [Theory]
+        [InlineData("1", false, true)]
+        [InlineData("0", true, false)]
+        [InlineData("true", false, true)]
+        [InlineData("False", true, false)]
+        [InlineData("maybe", true, true)]
+        [InlineData(null, true, true)]
+        public void PBoolReadsNumbersAndWords(string text, bool def, bool expected)
+        {
+            Assert.Equal(expected, NLConvs.PBool(text, def));
+        }
+
+        [Fact]
+        public void ConversionsFallBackToTheDefault()
+        {
+            Assert.Equal(42, NLConvs.PInt("42", 0));
+            Assert.Equal(-1, NLConvs.PInt("x", -1));
+            Assert.Equal(5000000000L, NLConvs.PLong("5000000000"));
+            Assert.Equal(new[] { 1, 2, 3 }, NLConvs.GetIntsFromStr("1,2,3"));
+            Assert.Equal("XIV", NLConvs.IntToRoman(14));
+            Assert.Equal("ahoj", NLConvs.StringFrom64(NLConvs.StringTo64("ahoj")));
+        }
+
+        [Fact]
+        public void NumbersAreClampedAndScaled()
+        {
+            Assert.Equal(10, NLNums.ClampInt(15, 0, 10));
+            Assert.Equal(33, NLNums.GetPercent(1, 3));
+            Assert.Equal(100, NLNums.GetPercent(150, 100));
+            Assert.Equal(0, NLNums.GetPercent(5, 0));
+            Assert.Equal(500, NLNums.IntMultiply(1000, 0.5f));
+            Assert.Equal("999 B", NLNums.GetAutoBytes(999));
+        }
+
+        [Fact]
+        public void DatesGiveMonthLengthsAndNames()
+        {
+            Assert.Equal(29, NLDateTime.GetDaysOfMonth(2024, 2));
+            Assert.Equal(31, NLDateTime.GetDaysOfMonth(2023, 12));
+            Assert.Equal("Monday", NLDateTime.GetDayTitle(new DateTime(2024, 1, 1), false, "en"));
+            Assert.Equal("Po", NLDateTime.GetDayTitle(new DateTime(2024, 1, 1), true, "cz"));
+            Assert.Equal("March", NLDateTime.GetMonthTitle(3, "xx"));   // unknown language: English
+            Assert.Equal("", NLDateTime.GetMonthTitle(13, "en"));
+        }
+    }
+}
