@@ -17,11 +17,11 @@ public class NLFileCfg {
     bool changed = false;
 
     // 2020-02-20
-    public NLFileCfg(string folder, string fileName, bool saveAsXml) : this(NLTexts.PathCombine(folder, fileName), saveAsXml) { }
+    public NLFileCfg(string folder, string fileName, bool saveAsXml) : this(Path.Combine(folder, fileName), saveAsXml) { }
 
     public NLFileCfg(string fileName, bool saveAsXml) {
         // Relative names resolve against the current directory at construction time.
-        if (!NLTexts.IsCompletePath(fileName))
+        if (!NLTexts.IsCompletePath(fileName) && !Path.IsPathRooted(fileName))
             fileName = NLTexts.PathCombine(Environment.CurrentDirectory, fileName);
 
         file = fileName;

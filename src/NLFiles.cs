@@ -383,7 +383,7 @@ namespace ZalviTo
         /// <summary>
         /// Uložení streamu (array of bytes)
         /// </summary>
-        public static Boolean SaveXmlStream(Byte[] array, Object obj, FormatterAssemblyStyle assemblyFormat = FormatterAssemblyStyle.Simple, TypeFilterLevel filterLevel = TypeFilterLevel.Low)
+        public static Boolean SaveXmlStream(ref Byte[] array, Object obj, FormatterAssemblyStyle assemblyFormat = FormatterAssemblyStyle.Simple, TypeFilterLevel filterLevel = TypeFilterLevel.Low)
         {
             if (obj == null) return false;
             EXC_Clear();
@@ -599,7 +599,7 @@ namespace ZalviTo
         }
 
         /// <summary>
-        /// Načtení textového souboru typu NLListString, který je automaticky rozdělen na řádky podle \r\n, 
+        /// Načtení textového souboru typu NLListString, který je automaticky rozdělen na řádky podle \n (i \r\n), 
         /// znaky \r a \n se do řádků nepřidávají
         /// </summary>
         /// <param name="file">Název souboru, které chci načíst</param>
@@ -624,7 +624,7 @@ namespace ZalviTo
                 {
                     if (c == '\t') ok = false;
                 }
-                if (c == '\r' && i < s.Length - 1 && s[i + 1] == '\n')
+                if (c == '\n')
                 {
                     nl.Add(sb.ToString());
                     sb = new StringBuilder();
@@ -684,6 +684,7 @@ namespace ZalviTo
                     AddLog(closeText);
                     fsLog.Close();
                     fsLog.Dispose();
+                    fsLog = null;
                  }
                 catch (Exception e)
                 {

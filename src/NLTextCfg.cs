@@ -636,7 +636,7 @@ namespace ZalviTo
 					data_s = "{0} = \"{1}\"";
 				data_s += SYMBOL_EndLine;
 				cfgData.Add( string.Format( data_s, key, val ) );
-				cfgDataKeys.Add( string.Format( "{0}=", key ) );
+				cfgDataKeys.Add( string.Format( "{0}=", key.ToLower() ) );
 				changed_data = true;
 				need_update_regions = true;
 				return true;

@@ -1,0 +1,180 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
+using Xunit;
+using ZalviTo;
+
+namespace ZalviTo.Tests
+{
+    // J20: files and logging; J21: config stores.
+    public class FilesAndConfigTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "zalvito_files_" + Guid.NewGuid().ToString("N"));
+
+        public FilesAndConfigTests() { Directory.CreateDirectory(dir); }
+
+        public void Dispose() { Directory.Delete(dir, true); }
+
+        private string F(string name) { return Path.Combine(dir, name); }
+
+        [Fact]
+        public void TextAndBinaryFilesComeBackAsWritten()
+        {
+            Assert.True(NLFiles.SaveFile(F("t.txt"), "Žluťoučký kůň"));
+            Assert.Equal("Žluťoučký kůň", NLFiles.LoadTextFile(F("t.txt")));
+            Assert.True(NLFiles.AppendToFile(F("t.txt"), "!"));
+            Assert.Equal("Žluťoučký kůň!", NLFiles.LoadTextFile(F("t.txt")));
+
+            Assert.True(NLFiles.SaveBinaryFile(F("b.bin"), new[] { "a", "b" }));
+            Assert.Equal(new[] { "a", "b" }, (string[])NLFiles.LoadBinaryFile(F("b.bin")));
+            Assert.True(NLFiles.SaveXmlFile(F("x.xml"), new NLListNames()));
+            Assert.IsType<NLListNames>(NLFiles.LoadXmlFile(F("x.xml")));
+            Assert.Equal("", NLFiles.LoadTextFile(F("missing.txt")));
+        }
+
+        [Theory]
+        [InlineData("one\ntwo\n\tthree\n")]       // line ends written here
+        [InlineData("one\r\ntwo\r\n\tthree")]    // line ends written on Windows
+        public void LoadAsListStringSplitsLines(string text)
+        {
+            File.WriteAllText(F("l.txt"), text);
+            int size;
+            Assert.Equal(new[] { "one", "two", "three" }, NLFiles.LoadAsListString(F("l.txt"), out size).ToArray());
+            Assert.Equal(text.Length, size);
+        }
+
+        [Fact]
+        public void SaveXmlStreamFillsTheGivenArray()
+        {
+            byte[] data = null;
+            Assert.True(NLFiles.SaveXmlStream(ref data, "payload"));
+            Assert.Equal("payload", NLFiles.LoadXmlStream(data));
+        }
+
+        [Fact]
+        public void LogIsWrittenClosedAndReopened()
+        {
+            var log = new NLFiles.FileLog(dir, "app.log") { EnableEventLog = false };
+            log.AddLog("first {0}", 1);
+            log.CloseLog("closed");
+            log.AddLog("after close");
+            log.CloseLog("closed again");
+            Assert.Equal("\r\nfirst 1\r\nclosed\r\nafter close\r\nclosed again", File.ReadAllText(F("app.log")));
+        }
+
+        [Fact]
+        public void DataFileHoldsTheAddedObjectsInTurn()
+        {
+            var data = new NLFiles.FileData(F("d.dat"));
+            data.AddDataFile("one");
+            data.AddDataFile(2);
+            data.CloseDataFile();
+            using (var fs = File.OpenRead(data.GetFilename))
+            {
+                var bf = new BinaryFormatter();
+                Assert.Equal("one", bf.Deserialize(fs));
+                Assert.Equal(2, bf.Deserialize(fs));
+            }
+        }
+
+        [Fact]
+        public void FileCfgKeepsValuesInARootedFolder()
+        {
+            foreach (bool xml in new[] { false, true })
+            {
+                var cfg = new NLFileCfg(dir, "c" + xml + ".cfg", xml);
+                cfg.SetValue("name", "Ann");
+                cfg.Close();
+                Assert.True(File.Exists(F("c" + xml + ".cfg")));
+                var again = new NLFileCfg(F("c" + xml + ".cfg"), xml);
+                Assert.Equal("Ann", again.GetValue("name"));
+                Assert.Equal("none", again.GetValue("age", "none"));
+            }
+        }
+
+        [Fact]
+        public void StringCfgParsesAndWritesKeys()
+        {
+            var cfg = new NLStringCfg("a;b[12];c[x;y]");
+            Assert.True(cfg.HaveCfg("a"));
+            Assert.Equal(12, cfg.GetCfgInt("b"));
+            Assert.Equal("x;y", cfg.GetCfg("c"));
+            cfg.SetCfg("d", "[v]");
+            cfg.RemoveCfg("a");
+            Assert.Equal("[v]", new NLStringCfg(cfg.ToString()).GetCfg("d"));
+            Assert.Equal("12", NLStringCfg.GetCfg("A;B[12];", "b"));
+            Assert.False(NLStringCfg.HaveCfg("a;b[1];", "c"));
+        }
+
+        [Fact]
+        public void TextCfgReadsRegionsAndWritesKeys()
+        {
+            var cfg = new NLTextCfg("; remark\nPort = 80;\nName = \"a;b\"\n@\"second\"\nPort = 81;\n");
+            Assert.Equal(80, cfg.ReadCfgInt("port"));
+            Assert.Equal("a;b", cfg.ReadCfg("NAME"));
+            Assert.True(cfg.SelectRegion("Second"));
+            Assert.Equal(81, cfg.ReadCfgInt("Port"));
+            Assert.Equal(new[] { "second" }, cfg.GetRegions());
+            Assert.True(cfg.SelectRegion(null));
+
+            Assert.True(cfg.WriteCfg("Host", "localhost", false));
+            Assert.True(cfg.HaveCfgKey("host"));
+            Assert.True(cfg.WriteCfg("HOST", "127.0.0.1", false));
+            Assert.Equal("127.0.0.1", cfg.ReadCfg("Host"));
+            Assert.Equal(1, cfg.GetStringsCfg().FindAll(s => s.StartsWith("Host")).Count);
+            Assert.True(cfg.RemoveKey("host"));
+            Assert.False(cfg.HaveCfgKey("host"));
+        }
+
+        [Fact]
+        public void TextFileCfgIsCreatedWrittenAndReadBack()
+        {
+            var cfg = new NLTextFileCfg();
+            Assert.Equal("", cfg.InitConfiguration("app.cfg", dir, true));
+            Assert.True(cfg.NewFileCreated);
+            cfg.WriteCfgInt("Count", 3);
+            cfg.WriteCfgBool("On", true);
+            Assert.Equal("", cfg.CloseCfgFile());
+
+            var again = new NLTextFileCfg();
+            Assert.Equal("", again.InitConfiguration(F("app.cfg")));
+            Assert.False(again.NewFileCreated);
+            Assert.Equal(3, again.ReadCfgInt("count"));
+            Assert.True(again.ReadCfgIntAsBool("on"));
+            again.WriteCfg("Count", 4);
+            Assert.Equal("", again.UpdateConfiguration(true));
+            Assert.Equal(3, new NLTextCfg(File.ReadAllText(F("app.cfg.old"))).ReadCfgInt("count"));
+        }
+
+        [Fact]
+        public void ConfigurationKeysFallBackWithoutTheKey()
+        {
+            Assert.Equal("def", CyleViaConfiguration.GetKey("zalvito_missing_key", "def"));
+            Assert.Equal(int.MinValue, CyleViaConfiguration.GetKeyInt("zalvito_missing_key"));
+            Assert.True(CyleViaConfiguration.GetKeyBool("zalvito_missing_key", true));
+        }
+
+        [Fact]
+        public void RegistryValuesAreSavedAndLoaded()
+        {
+            var reg = new NLRegs();
+            reg.CreateRegPath("ZalviToTests", "Regs");
+            reg.SaveReg("count", 5);
+            Assert.Equal("5", new NLRegs(@"Software\ZalviToTests\Regs").LoadReg("count"));
+            Assert.Equal("dflt", reg.LoadReg("missing", "dflt"));
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\ZalviToTests");
+        }
+
+        [Fact]
+        public void RegistryWithoutAPathUsesTheProgramsName()
+        {
+            string name = "zalvito_" + Guid.NewGuid().ToString("N");
+            var reg = new NLRegs();
+            reg.SaveReg(name, "x");
+            Assert.Equal("x", new NLRegs().LoadReg(name));
+            string path = (string)typeof(NLRegs).GetField("regApp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(reg);
+            Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(path);
+        }
+    }
+}
