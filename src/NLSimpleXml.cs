@@ -119,9 +119,9 @@ namespace ZalviTo
 				}
 			}
 
-			// Short strings also reach this branch while the flag is still true, so they get a new
-			// root without IsLoaded turning false.
-			if( !xml_sucessfully_loaded )
+			// Short strings get a new root here while the flag stays true, so IsLoaded does not turn
+			// false for them.
+			if( !xml_sucessfully_loaded || rootElem == null )
 				create_root( fromString, DEFAULT_XML_ENCODING, true );
 		}
 

@@ -42,7 +42,7 @@ namespace ZalviTo
 
         /// <summary> Spusteni Threadu </summary>
         /// <param name="thread"> Public instance librovolne tridy ve tvaru new Thread( threadStart ) </param>
-        /// <param name="longLife"> priznak, ze thread je dlouhodoby a tak spusteni opakovat </param>
+        /// <param name="longLife"> priznak, ze thread je dlouhodoby (skonceny thread nelze spustit znovu) </param>
         public static void RunThreading( Thread thread, bool longLife )
         {
             EXC_Clear();
@@ -52,13 +52,6 @@ namespace ZalviTo
                 if ( thread.ThreadState == ThreadState.Unstarted )
                 {
                     thread.Start();
-                }
-
-                if ( thread.ThreadState == ThreadState.Stopped || thread.ThreadState == ThreadState.Aborted )
-                {
-                    thread = null;
-                    if ( longLife )
-                        RunThreading( thread, true );
                 }
             }
             catch ( Exception ex )

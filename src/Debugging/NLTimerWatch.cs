@@ -15,11 +15,12 @@ namespace ZalviTo.Debugging
         /// </summary>
         public static bool CreateMe(ref NLTimerWatch dtw, string id = null, int maxAllowMs = 0 /*in milisec*/)
         {
-            // With a null reference this creates a watch; otherwise it reuses the object and keeps
-            // the old id or limit when the new one is null, empty or not positive.
+            // With a null reference this creates a watch (a limit that is not positive gives the
+            // 200 ms default); otherwise it reuses the object and keeps the old id or limit when the
+            // new one is null, empty or not positive.
             if (dtw == null)
             {
-                dtw = new NLTimerWatch(id, maxAllowMs);
+                dtw = maxAllowMs > 0 ? new NLTimerWatch(id, maxAllowMs) : new NLTimerWatch(id);
             }
             else
             {
@@ -52,8 +53,6 @@ namespace ZalviTo.Debugging
             stopky_last = DateTime.Now;
             dt_start = DateTime.Now;
 
-            // The constructor default limit is 200 ms, but CreateMe passes its own default of 0,
-            // so any measured time marks the run as slow.
             max_LONGTIME_ms = maxAllowMs;
             is_LONGTIME = false;
         }

@@ -183,7 +183,7 @@ namespace ZalviTo.Languages {
 		public bool SetDefaultLanguage(string name) {
 			if(langs == null || langs.Count == 0) { return false; }
 			LangItem lang = langs.GetLanguage(name);
-			if(!lang.IsReadyLanguage) { return false; }
+			if(!lang.IsReadyLanguage || !lang.IsMyName(name)) { return false; }
 			DefaultLanguage = lang;
 			// lang.Index comes from the list. It is only current after UpdateLanguageIndexes has
 			// run, following the last change to the list.
@@ -212,7 +212,7 @@ namespace ZalviTo.Languages {
 		/// <param name="title">Get in format 'English'</param>
 		public bool AddLanguage(string name, string title, string image=null, object obj=null, bool ignoreExceptions = false) {
 			if(String.IsNullOrEmpty(name)) { if(!ignoreExceptions) { throwMyExcept("AddLanguage#219", "[name] is empty", null); } return false; }
-			if(name.Length < 2 || name.Length > 5) { if(!ignoreExceptions) { throwMyExcept("AddLanguage#232", "[name] has not a correct length (2-5 chars) !", null); } return false; }
+			if(GetClearLangName(name).Length < 2 || GetClearLangName(name).Length > 5) { if(!ignoreExceptions) { throwMyExcept("AddLanguage#232", "[name] has not a correct length (2-5 chars) !", null); } return false; }
 			if(String.IsNullOrEmpty(title)) { if(!ignoreExceptions) { throwMyExcept("AddLanguage#238", "[title] is empty!", null); } return false; }
 
 			LangItem lang = new LangItem(name, title, image, obj);

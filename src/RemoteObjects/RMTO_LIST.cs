@@ -101,7 +101,7 @@ namespace ZalviTo.RemoteObjects
                 DateAccessed = fileInfo.LastAccessTime;
                 FileLength = fileInfo.Length;
                 FileAttrs = fileInfo.Attributes;
-                if (FileAttrs == FileAttributes.Directory) is_file = false;
+                if (FileAttrs == FileAttributes.Directory) isFile = false;
             }
             FileContent = null;
             Data = null;

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+using ZalviTo;
+using ZalviTo.Debugging;
+using ZalviTo.RemoteObjects;
+
+namespace ZalviTo.Tests
+{
+    // J24: threads; J25: small builders and helpers.
+    public class HelpersTests
+    {
+        private static int NullRefsRecorded()
+        {
+            return NLExcepts.GetInternalExceptions().Count(e => e.InnerException is NullReferenceException);
+        }
+
+        [Fact]
+        public void RunThreadingRunsAThreadToItsEnd()
+        {
+            int done = 0;
+            var thread = new Thread(() => done = 1);
+            Assert.True(NLThreads.ThreadIsDead(thread));
+            NLThreads.RunThreading(thread, false);
+            thread.Join();
+            Assert.Equal(1, done);
+            Assert.True(NLThreads.ThreadIsDead(thread));
+
+            int before = NullRefsRecorded();
+            NLThreads.RunThreading(thread, true);   // a finished long-life thread
+            Assert.Equal(before, NullRefsRecorded());
+        }
+
+        [Fact]
+        public void ThreadManagerReportsTheEndAndStartsAgain()
+        {
+            var mgr = new NLThreadManager(10);
+            object ended = null;
+            mgr.OnThreadEnded += (s, e) => ended = s;
+            var started = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            int index = mgr.StartThread(() => { started.Set(); release.Wait(); });
+            Assert.Equal(0, index);
+            Assert.True(started.Wait(5000));
+            Assert.True(mgr.IsRunningThread(index));
+            Assert.False(mgr.StartThread(index));   // still running
+            release.Set();
+            var sw = Stopwatch.StartNew();
+            while (ended == null && sw.ElapsedMilliseconds < 5000)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            Assert.IsType<Thread>(ended);
+            Assert.False(mgr.IsRunningThread(index));
+            Assert.True(mgr.StartThread(index));
+            Assert.True(mgr.EndThread(index, false));
+            Assert.False(mgr.IsRunningThread(index));
+            Assert.Equal(0, mgr.EndAllThreads(false));
+        }
+
+        [Fact]
+        public void TimerWatchFlagsOnlySlowRuns()
+        {
+            NLTimerWatch fast = null;
+            NLTimerWatch.CreateMe(ref fast, "fast");
+            fast.Timing("step {0}", 1);
+            fast.Finish("end");
+            Assert.False(fast.IsLongTimeDetected);
+
+            NLTimerWatch slow = null;
+            NLTimerWatch.CreateMe(ref slow, "slow", 10);
+            Thread.Sleep(30);
+            slow.Finish("end");
+            Assert.True(slow.IsLongTimeDetected);
+            Assert.Contains("ms    end", slow.ToString());
+            NLTimerWatch.CreateMe(ref slow);
+            Assert.False(slow.IsLongTimeDetected);
+        }
+
+        [Fact]
+        public void BuildersComposeText()
+        {
+            var html = new StringHtmlBuilder("{0}:", "list");
+            html.Append("a");
+            html.AppendFormat("{0}", 2);
+            Assert.False(html.Append(""));
+            html.Replace("a", "b");
+            html.RemoveIfEnd("<br />");
+            Assert.Equal("list:b<br />2", html.ToString());
+            html.Remove(4);
+            Assert.Equal("list", html.ToString());
+
+            var args = new NLFileArgumentBuilder();
+            args.Add("appname", " my app ");
+            args.Add("/debug");
+            Assert.False(args.AddWithValue("lang", ""));
+            args.Add("appname", "other");
+            Assert.Equal("/appnameother /debug", args.ToString());   // name and value run together
+            Assert.True(args.Remove("debug"));
+            Assert.Equal("/appnameother", args.ToString());
+
+            var sections = new NLSectionText();
+            sections.SetSection("a", "1");
+            sections.SetSection("b", "<x>");
+            sections.SetSection("a", "2");
+            Assert.Equal("2", sections.GetSection("a"));
+            Assert.Equal("<x>", sections.GetSection("b"));
+            Assert.True(sections.RemoveSekce("a"));
+            Assert.Equal("", sections.GetSection("a"));
+            Assert.Equal("<x>", new NLSectionText(sections.ToString()).GetSection("b"));
+        }
+
+        [Fact]
+        public void SquareMoversWalkEveryRingCellOnce()
+        {
+            var outward = new List<Point>();
+            var mover = new NLSquareMover(10, 10, 2, false);
+            do { outward.Add(mover.GetNowPoint); } while (mover.MoveNext());
+            var ring = new List<Point>();
+            for (int x = 8; x <= 12; x++)
+                for (int y = 8; y <= 12; y++)
+                    if (x != 10 || y != 10) ring.Add(new Point(x, y));
+            Assert.Equal(ring.OrderBy(p => p.X * 100 + p.Y), outward.OrderBy(p => p.X * 100 + p.Y));
+
+            var inward = new List<Point>();
+            var inv = new NLSquareInvertMover(new Point(10, 10), 2);
+            do { inward.Add(inv.GetNowPoint); } while (inv.MoveNext());
+            Assert.Equal(new Point(10, 10), inward.Last());   // the walk ends at the start point
+            Assert.Equal(ring.OrderBy(p => p.X * 100 + p.Y), inward.Take(24).OrderBy(p => p.X * 100 + p.Y));
+            Assert.Equal(new Point(8, 8), inward[0]);           // outermost ring first
+            Assert.Throws<Exception>(() => new NLSquareMover().MoveNext());
+        }
+
+        [Fact]
+        public void ExceptionTextsCarryTheInnerError()
+        {
+            var ex = NLExcepts.CreateNewException(new InvalidOperationException("inner"), "outer {0}", 1);
+            Assert.Equal("outer 1", ex.Message);
+            Assert.Contains("Internal exception: inner", ex.GetExceptionString());
+            Assert.Contains("Internal exception: No details", new Exception("x").GetExceptionString());
+            Assert.StartsWith("!ZALVITO: Bad [text] format", NLExcepts.CreateNewException(null, "{5}", 1).Message);
+            var thrown = Assert.Throws<Exception>(() => NLExcepts.CreateAndThrow(ex, "again"));
+            Assert.Same(ex, thrown.InnerException);
+        }
+
+        [Fact]
+        public void RemoteItemsDescribeFilesAndFolders()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "zalvito_rmto_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string file = Path.Combine(dir, "a.txt");
+                File.WriteAllText(file, "abc");
+                var fileItem = new NLRemoteObjectItem(file, true, new FileInfo(file));
+                Assert.True(fileItem.IsFile);
+                Assert.Equal("a.txt", fileItem.Name);
+                Assert.Equal(3, fileItem.FileLength);
+
+                var list = new NLRemoteObjectList();
+                list.CreateFrom_String(new[] { "x/b.bin" });
+                Assert.True(list[0].IsFolder);
+                Assert.Equal("b.bin", list[0].Name);
+                Assert.True(NLRemoteObjectItem.CreateError("bad").HaveException);
+                Assert.Equal("", new NLRemoteStatus("").GetErrorText);
+                Assert.Equal("Unknown error !", new NLRemoteStatus(NLRemoteResult.Error).GetErrorText);
+                Assert.Equal("denied", new NLRemoteStatus("denied").GetErrorText);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
