@@ -349,6 +349,8 @@ namespace ZalviTo
                     }
                     else { tdt = def; }
                 }
+                else if (!DateTime.TryParse(datum.ToString(), DateTimeRecognized, DateTimeStyles.None, out tdt))
+                { tdt = def; }
 
             }
             return tdt;

@@ -56,7 +56,7 @@ public class NLTextFileCfg {
 
         try {
             // The folder is used only for relative names; complete paths are kept as given.
-            if (!string.IsNullOrEmpty(cfgFolder) && !NLTexts.IsCompletePath(cfgFile)) {
+            if (!string.IsNullOrEmpty(cfgFolder) && !NLTexts.IsCompletePath(cfgFile) && !Path.IsPathRooted(cfgFile)) {
                 cfgFile = NLTexts.PathCombine(cfgFolder, cfgFile);
             }
 

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Linq;
 using System.Text;
 using Xunit;
 using ZalviTo;
@@ -70,12 +70,19 @@ namespace ZalviTo.Tests
             data.AddDataFile("one");
             data.AddDataFile(2);
             data.CloseDataFile();
-            using (var fs = File.OpenRead(data.GetFilename))
-            {
-                var bf = new BinaryFormatter();
-                Assert.Equal("one", bf.Deserialize(fs));
-                Assert.Equal(2, bf.Deserialize(fs));
-            }
+            Assert.Equal(new object[] { "one", 2 }, NLFiles.LoadBinaryListFile(data.GetFilename).ToArray());
+        }
+
+        [Fact]
+        public void GetAllFilesWalksSubfolders()
+        {
+            Directory.CreateDirectory(F("sub/deeper"));
+            File.WriteAllText(F("a.txt"), "");
+            File.WriteAllText(F("sub/README"), "");
+            File.WriteAllText(F("sub/deeper/c.txt"), "");
+            Assert.Equal(new[] { "", "/sub", "/sub/deeper" }, NLFiles.GetAllFolders(dir).OrderBy(d => d).ToArray());
+            Assert.Equal(new[] { F("a.txt"), F("sub/README"), F("sub/deeper/c.txt") }.OrderBy(f => f), NLFiles.GetAllFiles(dir, null).OrderBy(f => f));
+            Assert.Equal(new[] { F("a.txt"), F("sub/deeper/c.txt") }.OrderBy(f => f), NLFiles.GetAllFiles(dir, "*.txt").OrderBy(f => f));
         }
 
         [Fact]
@@ -138,13 +145,17 @@ namespace ZalviTo.Tests
             Assert.Equal("", cfg.CloseCfgFile());
 
             var again = new NLTextFileCfg();
-            Assert.Equal("", again.InitConfiguration(F("app.cfg")));
+            Assert.Equal("", again.InitConfiguration(F("app.cfg"), "/elsewhere"));   // a rooted name keeps its folder
             Assert.False(again.NewFileCreated);
             Assert.Equal(3, again.ReadCfgInt("count"));
             Assert.True(again.ReadCfgIntAsBool("on"));
             again.WriteCfg("Count", 4);
             Assert.Equal("", again.UpdateConfiguration(true));
             Assert.Equal(3, new NLTextCfg(File.ReadAllText(F("app.cfg.old"))).ReadCfgInt("count"));
+            again.WriteCfg("Count", 5);
+            Assert.Equal("", again.UpdateConfiguration(true, "any.bak"));
+            Assert.Equal(4, new NLTextCfg(File.ReadAllText(F("app.cfg.bak"))).ReadCfgInt("count"));
+            Assert.Equal(5, new NLTextCfg(File.ReadAllText(F("app.cfg"))).ReadCfgInt("count"));
         }
 
         [Fact]

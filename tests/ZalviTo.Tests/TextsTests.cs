@@ -105,6 +105,10 @@ namespace ZalviTo.Tests
             Assert.Equal(new[] { 1, 2, 3 }, NLConvs.GetIntsFromStr("1,2,3"));
             Assert.Equal("XIV", NLConvs.IntToRoman(14));
             Assert.Equal("ahoj", NLConvs.StringFrom64(NLConvs.StringTo64("ahoj")));
+            Assert.Equal(1.5f, NLConvs.PFloat("1,5"));
+            Assert.Equal(new DateTime(2023, 12, 24), NLConvs.PDateTime("24.12.2023"));   // dd.MM.yyyy, any culture
+            Assert.Equal(new DateTime(2023, 12, 25), NLConvs.PDateTime("25.12.2023"));   // and again
+            Assert.Equal(new DateTime(2000, 1, 1), NLConvs.PDateTime("no date", new DateTime(2000, 1, 1)));
         }
 
         [Fact]
