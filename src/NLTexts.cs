@@ -127,14 +127,14 @@ namespace ZalviTo
   /// <param name="myArray"></param>
   /// <param name="repeat_pattern"></param>
   /// <returns></returns>
-  public static string CreateWhereList( ArrayList list, string repeat_pattern = "{0} OR" )
+  public static string CreateWhereList( ArrayList list, string repeat_pattern = "{0} OR " )
   {
    if ( String.IsNullOrEmpty( repeat_pattern ) )
    {
     return String.Empty;
    }
    // removeLength is the text after the last "}" of the pattern, so the trailing joiner is cut
-   // off. For "{0} OR" that is 3 characters, and "a OR b OR" becomes "a OR b".
+   // off. For "{0} OR " that is 4 characters, and "a OR b OR " becomes "a OR b".
    int removeLength = repeat_pattern.IndexOf( "}" );
    removeLength = repeat_pattern.Length - removeLength - 1;
    StringBuilder str = new StringBuilder();
@@ -230,7 +230,7 @@ namespace ZalviTo
     return connStr;
    }
    const int delkaStringu = 8; // delka stringu "database"
-   int i = connStr.IndexOf( "database" );
+   int i = connStr.ToLower().IndexOf( "database" );
    if ( i != -1 )
    {
     try
@@ -2009,6 +2009,7 @@ namespace ZalviTo
    {
     return String.Empty;
    }
+   fullFile = fullFile.Replace( @"/", @"\" );
    int i = fullFile.LastIndexOf( "\\" );
    if ( i == -1 )
    {
@@ -2042,12 +2043,12 @@ namespace ZalviTo
    }
    // The folder must appear somewhere in the file's path, case-insensitively. The prefix is then
    // cut by length only.
-   if ( GetOnlyPath( fileFull ).ToLower().IndexOf( folderFull.ToLower() ) == -1 )
+   if ( GetOnlyPath( fileFull ).ToLower().IndexOf( folderFull.Replace( @"/", @"\" ).ToLower() ) == -1 )
    {
     return String.Empty;
    }
    fileFull = fileFull.Remove( 0, folderFull.Length );
-   if ( fileFull.StartsWith( "\\" ) )
+   if ( fileFull.StartsWith( "\\" ) || fileFull.StartsWith( "/" ) )
    {
     fileFull = fileFull.Remove( 0, 1 ); // odstraneni pocatecniho slasha
    }

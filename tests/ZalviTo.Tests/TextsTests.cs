@@ -84,6 +84,26 @@ namespace ZalviTo.Tests
             Assert.Equal("x=2", NLTexts.AddSqlWhere("", "AND x=2"));
         }
 
+        [Fact]
+        public void SqlTextHelpersKeepTheirParts()
+        {
+            Assert.Equal("id=1 OR id=2", NLTexts.CreateWhereList(new System.Collections.ArrayList { "id=1", "id=2" }));
+            Assert.Equal("Shop", NLTexts.GetSqlDatabaseName("Server=.;Database=Shop;User Id=a"));
+            Assert.Equal("Server=.;Database=Other;User Id=a", NLTexts.PrepareSqlConnectionString("Server=.;Database=Shop;User Id=a", "Other"));
+        }
+
+        [Fact]
+        public void PathHelpersTakeLinuxPaths()
+        {
+            Assert.Equal("b.txt", NLTexts.GetOnlyFile("/tmp/a/b.txt"));
+            Assert.Equal("a", NLTexts.GetFolderLast("/tmp/a/b.txt"));
+            Assert.Equal("b/c.txt", NLTexts.RemoveFolderFromFile("/tmp/a", "/tmp/a/b/c.txt"));
+            Assert.Equal("b\\c.txt", NLTexts.RemoveFolderFromFile("c:\\a", "c:\\a\\b\\c.txt"));
+            Assert.Equal("", NLTexts.RemoveFolderFromFile("/tmp/x", "/tmp/a/b/c.txt"));
+            Assert.Equal("txt", NLTexts.GetExt("/tmp/a/B.TXT"));
+            Assert.Equal("/tmp/a/b_1.txt", NLTexts.AddToFileName("/tmp/a/b.txt", "_1"));
+        }
+
         [Theory]
         [InlineData("1", false, true)]
         [InlineData("0", true, false)]
