@@ -371,6 +371,8 @@ namespace ZalviTo
 			// the next marker row is not.
 			if( UseRegions && !string.IsNullOrEmpty( myRegion ) )
 			{
+				if( need_update_regions )
+					SelectRegion( myRegion );
 				from = myRegionDef.RowFrom;
 				to = myRegionDef.RowTo;
 			}
@@ -629,14 +631,14 @@ namespace ZalviTo
 			// add new row
 			if( r < 0 || r >= cfgData.Count )
 			{
-				// New keys are always appended at the end of the file, even when a region is
-				// selected, so they fall in the last region's row range.
+				// New keys go to the end of the selected region, or to the end of the file.
 				string data_s = "{0} = {1}";
 				if( writeQuotes )
 					data_s = "{0} = \"{1}\"";
 				data_s += SYMBOL_EndLine;
-				cfgData.Add( string.Format( data_s, key, val ) );
-				cfgDataKeys.Add( string.Format( "{0}=", key.ToLower() ) );
+				int at = ( UseRegions && !string.IsNullOrEmpty( myRegion ) ) ? myRegionDef.RowTo : cfgData.Count;
+				cfgData.Insert( at, string.Format( data_s, key, val ) );
+				cfgDataKeys.Insert( at, string.Format( "{0}=", key.ToLower() ) );
 				changed_data = true;
 				need_update_regions = true;
 				return true;

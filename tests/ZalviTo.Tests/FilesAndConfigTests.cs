@@ -135,6 +135,21 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void TextCfgWritesANewKeyIntoTheSelectedRegion()
+        {
+            var cfg = new NLTextCfg("@a\nx = 1;\n@b\ny = 2;");
+            Assert.True(cfg.SelectRegion("a"));
+            Assert.True(cfg.WriteCfgInt("z", 3));
+            Assert.Equal(3, cfg.ReadCfgInt("z"));
+            Assert.False(cfg.WriteCfgInt("z", 3));   // the same value again changes nothing
+            Assert.True(cfg.SelectRegion("b"));
+            Assert.False(cfg.HaveCfgKey("z"));
+            Assert.True(cfg.WriteCfg("w", "4", false));
+            Assert.Equal("4", cfg.ReadCfg("w"));
+            Assert.Equal("@a\nx = 1;\nz = 3;\n@b\ny = 2;\nw = 4;\n", cfg.ToString().Replace("\r", ""));
+        }
+
+        [Fact]
         public void TextFileCfgIsCreatedWrittenAndReadBack()
         {
             var cfg = new NLTextFileCfg();
