@@ -61,6 +61,11 @@ namespace ZalviTo.Tests
             log.AddLog("after close");
             log.CloseLog("closed again");
             Assert.Equal("\r\nfirst 1\r\nclosed\r\nafter close\r\nclosed again", File.ReadAllText(F("app.log")));
+
+            var lost = new NLFiles.FileLog(F("missing"), "x.log");   // a folder that is not there
+            lost.AddLog("nowhere");
+            lost.CloseLog();
+            Assert.False(Directory.Exists(F("missing")));
         }
 
         [Fact]
@@ -112,6 +117,8 @@ namespace ZalviTo.Tests
             Assert.Equal("[v]", new NLStringCfg(cfg.ToString()).GetCfg("d"));
             Assert.Equal("12", NLStringCfg.GetCfg("A;B[12];", "b"));
             Assert.False(NLStringCfg.HaveCfg("a;b[1];", "c"));
+            var flags = new NLStringCfg("y[ano];n[0];bare");
+            Assert.Equal(new[] { true, false, true, false }, new[] { flags.GetCfgBool("y", false), flags.GetCfgBool("n", true), flags.GetCfgBool("bare", true), flags.GetCfgBool("none", false) });
         }
 
         [Fact]

@@ -171,6 +171,14 @@ namespace ZalviTo.Tests
                 Assert.Equal("", new NLRemoteStatus("").GetErrorText);
                 Assert.Equal("Unknown error !", new NLRemoteStatus(NLRemoteResult.Error).GetErrorText);
                 Assert.Equal("denied", new NLRemoteStatus("denied").GetErrorText);
+
+                var client = new NLRemoteUser("ann", "pw", 2, null, null);
+                var server = new NLRemoteUser("", "", 0, null, null);
+                Assert.False(server.IsAuthorized);
+                server.DEBUG_Login(client);
+                Assert.True(server.IsAuthorized);
+                Assert.Equal(client.GetUser, server.GetUser);
+                Assert.Equal(client.GetPass, server.GetPass);
             }
             finally
             {
