@@ -181,8 +181,12 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void ConfigurationKeysFallBackWithoutTheKey()
+        public void ConfigurationKeysAreReadFromTheConfigFile()
         {
+            Assert.Equal("hello", CyleViaConfiguration.GetKey("zalvito_cfg_text"));
+            Assert.Equal(42, CyleViaConfiguration.GetKeyInt("zalvito_cfg_int"));
+            Assert.True(CyleViaConfiguration.GetKeyBool("zalvito_cfg_bool"));
+            Assert.Equal(-1, CyleViaConfiguration.GetKeyInt("zalvito_cfg_text", -1));   // not a number
             Assert.Equal("def", CyleViaConfiguration.GetKey("zalvito_missing_key", "def"));
             Assert.Equal(int.MinValue, CyleViaConfiguration.GetKeyInt("zalvito_missing_key"));
             Assert.True(CyleViaConfiguration.GetKeyBool("zalvito_missing_key", true));
