@@ -186,4 +186,32 @@ namespace ZalviTo.Tests
             }
         }
     }
+
+    // ZalvitoExceptions keeps one static slot that every library call clears or sets: run alone.
+    [CollectionDefinition("ZalvitoExceptions", DisableParallelization = true)]
+    public class ZalvitoExceptionsCollection { }
+
+    [Collection("ZalvitoExceptions")]
+    public class ZalvitoExceptionsTests
+    {
+        [Fact]
+        public void LastErrorIsKeptThrownAndCleared()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), "zalvito_missing_" + Guid.NewGuid().ToString("N"), "x.txt");
+            Assert.Equal("", NLFiles.LoadTextFile(missing));
+            Exception last = ZalvitoExceptions.LastException;
+            Assert.IsAssignableFrom<IOException>(last);
+            Assert.StartsWith("Exception: " + last.Message, ZalvitoExceptions.LastExceptionMessage);
+            Assert.Contains(NLExcepts.GetInternalExceptions(), e => e.InnerException == last);
+            Assert.Same(last, Assert.Throws(last.GetType(), () => ZalvitoExceptions.AutoThrowLastException()));
+            Assert.Same(last, Assert.Throws<Exception>(() => ZalvitoExceptions.AutoThrowLastException("reading")).InnerException);
+
+            Assert.Null(NLFiles.LoadBytesFile(missing));
+            Assert.False(NLFiles.SaveBytesFile(missing, new byte[1]));
+            NLFiles.LoadTextFile(typeof(ZalvitoExceptionsTests).Assembly.Location);   // a file that is there
+            Assert.Null(ZalvitoExceptions.LastException);
+            ZalvitoExceptions.AutoThrowLastException("nothing to throw");
+            Assert.Equal("", ZalvitoExceptions.LastExceptionMessage);
+        }
+    }
 }
