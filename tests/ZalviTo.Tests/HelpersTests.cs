@@ -15,27 +15,6 @@ namespace ZalviTo.Tests
     // J24: threads; J25: small builders and helpers.
     public class HelpersTests
     {
-        private static int NullRefsRecorded()
-        {
-            return NLExcepts.GetInternalExceptions().Count(e => e.InnerException is NullReferenceException);
-        }
-
-        [Fact]
-        public void RunThreadingRunsAThreadToItsEnd()
-        {
-            int done = 0;
-            var thread = new Thread(() => done = 1);
-            Assert.True(NLThreads.ThreadIsDead(thread));
-            NLThreads.RunThreading(thread, false);
-            thread.Join();
-            Assert.Equal(1, done);
-            Assert.True(NLThreads.ThreadIsDead(thread));
-
-            int before = NullRefsRecorded();
-            NLThreads.RunThreading(thread, true);   // a finished long-life thread
-            Assert.Equal(before, NullRefsRecorded());
-        }
-
         [Fact]
         public void ThreadManagerReportsTheEndAndStartsAgain()
         {
@@ -187,13 +166,27 @@ namespace ZalviTo.Tests
         }
     }
 
-    // ZalvitoExceptions keeps one static slot that every library call clears or sets: run alone.
+    // ZalvitoExceptions keeps one static slot that every library call clears or sets: the tests that read it run alone.
     [CollectionDefinition("ZalvitoExceptions", DisableParallelization = true)]
     public class ZalvitoExceptionsCollection { }
 
     [Collection("ZalvitoExceptions")]
     public class ZalvitoExceptionsTests
     {
+        [Fact]
+        public void RunThreadingRunsAThreadToItsEnd()
+        {
+            int done = 0;
+            var thread = new Thread(() => done = 1);
+            Assert.True(NLThreads.ThreadIsDead(thread));
+            NLThreads.RunThreading(thread, false);
+            thread.Join();
+            Assert.Equal(1, done);
+            Assert.True(NLThreads.ThreadIsDead(thread));
+            NLThreads.RunThreading(thread, true);   // a finished long-life thread
+            Assert.Null(ZalvitoExceptions.LastException);
+        }
+
         [Fact]
         public void LastErrorIsKeptThrownAndCleared()
         {
