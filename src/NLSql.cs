@@ -125,7 +125,8 @@ namespace ZalviTo
             testConnString(connString);
             NLSqlClass ctx = new NLSqlClass(ConnectionString);
             // The static RETURN_SELECT_IDENTITY flag is copied in only for the text overloads of
-            // ExecuteScalar and ExecuteNonQuery; the stored-procedure overloads do not set it.
+            // ExecuteScalar and ExecuteNonQuery and for Update/UpdateAndResult; the stored-procedure
+            // overloads do not set it.
             ctx.ReturnSelectIdentity = RETURN_SELECT_IDENTITY;
             return ctx.ExecuteScalar(select);
         }
@@ -278,14 +279,14 @@ namespace ZalviTo
         /// </summary>      
         public static decimal Update(string select, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.Update(select, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, ReturnSelectIdentity = RETURN_SELECT_IDENTITY }.Update(select, args);
         }
         /// <summary>
         /// spusti dotaz INSERT, DELETE, UPDATE a vrati posledni vlozene ID.
         /// </summary>      
         public static decimal UpdateAndResult(string update, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.UpdateAndResult(update, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, ReturnSelectIdentity = RETURN_SELECT_IDENTITY }.UpdateAndResult(update, args);
         }
         /// <summary>
         /// spusti dotaz typu INSERT, DELETE, UPDATE

@@ -450,7 +450,7 @@ namespace ZalviTo
         /// <returns> navratova hodnota ulozene procedury </returns>
         public decimal UpdateSPAndResult( string spName, SqlParameter[] pars )
         {
-            return ( decimal )ExecuteScalar( spName, pars );
+            return NLConvs.PDecimal( ExecuteScalar( spName, pars ), decimal.Zero );
         }
 
         #endregion Insert&Update
