@@ -72,7 +72,7 @@ namespace ZalviTo.TelmeVel {
 		private const int ZENTEZA8_VER_INT = 0100 * 1000 * 1000;
 		private const int ZENTEZA_SERVER_REQUIRED_VERSION = 1100;
 
-		private const string CRYPT_STRING2 = "<ARGS_CRYPT_KEY>";
+		internal const string CRYPT_STRING2 = "<ARGS_CRYPT_KEY>";
 		private static readonly byte[] REMOTE_SELECT_KEY = new byte[] { 0, 0, 0, 0, 0, 0, 0 };
 
 		private static readonly RandomNumberGenerator cryptoRandom = RandomNumberGenerator.Create();

@@ -222,7 +222,7 @@ namespace ZalviTo.TelmeVel
         {
             string fn_after = fullFile;
             if (!string.IsNullOrEmpty(folderFile)) fn_after = fn_after.Remove(0, folderFile.Length);
-            if (fn_after.StartsWith("\\")) fn_after = fn_after.Remove(0, 1);  // Spadne to na absolutni cestu
+            if (fn_after.StartsWith("\\") || fn_after.StartsWith("/")) fn_after = fn_after.Remove(0, 1);  // Spadne to na absolutni cestu
             if (vpaName == null) vpaName = string.Empty;
             this.VPAName = vpaName;
             this.IsVPAfile = vpaName != string.Empty;

@@ -69,6 +69,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
                 return ZenteZaPatchResults.BadPatchOrPassword;
             }
 
+            if (!openPatch.ExistFile(patchInfoID)) return ZenteZaPatchResults.BadPatchData;
             MemoryStream ms = openPatch.LoadFile(patchInfoID, false);
             try
             {

@@ -1,13 +1,52 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
+
+using ZalviTo;
+using ZalviTo.TelmeVel;
 
 namespace Britetix.TelmeVel.ZenteZaClient
 {
     static class Program
     {
+        internal static string AppName, Appp, StartAfter, PatchFile, Password, AppKey, Lang;
+        internal static int AppVersion, MotherPid, NewsId;
+        internal static ZenteZaAppLevels AppLevel;
+        internal static bool UseDebug;
+
         [STAThread]
         static void Main(string[] args)
         {
+            ReadArgs(args);
+            string cfg = NLTexts.PathCombine(Application.StartupPath, NLTelmeVel.FILE_ZENTEZA_CFG);
+            Application.EnableVisualStyles();
+            Application.Run(new ZenteZaForm(Application.StartupPath, new ZenteZaCfgFile(File.Exists(cfg) ? cfg : null)));
+        }
+
+        /// <summary>
+        /// nacte argumenty tak, jak je zapise NLTelmeVel.StartZenteZaExe (jmeno a hodnota bez mezery)
+        /// </summary>
+        internal static void ReadArgs(string[] args)
+        {
+            string[] app = decrypt(NLWinForms.GetArg(args, "appname")).Split(new char[] { '*' }, 2);
+            AppName = app[0];
+            Appp = app.Length > 1 ? app[1] : string.Empty;
+            AppVersion = NLConvs.PInt(NLWinForms.GetArg(args, "appver"), 0);
+            StartAfter = decrypt(NLWinForms.GetArg(args, "startafter"));
+            MotherPid = NLConvs.PInt(NLWinForms.GetArg(args, "mpid"), 0);
+            NewsId = NLConvs.PInt(NLWinForms.GetArg(args, "newsid"), 0);
+            PatchFile = decrypt(NLWinForms.GetArg(args, "patch"));
+            Password = decrypt(NLWinForms.GetArg(args, "pswd"));
+            AppKey = decrypt(NLWinForms.GetArg(args, "appkey"));
+            AppLevel = (ZenteZaAppLevels)NLConvs.PInt(NLWinForms.GetArg(args, "applev"), 0);
+            Lang = NLWinForms.GetArg(args, "lang").ToLower();
+            if (Lang != "cz" && Lang != "de") Lang = "en";
+            UseDebug = NLWinForms.IsArg(args, "debug");
+        }
+
+        private static string decrypt(string s)
+        {
+            return NLCrypts.GetDecryptCA24R11_String(s, NLTelmeVel.CRYPT_STRING2);
         }
     }
 }

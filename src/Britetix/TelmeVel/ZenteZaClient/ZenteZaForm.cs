@@ -1,0 +1,170 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+using ZalviTo;
+using ZalviTo.TelmeVel;
+
+namespace Britetix.TelmeVel.ZenteZaClient
+{
+    /// <summary>
+    /// hlavni okno: titulky, obrazky a barvy ze zenteza.cfg, aplikuje patch (P3) a znovu spusti aplikaci (P4)
+    /// </summary>
+    internal class ZenteZaForm : Form
+    {
+        /// <summary> nastavuji jen testy: kazda otazka je zodpovezena "ano" bez dialogu </summary>
+        internal static bool AnswerYes;
+        internal static int WaitMotherMs = 10000;
+
+        internal string LastException = string.Empty;
+
+        private readonly string appFolder;
+        private readonly Label labStatus;
+        private readonly ProgressBar progress;
+        private int newVersion;
+
+        internal ZenteZaForm(string appFolder, ZenteZaCfgFile cfg)
+        {
+            this.appFolder = appFolder;
+            newVersion = Program.AppVersion;
+
+            Text = ZENTEZA_MY_APP.MyVersion;
+            ClientSize = new Size(560, 230);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterScreen;
+            BackgroundImage = NLDraw.ImageFromBytes(cfg.ImageBackground);
+
+            Controls.Add(new PictureBox { Location = new Point(10, 10), Size = new Size(64, 64), SizeMode = PictureBoxSizeMode.Zoom, BackColor = Color.Transparent, Image = NLDraw.ImageFromBytes(cfg.ImageLogo) });
+            Controls.Add(new PictureBox { Location = new Point(422, 10), Size = new Size(128, 170), SizeMode = PictureBoxSizeMode.Zoom, BackColor = Color.Transparent, Image = NLDraw.ImageFromBytes(cfg.ImagePicture) });
+            Color fore = Color.FromArgb(cfg.ColorFore), back = Color.FromArgb(cfg.ColorBack);
+            addLabel(cfg.Title, 10, 26, fore, back).Font = new Font(Font.FontFamily, 12, FontStyle.Bold);
+            addLabel(cfg.Title2, 40, 20, fore, back);
+            addLabel(cfg.TitleWorking, 64, 20, fore, back);
+            labStatus = addLabel(string.Empty, 100, 80, fore, back);
+            progress = new ProgressBar { Location = new Point(10, 196), Size = new Size(540, 20) };
+            Controls.Add(progress);
+        }
+
+        private Label addLabel(string text, int y, int height, Color fore, Color back)
+        {
+            Label l = new Label { Text = text, Location = new Point(84, y), Size = new Size(330, height), BackColor = back };
+            if (fore.A > 0) l.ForeColor = fore;
+            Controls.Add(l);
+            return l;
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            RunUpdate();
+            Close();
+        }
+
+        /// <summary>
+        /// prubeh aktualizace: P3 (patch), pak P4 (restart aplikace)
+        /// </summary>
+        internal void RunUpdate()
+        {
+            setStatus(text("downloading"));
+            EndMotherProcess(WaitMotherMs);
+
+            string patch = Program.PatchFile;
+            // P2 patri sem: bez /patch najde novou verzi (NLTelmeVel.GetNews, texty zenteza_search_new_ver_*),
+            // stahne jeji Url pres NLWebDownloadAsync do appFolder (zenteza_download_new_ver_*, progress) a nastavi patch.
+
+            bool start = true;
+            if (!string.IsNullOrEmpty(patch))
+            {
+                ZenteZaPatchResults res = ApplyPatch(patch);
+                if (res != ZenteZaPatchResults.OK) NLWinForms.MessageError(string.Format("{0}\r\n{1}", res, LastException), Text);
+                start = res == ZenteZaPatchResults.OK && ask("ending", Program.StartAfter);
+            }
+            if (start) StartApp();
+            RemoveCfg();
+        }
+
+        /// <summary>
+        /// ceka na konec aplikace /mpid, pokud porad bezi, zepta se (killing_apps_*) a ukonci ji
+        /// </summary>
+        internal void EndMotherProcess(int waitMs)
+        {
+            if (Program.MotherPid <= 0) return;
+            Process p;
+            try { p = Process.GetProcessById(Program.MotherPid); }
+            catch (ArgumentException) { return; }
+            if (!p.WaitForExit(waitMs) && ask("killing_apps"))
+            {
+                p.Kill();
+                p.WaitForExit(waitMs);
+            }
+        }
+
+        /// <summary>
+        /// otestuje a aplikuje patch do slozky aplikace, ukaze vysledek
+        /// </summary>
+        internal ZenteZaPatchResults ApplyPatch(string patch)
+        {
+            ZenteZaApplyPatchingEngine engine = new ZenteZaApplyPatchingEngine { UsePatchLogging = Program.UseDebug };
+            engine.OnProgressChanged += (prg, e) => { progress.Value = (int)prg; progress.Refresh(); };
+
+            ZenteZaPatchData pdata;
+            ZenteZaPatchResults res = engine.TestApplyPatching(patch, appFolder, Program.Password, out pdata);
+            if (res == ZenteZaPatchResults.OK)
+            {
+                res = engine.ApplyPatching(null, patch, appFolder, appFolder, Program.Password, Program.Password, false);
+                newVersion = pdata.AppVersion;
+            }
+            LastException = engine.LastException;
+            if (res == ZenteZaPatchResults.OK) setStatus(text("info_patch", version(newVersion)));
+            return res;
+        }
+
+        /// <summary>
+        /// spusti /startafter ze slozky aplikace
+        /// </summary>
+        internal bool StartApp()
+        {
+            setStatus(text("starting", version(newVersion)));
+            if (string.IsNullOrEmpty(Program.StartAfter)) return false;
+            try
+            {
+                return NLWinForms.StartProcess(NLTexts.PathCombine(appFolder, Program.StartAfter), string.Empty, appFolder);
+            }
+            catch (Exception ex)
+            {
+                NLWinForms.MessageError(ex.Message, Text);
+                return false;
+            }
+        }
+
+        internal void RemoveCfg()
+        {
+            File.Delete(NLTexts.PathCombine(appFolder, NLTelmeVel.FILE_ZENTEZA_CFG));
+        }
+
+        private bool ask(string name, params object[] pars)
+        {
+            return NLWinForms.MessageAnoNeFormat(text(name), Text, AnswerYes, pars);
+        }
+
+        private void setStatus(string status)
+        {
+            labStatus.Text = status;
+            Refresh();
+        }
+
+        internal static string text(string name, params object[] pars)
+        {
+            string s = Texty.ResourceManager.GetString(name + "_" + Program.Lang);
+            return pars.Length > 0 ? string.Format(s, pars) : s;
+        }
+
+        private static object[] version(int v)
+        {
+            return NLTelmeVel.GetZenteZaVersion(v, NLTelmeVel.VersionFormats.Version2x2x2x2, true).Split('.').Select(p => (object)NLConvs.PInt(p, 0)).ToArray();
+        }
+    }
+}
