@@ -1144,9 +1144,7 @@ namespace ZalviTo.WindowsForms
             string line = rtb.Text;
             int start = 0;
             int find = 0;
-            // Line 0 starts at 0. Each later entry stores the position of the "\n" itself, not the
-            // one after it, so later lines start at that newline. For example, "ab\ncd" gives
-            // entries 0 and 2.
+            // Line 0 starts at 0, each later line just after its "\n"; "ab\ncd" gives 0 and 3.
             startRows.Add(0);
 
             while (true)
@@ -1154,7 +1152,7 @@ namespace ZalviTo.WindowsForms
                 find = line.IndexOf('\n', start);
                 if (find == -1) break;
                 start = find + 1;
-                startRows.Add(find);
+                startRows.Add(start);
             }
             // The cache is marked fresh again; SetRow rebuilds it only after a TextChanged that
             // was not suppressed.
