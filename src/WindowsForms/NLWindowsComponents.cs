@@ -634,18 +634,17 @@ namespace ZalviTo.WindowsForms
             this.p_dest = pan_dest;
             this.show_page = show_page;
 
-            if (tc_source != null)
+            if (tc_source != null && pan_dest_autosize)
             {
                 foreach (TabPage tp in tc_source.TabPages)
                 {
                     if (tp == null || tp.Controls.Count == 0) continue;
                     // Only the first control of each tab is used for sizing. The destination panel
-                    // grows to that size, but it is resized to the last oversized page, not the
-                    // largest one.
+                    // grows until every page fits.
                     Size actSize = tp.Controls[0].Size;
                     if (actSize.Width > p_dest.Width || actSize.Height > p_dest.Height)
                     {
-                        p_dest.Size = actSize;
+                        p_dest.Size = new Size(Math.Max(actSize.Width, p_dest.Width), Math.Max(actSize.Height, p_dest.Height));
                     }
                 }
             }

@@ -211,20 +211,23 @@ namespace ZalviTo.Tests
                 using (var form = new Form { ClientSize = new Size(300, 200) })
                 {
                     // Tab panelling: each tab's panel moves into the destination panel, one shown at a time.
-                    var tc = new TabControl();
-                    var panels = new Panel[2];
-                    for (int i = 0; i < 2; i++)
+                    Func<Panel[], TabControl> tabsOf = ps =>
                     {
-                        var tp = new TabPage("t" + i);
-                        panels[i] = new Panel { Size = new Size(50, 40) };
-                        tp.Controls.Add(panels[i]);
-                        tc.TabPages.Add(tp);
-                    }
+                        var t = new TabControl();
+                        foreach (var p in ps) { var tp = new TabPage(); tp.Controls.Add(p); t.TabPages.Add(tp); }
+                        form.Controls.Add(t);
+                        return t;
+                    };
+                    var panels = new[] { new Panel { Size = new Size(50, 40) }, new Panel { Size = new Size(30, 60) } };
+                    var tc = tabsOf(panels);
                     var dest = new Panel { Size = new Size(10, 10) };
-                    form.Controls.Add(tc); form.Controls.Add(dest);
+                    form.Controls.Add(dest);
                     form.Show();
                     var tabs = new NLTabPanelling(tc, dest, 0);
-                    Assert.Equal(new Size(50, 40), dest.Size);
+                    Assert.Equal(new Size(50, 60), dest.Size);
+                    var fixedDest = new Panel { Size = new Size(10, 10) };
+                    new NLTabPanelling(tabsOf(new[] { new Panel { Size = new Size(50, 40) } }), fixedDest, 0, false);
+                    Assert.Equal(new Size(10, 10), fixedDest.Size);
                     Assert.True(tabs.ShowPage(1));
                     Assert.Same(dest, panels[0].Parent);
                     Assert.Same(dest, panels[1].Parent);
