@@ -1391,10 +1391,10 @@ namespace ZalviTo
             }
             public int Compare(object x, object y)
             {
-                // Unparsable text becomes -1, so such rows sort with real -1 values at the start
-                // of an ascending list.
-                Decimal cx = NLConvs.PDecimal(((ListViewItem)x).SubItems[col].Text, -1m);
-                Decimal cy = NLConvs.PDecimal(((ListViewItem)y).SubItems[col].Text, -1m);
+                // A number inside text ("10 kg") is read as the guess reads it; text without one
+                // becomes -1, so such rows sort with real -1 values at the start of an ascending list.
+                Decimal cx = NLConvs.PDecimal(((ListViewItem)x).SubItems[col].Text, (decimal)NLTexts.GetNumberFromStr(((ListViewItem)x).SubItems[col].Text, true, -1f));
+                Decimal cy = NLConvs.PDecimal(((ListViewItem)y).SubItems[col].Text, (decimal)NLTexts.GetNumberFromStr(((ListViewItem)y).SubItems[col].Text, true, -1f));
                 return (desc * (Decimal.Compare(cx, cy)));
             }
         }
@@ -1517,9 +1517,8 @@ namespace ZalviTo
                             float floatTest = NLTexts.GetNumberFromStr(firstval, true, float.MinValue);
                             if (floatTest != float.MinValue)
                             {
-                                // A number extracted from within mixed text still selects decimal
-                                // sorting. The comparer itself, however, parses the whole cell
-                                // text with PDecimal.
+                                // A number extracted from within mixed text selects decimal
+                                // sorting; the comparer reads it the same way.
                                 test = (decimal)floatTest;
                             }
                         }

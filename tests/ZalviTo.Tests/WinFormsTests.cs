@@ -37,10 +37,10 @@ namespace ZalviTo.Tests
                 using (var form = new Form())
                 {
                     var lv = new ListView { View = View.Details };
-                    lv.Columns.Add("name"); lv.Columns.Add("count"); lv.Columns.Add("date");
-                    lv.Items.Add(new ListViewItem(new[] { "pear", "10", "2024-03-01" }));
-                    lv.Items.Add(new ListViewItem(new[] { "apple", "9", "2023-12-24" }));
-                    lv.Items.Add(new ListViewItem(new[] { "fig", "100", "2024-01-15" }));
+                    lv.Columns.Add("name"); lv.Columns.Add("count"); lv.Columns.Add("date"); lv.Columns.Add("weight");
+                    lv.Items.Add(new ListViewItem(new[] { "pear", "10", "2024-03-01", "10 kg" }));
+                    lv.Items.Add(new ListViewItem(new[] { "apple", "9", "2023-12-24", "9 kg" }));
+                    lv.Items.Add(new ListViewItem(new[] { "fig", "100", "2024-01-15", "100 kg" }));
                     form.Controls.Add(lv);
                     form.Show();
 
@@ -57,6 +57,8 @@ namespace ZalviTo.Tests
                     Assert.Equal(new[] { "9", "10", "100" }, Column(lv, 1));
                     NLWinForms.SortListView(lv, 2, SortDataTypes.Autodetect);
                     Assert.Equal(new[] { "2024-03-01", "2024-01-15", "2023-12-24" }, Column(lv, 2));
+                    NLWinForms.SortListView(lv, 3, SortDataTypes.Autodetect);
+                    Assert.Equal(new[] { "9 kg", "10 kg", "100 kg" }, Column(lv, 3));
                     form.Close();
                 }
             });
