@@ -963,7 +963,7 @@ namespace ZalviTo.WindowsForms
         private void rtb_TextChanged(object sender, EventArgs e)
         {
             // This only marks the row-start cache as stale. It is skipped while this class edits
-            // the text itself, because those edits manage the cache directly.
+            // the text itself, because those edits mark it directly.
             if (__blockEvent_rtb_TextChanged) return;
 
             text_is_changed = true;
@@ -1077,9 +1077,9 @@ namespace ZalviTo.WindowsForms
                     result.AppendLine(row);
                 }
             }
-            // TextChanged is suppressed here, so the row-start cache is not marked stale by this
-            // write.
+            // TextChanged is suppressed here, so the row-start cache is marked stale directly.
             rtb.Text = result.ToString();
+            text_is_changed = true;
 
             __blockEvent_rtb_TextChanged = false;
 
@@ -1101,6 +1101,7 @@ namespace ZalviTo.WindowsForms
                 result.Append(text);
             }
             rtb.Text = result.ToString();
+            text_is_changed = true;
             __blockEvent_rtb_TextChanged = false;
         }
 

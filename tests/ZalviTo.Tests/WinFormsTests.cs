@@ -242,7 +242,6 @@ namespace ZalviTo.Tests
                     form.Controls.Add(rtb);
                     var rc = new RtbColoring(rtb);
                     rc.AddRows(new[] { "first", "second", "third" });
-                    rc.UpdateRows();
                     Assert.True(rc.SetRow(1, Color.Red));
                     Assert.True(rc.SetRow(2, Color.Blue, startChange: 1, lenChange: 2));
                     int l1 = rtb.GetFirstCharIndexFromLine(1), l2 = rtb.GetFirstCharIndexFromLine(2);
