@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 using ZalviTo;
@@ -34,6 +35,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
             Text = ZENTEZA_MY_APP.MyVersion;
             ClientSize = new Size(560, 230);
             FormBorderStyle = FormBorderStyle.FixedDialog;
+            ControlBox = false;
             StartPosition = FormStartPosition.CenterScreen;
             BackgroundImage = NLDraw.ImageFromBytes(cfg.ImageBackground);
 
@@ -95,7 +97,13 @@ namespace Britetix.TelmeVel.ZenteZaClient
             Process p;
             try { p = Process.GetProcessById(Program.MotherPid); }
             catch (ArgumentException) { return; }
-            if (!p.WaitForExit(waitMs) && ask("killing_apps"))
+            // polled: under Mono WaitForExit(ms) returns at once for a process that is not our child
+            for (int ms = 0; ms < waitMs && !p.HasExited; ms += 100)
+            {
+                Thread.Sleep(100);
+                Application.DoEvents();
+            }
+            if (!p.HasExited && ask("killing_apps"))
             {
                 p.Kill();
                 p.WaitForExit(waitMs);
@@ -153,7 +161,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         private void setStatus(string status)
         {
             labStatus.Text = status;
-            Refresh();
+            Application.DoEvents();
         }
 
         internal static string text(string name, params object[] pars)
