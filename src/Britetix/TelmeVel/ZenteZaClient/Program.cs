@@ -24,7 +24,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// nacte argumenty tak, jak je zapise NLTelmeVel.StartZenteZaExe (jmeno a hodnota bez mezery)
+        /// reads the arguments as NLTelmeVel.StartZenteZaExe writes them (name and value run together)
         /// </summary>
         internal static void ReadArgs(string[] args)
         {

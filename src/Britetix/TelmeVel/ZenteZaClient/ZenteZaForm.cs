@@ -12,11 +12,11 @@ using ZalviTo.TelmeVel;
 namespace Britetix.TelmeVel.ZenteZaClient
 {
     /// <summary>
-    /// hlavni okno: titulky, obrazky a barvy ze zenteza.cfg, aplikuje patch (P3) a znovu spusti aplikaci (P4)
+    /// main window: titles, images and colours from zenteza.cfg; applies the patch (P3) and restarts the application (P4)
     /// </summary>
     internal class ZenteZaForm : Form
     {
-        /// <summary> nastavuji jen testy: kazda otazka je zodpovezena "ano" bez dialogu </summary>
+        /// <summary> set only by tests: every question is answered "yes" without a dialog </summary>
         internal static bool AnswerYes;
         internal static int WaitMotherMs = 10000;
 
@@ -66,7 +66,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// prubeh aktualizace: P3 (patch), pak P4 (restart aplikace)
+        /// the update: P3 (patch), then P4 (restart the application)
         /// </summary>
         internal void RunUpdate()
         {
@@ -74,8 +74,8 @@ namespace Britetix.TelmeVel.ZenteZaClient
             EndMotherProcess(WaitMotherMs);
 
             string patch = Program.PatchFile;
-            // P2 patri sem: bez /patch najde novou verzi (NLTelmeVel.GetNews, texty zenteza_search_new_ver_*),
-            // stahne jeji Url pres NLWebDownloadAsync do appFolder (zenteza_download_new_ver_*, progress) a nastavi patch.
+            // P2 goes here: with no /patch, find the new version (NLTelmeVel.GetNews, texts zenteza_search_new_ver_*),
+            // download its Url with NLWebDownloadAsync into appFolder (zenteza_download_new_ver_*, progress) and set patch.
 
             bool start = true;
             if (!string.IsNullOrEmpty(patch))
@@ -89,7 +89,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// ceka na konec aplikace /mpid, pokud porad bezi, zepta se (killing_apps_*) a ukonci ji
+        /// waits for the application /mpid to end; if it still runs, asks (killing_apps_*) and ends it
         /// </summary>
         internal void EndMotherProcess(int waitMs)
         {
@@ -111,7 +111,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// otestuje a aplikuje patch do slozky aplikace, ukaze vysledek
+        /// tests and applies the patch to the application's folder, shows the result
         /// </summary>
         internal ZenteZaPatchResults ApplyPatch(string patch)
         {
@@ -131,7 +131,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// spusti /startafter ze slozky aplikace
+        /// starts /startafter from the application's folder
         /// </summary>
         internal bool StartApp()
         {
