@@ -956,7 +956,8 @@ namespace ZalviTo.DalsanoSerializer
 
       //
       NLListString fields = mi.Members;
-      PosItem pi = memTable.GetPosItem(mi.Index, p_gid);
+      // Only Random-access classes are read from saved offsets; Direct ones are read in sequence.
+      PosItem pi = (mi.Access == ObjectAccess.Random) ? memTable.GetPosItem(mi.Index, p_gid) : null;
       int my_ptr = 0;
 
       for (int i = 0; i < fields.Count; i++)

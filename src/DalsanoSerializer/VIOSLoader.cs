@@ -145,7 +145,7 @@ namespace ZalviTo.DalsanoSerializer
 					header = data[loadPos];
 					break;
 				case 2:
-					header = BitConverter.ToInt16(data, loadPos);
+					header = BitConverter.ToUInt16(data, loadPos);
 					break;
 				case 4:
 					header = BitConverter.ToInt32(data, loadPos);
@@ -179,7 +179,7 @@ namespace ZalviTo.DalsanoSerializer
                     header = data[pos];
                     break;
                 case 2:
-                    header = BitConverter.ToInt16(data, pos);
+                    header = BitConverter.ToUInt16(data, pos);
                     break;
                 case 4:
                     header = BitConverter.ToInt32(data, pos);
@@ -1096,7 +1096,7 @@ namespace ZalviTo.DalsanoSerializer
 			// The mismatch check sits before the switch and only reports through viosException,
 			// unless ENGINE__IGNORE_LOAD_TYPE_EXCEPTIONS is set. The read below still uses the
 			// field's own type, not savedMapType.
-			if (!string.Equals(savedMapType, myType) || !myType.EndsWith(savedMapType))
+			if (!string.Equals(savedMapType, myType) && !myType.EndsWith(savedMapType))
 			{
 				if (!DalsanoSerializer.ENGINE__IGNORE_LOAD_TYPE_EXCEPTIONS)
 					DalsanoSerializer.viosException("loadValue#974", null, "Bad item type (saved:[{0}]#{3} load:[{1}]#{4} field:[{2}])", 

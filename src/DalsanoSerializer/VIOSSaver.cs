@@ -566,8 +566,7 @@ namespace ZalviTo.DalsanoSerializer
         }
 
         /// <summary>
-        /// Each sbyte is widened to a 2-byte short, unlike a single sbyte field, which saveValue
-        /// writes as one byte.
+        /// Each sbyte is written as one byte, as saveValue writes a single sbyte field.
         /// </summary>
         public bool Save(sbyte[] sbytes)
         {
@@ -579,7 +578,7 @@ namespace ZalviTo.DalsanoSerializer
             this.SaveArrayHeader(sbytes.Length);
             foreach (sbyte num in sbytes)
             {
-                this.Save((short)num);
+                this.Save((byte)num);
             }
             return true;
         }

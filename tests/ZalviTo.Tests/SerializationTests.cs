@@ -1,0 +1,167 @@
+using System;
+using System.Drawing;
+using Xunit;
+using ZalviTo.DalsanoSerializer;
+
+namespace ZalviTo.Tests
+{
+    /// <summary>The way a [VIOS] class hands itself to the serializer.</summary>
+    public abstract class VObject : IObjectSaving
+    {
+        public byte[] WriteObjectBytes(VIOSSaver os) { VIOSSaver.AutoCreate(ref os); os.SaveThisContent(this); return os.Finish(true); }
+        public object ReadObjectBytes(VIOSLoader ol) { ol.LoadThisContent(this); return this; }
+    }
+
+    [VIOS("Part", "", ObjectAccess.Random)]
+    public class VPart : VObject
+    {
+        [VIOS("Code")] public int Code;
+        [VIOS("Label")] public string Label;
+    }
+
+    [VIOS("Record")]
+    public class VRecord : VObject
+    {
+        [VIOS("Id")] public int Id;
+        [VIOS("Name")] public string Name;
+        [VIOS("Big")] public long Big;
+        [VIOS("Ratio")] public double Ratio;
+        [VIOS("When")] public DateTime When;
+        [VIOS("Where")] public Point Where;
+        [VIOS("Tint")] public Color Tint;
+        [VIOS("Letter")] public char Letter;
+        [VIOS("Signed")] public sbyte[] Signed;
+        [VIOS("Nums")] public int[] Nums;
+        [VIOS("Words")] public string[] Words;
+        [VIOS("Part")] public VPart Part;
+        [VIOS("Missing")] public VPart Missing;
+        [VIOS("Spare")] public VPart Spare;
+    }
+
+    [VIOS("Typed")]
+    public class VTyped : VObject
+    {
+        [VIOS("Count", "Int32")] public int Count;
+        [VIOS("Text", "String")] public string Text;
+        [VIOS("Blob")] public byte[] Blob;
+        [VIOS("Key")] public Guid Key;
+    }
+
+    /// <summary>Written by hand through VIOSSaver and read back in the same order, as VPAInfo does.</summary>
+    public class HandMade : IObjectSaving
+    {
+        public short[] Shorts; public ushort[] UShorts; public long[] Longs; public float[] Floats; public bool[] Flags;
+        public decimal[] Money; public string[] Words; public int[] None; public int[] Empty; public System.Collections.ArrayList List;
+        public byte[] WriteObjectBytes(VIOSSaver os)
+        {
+            os = new VIOSSaver();
+            os.Save(Shorts); os.Save(UShorts); os.Save(Longs); os.Save(Floats); os.Save(Flags);
+            os.Save(Money); os.Save(Words); os.Save(None); os.Save(Empty); os.Save(List);
+            return os.Finish();
+        }
+        public object ReadObjectBytes(VIOSLoader ol)
+        {
+            Shorts = ol.Load_SHORTS(); UShorts = ol.Load_USHORTS(); Longs = ol.Load_LONGS(); Floats = ol.Load_FLOATS(); Flags = ol.Load_BOOLS();
+            Money = ol.Load_DECIMALS(); Words = ol.Load_STRINGS(); None = ol.Load_INTS(); Empty = ol.Load_INTS(); List = ol.Load_ARRAYLIST();
+            return this;
+        }
+    }
+
+    public class SerializationTests
+    {
+        public SerializationTests()
+        {
+            // DalsanoXmlSerializer's constructor turns engine exceptions off for the whole process.
+            DalsanoSerializer.DalsanoSerializer.ENGINE__IGNORE_EXCEPTIONS = false;
+        }
+
+        static VRecord Sample() => new VRecord
+        {
+            Id = 7, Name = "žluťoučký", Big = 1L << 40, Ratio = 0.1 + 0.2, When = new DateTime(2020, 5, 9, 10, 11, 12),
+            Where = new Point(-3, 4), Tint = Color.FromArgb(10, 20, 30, 40), Letter = 'Ř',
+            Signed = new sbyte[] { -128, -1, 0, 127 }, Nums = new int[] { 1, -2, 3 }, Words = new[] { "a", "", "c" },
+            Part = new VPart { Code = 99, Label = "inner" }, Spare = new VPart { Code = -5, Label = "spare" }
+        };
+
+        static void AssertSame(VRecord a, VRecord b)
+        {
+            Assert.Equal(a.Id, b.Id); Assert.Equal(a.Name, b.Name); Assert.Equal(a.Big, b.Big); Assert.Equal(a.Ratio, b.Ratio);
+            Assert.Equal(a.When, b.When); Assert.Equal(a.Where, b.Where); Assert.Equal(a.Tint.ToArgb(), b.Tint.ToArgb());
+            Assert.Equal(a.Letter, b.Letter); Assert.Equal(a.Signed, b.Signed); Assert.Equal(a.Nums, b.Nums); Assert.Equal(a.Words, b.Words);
+            Assert.Equal(a.Part.Code, b.Part.Code); Assert.Equal(a.Part.Label, b.Part.Label); Assert.Null(b.Missing);
+            Assert.Equal(a.Spare.Code, b.Spare.Code); Assert.Equal(a.Spare.Label, b.Spare.Label);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void BinaryRoundTrip(bool randomAccess)
+        {
+            var ser = new DalsanoSerializer.DalsanoSerializer(randomAccess);
+            Assert.True(ser.Serialize(Sample()));
+            var back = new VRecord();
+            new DalsanoSerializer.DalsanoSerializer(randomAccess).Deserialize(ser.GetData(), back);
+            AssertSame(Sample(), back);
+        }
+    
+        [Fact]
+        public void ShortTypeNamesLongLengthsAndOwnResolversRoundTrip()
+        {
+            var data = new VTyped { Count = 12, Text = new string('x', 40000), Blob = new byte[70000], Key = Guid.NewGuid() };
+            data.Blob[69999] = 9;
+            OwnObjectSaver save = (os, o) => os.Save(((Guid)o).ToByteArray());
+            OwnObjectLoader load = ol => new Guid(ol.Load_BYTES());
+            var ser = new DalsanoSerializer.DalsanoSerializer(false);
+            Assert.True(ser.AddObjectResolver(typeof(Guid), save, load));
+            Assert.False(ser.AddObjectResolver(typeof(Guid), save, load));
+            ser.Serialize(data);
+            var reader = new DalsanoSerializer.DalsanoSerializer(false);
+            reader.AddObjectResolver(typeof(Guid), save, load);
+            var back = (VTyped)reader.Deserialize(ser.GetData(), new VTyped());
+            Assert.Equal(12, back.Count);
+            Assert.Equal(40000, back.Text.Length);
+            Assert.Equal(40000, VIOSLoader.ReadArrayHeader(VIOSSaver.CreateArrayHeader(40000), 0));
+            Assert.Equal(data.Blob, back.Blob);
+            Assert.Equal(data.Key, back.Key);
+        }
+
+        [Fact]
+        public void DataWithoutMemberTableLoadsInRandomAccessMode()
+        {
+            var ser = new DalsanoSerializer.DalsanoSerializer(false);
+            ser.Serialize(Sample());
+            var back = new VRecord();
+            new DalsanoSerializer.DalsanoSerializer(true).Deserialize(ser.GetData(), back);
+            AssertSame(Sample(), back);
+        }
+
+        [Fact]
+        public void SavedFileLoadsBack()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            try
+            {
+                var ser = new DalsanoSerializer.DalsanoSerializer(true);
+                ser.Serialize(Sample());
+                Assert.True(ser.Save(file));
+                var back = new VRecord();
+                new DalsanoSerializer.DalsanoSerializer(true).Deserialize(file, back);
+                AssertSame(Sample(), back);
+
+                var hand = new HandMade
+                {
+                    Shorts = new short[] { -300, 300 }, UShorts = new ushort[] { 65535 }, Longs = new[] { long.MinValue }, Floats = new[] { 1.5f },
+                    Flags = new[] { true, false }, Money = new[] { 12.25m }, Words = new[] { "x", null }, Empty = new int[0],
+                    List = new System.Collections.ArrayList { 1, "b" }
+                };
+                Assert.Equal("", VIOSSaver.SaveFile(file, hand));
+                var got = (HandMade)new HandMade().ReadObjectBytes(new VIOSLoader(file));
+                Assert.Equal(hand.Shorts, got.Shorts); Assert.Equal(hand.UShorts, got.UShorts); Assert.Equal(hand.Longs, got.Longs);
+                Assert.Equal(hand.Floats, got.Floats); Assert.Equal(hand.Flags, got.Flags); Assert.Equal(hand.Money, got.Money);
+                Assert.Equal(hand.Words, got.Words); Assert.Null(got.None); Assert.Empty(got.Empty);
+                Assert.Equal(new object[] { "1", "b" }, got.List.ToArray());
+            }
+            finally { System.IO.File.Delete(file); }
+        }
+    }
+}
