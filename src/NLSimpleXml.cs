@@ -121,7 +121,7 @@ namespace ZalviTo
 
 			// Short strings also reach this branch while the flag is still true, so they get a new
 			// root without IsLoaded turning false.
-			if( !xml_sucessfully_loaded )
+			if( !xml_sucessfully_loaded || rootElem == null )
 				create_root( fromString, DEFAULT_XML_ENCODING, true );
 		}
 

@@ -418,10 +418,6 @@ namespace ZalviTo.DalsanoSerializer
 				case "int32":
 				case "uint":
 				case "uint32":
-				case "int64":
-				case "long":
-				case "uint64":
-				case "ulong":
 				case "short":
 				case "int16":
 				case "uint16":
@@ -429,15 +425,21 @@ namespace ZalviTo.DalsanoSerializer
 					int iData = NLConvs.PInt(data, 0);
 					return iData.ToString();
 
+				case "int64":
+				case "long":
+				case "uint64":
+				case "ulong":
+					return NLConvs.PLong(data, 0).ToString();
 				
 				case "char":
 					return data.ToString();
 
 				case "float":
 				case "single":
-				case "double":
 					float fData = NLConvs.PFloat(data, 0);
 					return fData.ToString();
+				case "double":
+					return ((double)data).ToString("R");
 
 				case "datetime":
 					DateTime dtData = NLConvs.PDateTime(data);
@@ -613,6 +615,8 @@ namespace ZalviTo.DalsanoSerializer
 		private object loadData(Type my_type, object data)
 		{
 			string tname = my_type.Name.ToLower();
+			// an empty text is an empty array, not one default item
+			if (tname.EndsWith("[]") && tname != "string[]" && NLConvs.PString(data) == string.Empty) return Array.CreateInstance(my_type.GetElementType(), 0);
 			switch (tname)
 			{
 				// system data types
@@ -1185,6 +1189,7 @@ namespace ZalviTo.DalsanoSerializer
 									xml_now = getLastInDeeps();
 									if (xml_now != null) xml_now.AppendChild(cr_item);
 									exitfa = true;
+									continue;
 								}
 							}
 

@@ -67,6 +67,45 @@ namespace ZalviTo.Tests
         }
     }
 
+    public enum Shade : byte { Low, High = 200 }
+
+    [VIOS("Kid")]
+    public class XKid
+    {
+        [VIOS("Age")] public int Age;
+        [VIOS("Nick")] public string Nick;
+    }
+
+    [VIOS("Doc")]
+    public class XDoc
+    {
+        [VIOS("Id")] public int Id;
+        [VIOS("Big")] public long Big;
+        [VIOS("Ratio")] public double Ratio;
+        [VIOS("Scale")] public float Scale;
+        [VIOS("On")] public bool On;
+        [VIOS("Name")] public string Name;
+        [VIOS("When")] public DateTime When;
+        [VIOS("Box")] public Rectangle Box;
+        [VIOS("Tint")] public Color Tint;
+        [VIOS("Shade")] public Shade Shade;
+        [VIOS("Nums")] public int[] Nums;
+        [VIOS("NoNums")] public int[] NoNums;
+        [VIOS("Words")] public string[] Words;
+        [VIOS("Grid")] public int[,] Grid;
+        [VIOS("Kid")] public XKid Kid;
+        [VIOS("Kids")] public XKid[] Kids;
+        [VIOS("Tags")] public System.Collections.Generic.List<string> Tags;
+        [VIOS("Gone")] public string Gone;
+        [VIOS("Ver")] public Version Ver;
+    }
+
+    [VIOS("Odd")]
+    public class XOdd
+    {
+        [VIOS("Link")] public Uri Link;
+    }
+
     public class SerializationTests
     {
         public SerializationTests()
@@ -162,6 +201,80 @@ namespace ZalviTo.Tests
                 Assert.Equal(new object[] { "1", "b" }, got.List.ToArray());
             }
             finally { System.IO.File.Delete(file); }
+        }
+    
+        static XDoc XSample() => new XDoc
+        {
+            Id = -4, Big = 1L << 40, Ratio = 0.1 + 0.2, Scale = 2.5f, On = true, Name = "a <b> & č", When = new DateTime(2021, 1, 2, 3, 4, 5),
+            Box = new Rectangle(1, 2, 30, 40), Tint = Color.FromArgb(1, 2, 3, 4), Shade = Shade.High, Nums = new[] { 5, -6 }, NoNums = new int[0],
+            Words = new[] { "x", "y z" }, Grid = new[,] { { 1, 2, 3 }, { 4, 5, 6 } }, Kid = new XKid { Age = 3, Nick = "k" },
+            Kids = new[] { new XKid { Age = 1, Nick = "p" }, new XKid { Age = 2, Nick = "q" } },
+            Tags = new System.Collections.Generic.List<string> { "t1", "t2" }, Ver = new Version(1, 2, 3)
+        };
+
+        static DalsanoXmlSerializer XmlWithVersions()
+        {
+            var x = new DalsanoXmlSerializer();
+            x.AddObjectResolver(typeof(Version), o => o.ToString(), s => new Version(s));
+            return x;
+        }
+
+        [Fact]
+        public void XmlRoundTrip()
+        {
+            string xml = XmlWithVersions().Serialize(XSample());
+            var b = new XDoc();
+            Assert.True(XmlWithVersions().Deserialize(xml, b));
+            var a = XSample();
+            Assert.Equal(a.Id, b.Id); Assert.Equal(a.Big, b.Big); Assert.Equal(a.Ratio, b.Ratio); Assert.Equal(a.Scale, b.Scale);
+            Assert.Equal(a.On, b.On); Assert.Equal(a.Name, b.Name); Assert.Equal(a.When, b.When); Assert.Equal(a.Box, b.Box);
+            Assert.Equal(a.Tint.ToArgb(), b.Tint.ToArgb()); Assert.Equal(a.Shade, b.Shade); Assert.Equal(a.Nums, b.Nums);
+            Assert.Empty(b.NoNums); Assert.Equal(a.Words, b.Words); Assert.Equal(a.Grid, b.Grid);
+            Assert.Equal(3, b.Kid.Age); Assert.Equal("k", b.Kid.Nick);
+            Assert.Equal(new[] { "p", "q" }, Array.ConvertAll(b.Kids, k => k.Nick));
+            Assert.Equal(a.Tags, b.Tags); Assert.Null(b.Gone); Assert.Equal(a.Ver, b.Ver);
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml(xml);
+            Assert.Equal(1, doc.DocumentElement.SelectNodes("Ver").Count);
+        }
+    
+        [Fact]
+        public void XmlPackedAndFiledFormsLoadBack()
+        {
+            var x = XmlWithVersions();
+            x.Serialize(XSample());
+            string xmlFile = System.IO.Path.GetTempFileName(), binFile = System.IO.Path.GetTempFileName();
+            try
+            {
+                Assert.True(x.SaveXml(xmlFile));
+                Assert.True(x.SaveBinary(binFile));
+                var loads = new System.Collections.Generic.List<XDoc>();
+                foreach (Func<DalsanoXmlSerializer, XDoc, bool> load in new Func<DalsanoXmlSerializer, XDoc, bool>[] {
+                    (r, d) => r.Deserialize(x.GetXml(false), d), (r, d) => r.Deserialize(x.GetXmlZipped(), d),
+                    (r, d) => r.DeserializeFile(xmlFile, d), (r, d) => r.DeserializeFile(binFile, d),
+                    (r, d) => r.Deserialize(x.GetXml(true), null, typeof(XDoc)) })
+                {
+                    var r = XmlWithVersions();
+                    var d = new XDoc();
+                    Assert.True(load(r, d));
+                    loads.Add((XDoc)r.ResultObject);
+                }
+                foreach (XDoc d in loads)
+                {
+                    Assert.Equal(1L << 40, d.Big); Assert.Equal("a <b> & č", d.Name); Assert.Equal(new Version(1, 2, 3), d.Ver);
+                }
+            }
+            finally { System.IO.File.Delete(xmlFile); System.IO.File.Delete(binFile); }
+        }
+    
+        [Fact]
+        public void XmlRefusesUnsupportedFieldsAndLoadsWhatAForeignDocumentHas()
+        {
+            var ex = Assert.Throws<Exception>(() => new DalsanoXmlSerializer().Serialize(new XOdd { Link = new Uri("http://localhost/") }));
+            Assert.Contains("Unsupported type", ex.Message);
+            var d = new XDoc { Name = "kept" };
+            Assert.True(new DalsanoXmlSerializer().Deserialize("<Other><Id>5</Id><Tags><ARI>z</ARI></Tags></Other>", d));
+            Assert.Equal(5, d.Id); Assert.Equal("kept", d.Name); Assert.Equal(new[] { "z" }, d.Tags);
         }
     }
 }
