@@ -176,8 +176,10 @@ namespace ZalviTo
                     sbu.Append((char)b);
                     if (!data_block.StartsWith(sbu.ToString()))
                     {
-                        b_data_block = false;
+                        // a mismatching 'V' may itself start the marker
+                        b_data_block = (b == data_block[0]);
                         sbu.Remove(0, sbu.Length);
+                        if (b_data_block) sbu.Append((char)b);
                     }
                     else if (data_block == sbu.ToString())
                     {

@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Text;
+using Xunit;
+using ZalviTo;
+using ZalviTo.VPA;
+
+namespace ZalviTo.Tests
+{
+    public class DataTests : IDisposable
+    {
+        // NLVPAPacking lower-cases the paths it stores, so the folder is lower-case.
+        readonly string root = Path.Combine(Path.GetTempPath(), "zalvito_data_" + Guid.NewGuid().ToString("N"));
+
+        public DataTests() { Directory.CreateDirectory(root); }
+
+        public void Dispose() { Directory.Delete(root, true); }
+
+        static byte[] Text(int size) => Encoding.ASCII.GetBytes(new StringBuilder().Insert(0, "VPA zipped line of text\n", size / 24 + 1).ToString(0, size));
+
+        [Fact]
+        public void VpaZippedEntriesBytesAndMemoryFilesComeBackAndSaveToDisk()
+        {
+            Directory.CreateDirectory(Path.Combine(root, "sub"));
+            File.WriteAllBytes(Path.Combine(root, "sub", "big.txt"), Text(300000));
+            string pak = Path.Combine(root, "data.vpa");
+            var packing = new NLVPAPacking(root, pak, "secret");
+            Assert.True(packing.AddFile(Path.Combine(root, "sub", "big.txt"), true));
+            Assert.True(packing.AddBytes("blob", Text(5000), true));
+            Assert.True(packing.AddBytes("raw", new byte[] { 1, 2, 3 }));
+            Assert.True(packing.AddFileFromMemory(new VPAFileInfo("mem.bin", null), new MemoryStream(Text(1000)), true));
+            packing.FinishPacking();
+            Assert.True(new FileInfo(pak).Length < 20000);
+
+            var loader = new NLVPALoader(pak, "secret");
+            Assert.Equal(Text(300000), loader.LoadFileBytes("sub/big.txt"));
+            Assert.Equal(Text(5000), loader.LoadFileBytes("blob"));
+            Assert.Equal(new byte[] { 1, 2, 3 }, loader.LoadFile("raw").ToArray());
+            Assert.Equal(Text(1000), loader.LoadFileBytes("mem.bin"));
+            Assert.Equal(new[] { "sub/big.txt", "blob", "raw", "mem.bin" }, loader.GetPakFiles());
+            Assert.Equal(300000, loader.GetPakDetailFile("sub/big.txt").FileSize);
+            string dest = Path.Combine(root, "out", "big.txt");
+            Assert.Equal(dest, loader.LoadFileAndSaveToDisk("sub/big.txt", dest, false));
+            Assert.Equal(Text(300000), File.ReadAllBytes(dest));
+        }
+    
+        [Fact]
+        public void VpaPasswordsAreCheckedAndAnyPasswordFindsTheHeader()
+        {
+            string pak = Path.Combine(root, "p.vpa");
+            Func<string, NLVPAPacking> pack = pw => { var p = new NLVPAPacking(root, pak, pw); p.AddBytes("a", new byte[] { 7 }); p.FinishPacking(); return p; };
+            pack("right");
+            Assert.Throws<Exception>(() => new NLVPALoader(pak, "wrong"));
+            Assert.Equal(new byte[] { 7 }, new NLVPALoader(pak, "right").LoadFileBytes("a"));
+            pack(null);
+            Assert.Equal(new byte[] { 7 }, new NLVPALoader(pak, "any").LoadFileBytes("a"));
+
+            // The stored (obfuscated) password ends just before the "VPA_DATABLOCK" marker; find one that ends in 'V'.
+            int tries = 0;
+            for (; tries < 1000; tries++)
+            {
+                pack("pw" + tries);
+                string tail = Encoding.ASCII.GetString(File.ReadAllBytes(pak));
+                if (tail[tail.LastIndexOf("VPA_DATABLOCK") - 1] == 'V') break;
+            }
+            Assert.True(tries < 1000);
+            var loader = new NLVPALoader(pak, "pw" + tries);
+            Assert.Equal(new byte[] { 7 }, loader.LoadFileBytes("a"));
+            Assert.False(loader.ExistFile("b"));
+            Assert.Throws<Exception>(() => loader.LoadFileBytes("b"));
+            File.WriteAllText(pak, "not an archive");
+            Assert.Throws<Exception>(() => new NLVPALoader(pak, null));
+        }
+    }
+}
