@@ -93,19 +93,12 @@ public class NLZip {
         return orgData;
     }
 
-    // NOT USABLE ?!? cant set proper values to packed arrays ...
+    /// <summary>
+    /// Unpacking what Packing made (gzip data extended by INFO_LEN chars with the original size)
+    /// </summary>
     static public byte[] UnPacking(MemoryStream ms_packed) {
-        byte[] dataDecomp = new byte[123];
-        GZipStream zip = new GZipStream(ms_packed, System.IO.Compression.CompressionMode.Decompress);
-
-        zip.Read(dataDecomp, 0, dataDecomp.Length);
-
-        zip.Close();
-        zip.Dispose();
-        ms_packed.Close();
-        ms_packed.Dispose();
-
-        return null;
+        if (ms_packed == null) return null;
+        return UnPackingBytes(ms_packed.ToArray());
     }
 
     /// <summary>

@@ -71,5 +71,19 @@ namespace ZalviTo.Tests
             File.WriteAllText(pak, "not an archive");
             Assert.Throws<Exception>(() => new NLVPALoader(pak, null));
         }
+    
+        [Fact]
+        public void GzipPackingPairsUnpack()
+        {
+            byte[] data = Text(200000);
+            byte[] packed = NLZip.Packing(new MemoryStream(data));
+            Assert.True(packed.Length < data.Length / 10);
+            Assert.Equal(data, NLZip.UnPacking(new MemoryStream(packed)));
+            Assert.Equal(data, NLZip.UnPackingBytes(NLZip.PackingBytes(data)));
+            Assert.Equal(data, NLZip.DecompressNativeGZ(NLZip.CompressNativeGZ(data)));
+            // The 10-digit size trailer is what tells UnPackingBytes the length; a bare gzip stream has none.
+            Assert.Equal("0000200000", Encoding.ASCII.GetString(packed, packed.Length - 10, 10));
+            Assert.Null(NLZip.UnPackingBytes(NLZip.CompressNativeGZ(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 })));
+        }
     }
 }
