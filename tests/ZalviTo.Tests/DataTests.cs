@@ -85,5 +85,51 @@ namespace ZalviTo.Tests
             Assert.Equal("0000200000", Encoding.ASCII.GetString(packed, packed.Length - 10, 10));
             Assert.Null(NLZip.UnPackingBytes(NLZip.CompressNativeGZ(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 })));
         }
+    
+        const string Czech = "Příliš žluťoučký kůň úpěl ďábelské ódy 0123456789 !?<>&;";
+
+        [Fact]
+        public void TripleDesRoundTripsWithTheCallersKey()
+        {
+            string key = Convert.ToBase64String(System.Security.Cryptography.TripleDES.Create().Key);
+            string other = Convert.ToBase64String(System.Security.Cryptography.TripleDES.Create().Key);
+            string longText = new StringBuilder().Insert(0, Czech, 200).ToString();
+            var crypts = new NLCrypts(key);
+            string secret = crypts.Crypt(Czech);
+            Assert.DoesNotContain("ž", secret);
+            Assert.Equal(Czech, crypts.Decrypt(secret));
+            Assert.Equal(Czech, new NLCrypts().Decrypt(new NLCrypts().Crypt(Czech, key), key));
+            Assert.Equal(longText, crypts.Decrypt(crypts.Crypt(longText)));
+            Assert.Equal("日本 ☃", crypts.DecryptEnc(crypts.CryptEnc("日本 ☃", "utf-8"), "utf-8"));
+            Assert.NotEqual(Czech, crypts.Decrypt(secret, other));
+        }
+
+        [Fact]
+        public void OwnCodesRoundTrip()
+        {
+            string ca = NLCrypts.GetCryptCA24R11_String(Czech, "pass");
+            Assert.NotEqual(Czech, ca);
+            Assert.Equal(Czech, NLCrypts.GetDecryptCA24R11_String(ca, "pass"));
+            Assert.NotEqual(Czech, NLCrypts.GetDecryptCA24R11_String(ca, "Pass"));
+            Assert.Equal(Czech, NLCrypts.GetConnectionString("base", "mine", NLCrypts.GetConnectionStringCrypted("base", "mine", Czech)));
+            byte[] bytes = { 0, 1, 127, 128, 255 };
+            byte[] cab = NLCrypts.GetCryptCA24R11(bytes, "pass");
+            Assert.NotEqual(bytes, cab);
+            Assert.Equal(bytes, NLCrypts.GetDecryptCA24R11(cab, "pass"));
+
+            string ov = NLCrypts.CryptOvString(Czech);
+            Assert.NotEqual(Czech, ov);
+            Assert.Equal(Czech, NLCrypts.DecryptOvString(ov));
+            NLCrypts.USE_RANDOMING_CODE = true;
+            Assert.Equal(Czech, NLCrypts.DecryptOvString(NLCrypts.CryptOvString(Czech)));
+            Assert.False(NLCrypts.USE_RANDOMING_CODE);
+
+            Assert.Equal("900150983CD24FB0D6963F7D28E17F72", NLCrypts.CreateMD5Hash("abc"));
+            Assert.Equal("BA", NLCrypts.IntToAZ09(36));
+            Assert.Equal(36, NLCrypts.AZ09ToInt("ba"));
+            foreach (int n in new[] { 0, 35, 1295, 1296, 46655, 46656, 123456789, int.MaxValue })
+                Assert.Equal(n, NLCrypts.AZ09ToInt(NLCrypts.IntToAZ09(n)));
+            Assert.Equal(NLCrypts.IntToAZ09(1255), NLCrypts.StringToAZ09(new byte[] { 1, 255 }));
+        }
     }
 }
