@@ -105,10 +105,9 @@ namespace ZalviTo
 
     public virtual string GetString(string id, string defaultText = "")
     {
-      // defaultText is returned only for an empty id or an empty list. A missing key still goes
-      // through NLConvs.PString.
+      // defaultText is returned for an empty id, an empty list and a missing or null item.
       if (String.IsNullOrEmpty(id) || Dictionary.Count==0) return defaultText;
-      return NLConvs.PString(Dictionary[id]);
+      return NLConvs.PString(Dictionary[id], defaultText);
     }
 
     public virtual void SetItem(string id, object obj)

@@ -76,6 +76,7 @@ namespace ZalviTo
             }
 
             array_rows = new List<arrayRow>();
+            for (int r = 0; r < rows; r++) AddRow(new object[cols]);
         }//ctor.
 
         /// <summary>

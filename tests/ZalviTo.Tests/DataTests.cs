@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Text;
 using Xunit;
@@ -130,6 +131,99 @@ namespace ZalviTo.Tests
             foreach (int n in new[] { 0, 35, 1295, 1296, 46655, 46656, 123456789, int.MaxValue })
                 Assert.Equal(n, NLCrypts.AZ09ToInt(NLCrypts.IntToAZ09(n)));
             Assert.Equal(NLCrypts.IntToAZ09(1255), NLCrypts.StringToAZ09(new byte[] { 1, 255 }));
+        }
+    
+        [Fact]
+        public void ObjectStoreReadsRowsByColumnNameAndType()
+        {
+            var data = new ArrayList { new ArrayList { 1, "Ann", "2.5" }, new ArrayList { 2, "Bob" } };
+            var store = new NLObjectStore(data, "SELECT TOP 10 id<int>, Name, price<decimal> FROM goods");
+            Assert.Equal(new[] { "id", "name", "price" }, store.GetColumns);
+            Assert.Equal("Ann", store.Get(0, "NAME"));
+            Assert.Equal(2.5m, store.GetDecimal(0, "price"));
+            Assert.Equal(0m, store.GetDecimal(1, 2, 9m));
+            Assert.Equal("Bob", store.GetRowBy("id", 2).Get("name"));
+            Assert.True(store.GetRowBy("id", 3).IsEmpty);
+            store[1, "name"] = "Rob";
+            Assert.Equal("Rob", store.GetRows[1][1]);
+            Assert.Throws<Exception>(() => store.Get(2, 0));
+            store.ThrowingExceptions = false;
+            Assert.Equal("none", store.Get(2, 0, "none"));
+            Assert.Throws<Exception>(() => new NLObjectStore(null, "a,,b"));
+        }
+
+        [Fact]
+        public void ListsKeepTheirRules()
+        {
+            var names = new NLListNames();
+            names.Add("a", 1);
+            names.Add("a", 2);
+            names[(object)5] = "five";
+            Assert.Equal(2, names["a"]);
+            Assert.Equal("five", names.GetString("5"));
+            Assert.Equal("none", names.GetString("b", "none"));
+            Assert.True(names.ContainsId(5));
+            var namesCopy = (NLListNames)names.Clone();
+            names.RemoveById("a");
+            Assert.False(names.ContainsId("a"));
+            Assert.Equal(2, namesCopy["a"]);
+
+            var ids = new NLListID();
+            ids.AddOrSet(3, "x");
+            ids.AddOrSet(3, "y");
+            ids.Add(4, "z");
+            Assert.Equal("y", ids.GetItem(3));
+            Assert.Equal(2, ((NLListID)ids.Clone()).Count);
+            Assert.False(ids.ContainsId(9));
+
+            var counts = new NLListNamesCount { CountMinimum = 1 };
+            Assert.Equal(-1, counts.GetCounts("a"));
+            counts.Add("a"); counts.Add("a", 4); counts.Add("b", 2); counts.Add("c");
+            counts.Remove("b", 5);
+            Assert.Equal(new[] { 5, 1, 0 }, new[] { counts.GetCounts("a"), counts.GetCounts("b"), counts.GetCounts("z") });
+            Assert.Equal("a", counts.GetMaximumCounts());
+            Assert.Equal(7, counts.GetTotalCounts());
+            Assert.Equal("a=5", counts.GetSortedList(true, "{0}={1}")[0]);
+            var idCounts = new NLListIDCount();
+            idCounts.Add(7, 3); idCounts.Add(8); idCounts.Add(7);
+            idCounts.Remove(8, 2);
+            Assert.Equal(new[] { "7", "8" }, idCounts.GetSortedList(true, null));
+            Assert.Equal(0, idCounts.GetCounts(8));
+
+            var ints = new NLListInt(new[] { 1, 2 });
+            Assert.False(ints.AddInt(2));
+            ints.AddInts(new[] { 2, 3 }, true);
+            Assert.Equal("1;2;3", ints.ToFormattedString(";"));
+            Assert.Equal(-1, ints.GetIndex(3, -1));
+            var strings = new NLListString(true, "a", "", null, "B");
+            Assert.False(strings.AddString("b"));
+            Assert.True(strings.AddString("b", true));
+            Assert.Equal("a, B, b", strings.ToFormattedString(", "));
+            Assert.Equal("-", strings.GetString(5, "-"));
+        }
+
+        [Fact]
+        public void MemoryStreamsAppendAndSquareArraysHoldCells()
+        {
+            MemoryStream ms = null;
+            Assert.True(NLMemory.AppendToMemoryStream(ref ms, new byte[] { 1, 2 }));
+            Assert.True(NLMemory.AppendToMemoryStream(ref ms, new MemoryStream(new byte[] { 3 })));
+            Assert.False(NLMemory.AppendToMemoryStream(ref ms, new byte[0]));
+            Assert.Equal(new byte[] { 1, 2, 3 }, NLMemory.MemStreamToBytes(ms, true));
+            Assert.Equal(new byte[] { 4, 5 }, NLMemory.MemStreamToBytes(NLMemory.MemStreamFromBytes(new byte[] { 4, 5 }), true));
+            Assert.Equal(8, NLMemory.GetSizeOf(typeof(long)));
+
+            var square = new NLArraySquare(2, 3);
+            Assert.Equal(new[] { 2, 3 }, new[] { square.Rows, square.Columns });
+            Assert.True(square.Set(2, 1, 42));
+            Assert.False(square.Set(3, 1, 1));
+            Assert.Equal(42, square.GetInt(2, 1));
+            Assert.Equal("-", square.GetString(0, 0, "-"));
+            Assert.False(square.AddRow(new object[] { 1 }));
+            var fromList = new NLArraySquare(new ArrayList { new ArrayList { "a1", "b1" }, new ArrayList { "a2", "b2" } });
+            fromList.Clear("0");
+            Assert.Equal("0", fromList.Get(1, 1));
+            Assert.Equal(2, fromList.ToArrayList2D().Count);
         }
     }
 }
