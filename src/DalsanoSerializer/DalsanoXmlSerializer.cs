@@ -416,8 +416,6 @@ namespace ZalviTo.DalsanoSerializer
 				case "byte":
 				case "int":
 				case "int32":
-				case "uint":
-				case "uint32":
 				case "short":
 				case "int16":
 				case "uint16":
@@ -425,6 +423,8 @@ namespace ZalviTo.DalsanoSerializer
 					int iData = NLConvs.PInt(data, 0);
 					return iData.ToString();
 
+				case "uint":
+				case "uint32":
 				case "int64":
 				case "long":
 				case "uint64":
@@ -625,7 +625,7 @@ namespace ZalviTo.DalsanoSerializer
 					return (NLConvs.PInt(data, 0) == 1);
 				
 				case "sbyte":
-					return (sbyte)NLConvs.PByte(data, 0);
+					return (sbyte)NLConvs.PInt(data, 0);
 				case "byte":
 					return NLConvs.PByte(data, 0);
 				case "int":
@@ -633,7 +633,7 @@ namespace ZalviTo.DalsanoSerializer
 					return NLConvs.PInt(data, 0);
 				case "uint":
 				case "uint32":
-					return (uint)NLConvs.PInt(data, 0);
+					return (uint)NLConvs.PLong(data, 0);
 				case "int64":
 				case "long":
 					return NLConvs.PLong(data, 0);
@@ -729,7 +729,7 @@ namespace ZalviTo.DalsanoSerializer
 					return Array.ConvertAll(data.ToString().Split(';'), item => NLConvs.PByte(item, 0));
 
 				case "sbyte[]":
-					return Array.ConvertAll(data.ToString().Split(';'), item => (sbyte)NLConvs.PByte(item, 0));
+					return Array.ConvertAll(data.ToString().Split(';'), item => (sbyte)NLConvs.PInt(item, 0));
 
 				case "short[]":
 				case "int16[]":

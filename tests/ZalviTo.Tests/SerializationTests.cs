@@ -81,6 +81,9 @@ namespace ZalviTo.Tests
     {
         [VIOS("Id")] public int Id;
         [VIOS("Big")] public long Big;
+        [VIOS("Small")] public sbyte Small;
+        [VIOS("Wide")] public uint Wide;
+        [VIOS("Signs")] public sbyte[] Signs;
         [VIOS("Ratio")] public double Ratio;
         [VIOS("Scale")] public float Scale;
         [VIOS("On")] public bool On;
@@ -205,7 +208,7 @@ namespace ZalviTo.Tests
     
         static XDoc XSample() => new XDoc
         {
-            Id = -4, Big = 1L << 40, Ratio = 0.1 + 0.2, Scale = 2.5f, On = true, Name = "a <b> & č", When = new DateTime(2021, 1, 2, 3, 4, 5),
+            Id = -4, Big = 1L << 40, Small = -5, Wide = uint.MaxValue, Signs = new sbyte[] { -1, 2 }, Ratio = 0.1 + 0.2, Scale = 2.5f, On = true, Name = "a <b> & č", When = new DateTime(2021, 1, 2, 3, 4, 5),
             Box = new Rectangle(1, 2, 30, 40), Tint = Color.FromArgb(1, 2, 3, 4), Shade = Shade.High, Nums = new[] { 5, -6 }, NoNums = new int[0],
             Words = new[] { "x", "y z" }, Grid = new[,] { { 1, 2, 3 }, { 4, 5, 6 } }, Kid = new XKid { Age = 3, Nick = "k" },
             Kids = new[] { new XKid { Age = 1, Nick = "p" }, new XKid { Age = 2, Nick = "q" } },
@@ -226,7 +229,8 @@ namespace ZalviTo.Tests
             var b = new XDoc();
             Assert.True(XmlWithVersions().Deserialize(xml, b));
             var a = XSample();
-            Assert.Equal(a.Id, b.Id); Assert.Equal(a.Big, b.Big); Assert.Equal(a.Ratio, b.Ratio); Assert.Equal(a.Scale, b.Scale);
+            Assert.Equal(a.Id, b.Id); Assert.Equal(a.Big, b.Big); Assert.Equal(a.Small, b.Small); Assert.Equal(a.Wide, b.Wide); Assert.Equal(a.Signs, b.Signs);
+            Assert.Equal(a.Ratio, b.Ratio); Assert.Equal(a.Scale, b.Scale);
             Assert.Equal(a.On, b.On); Assert.Equal(a.Name, b.Name); Assert.Equal(a.When, b.When); Assert.Equal(a.Box, b.Box);
             Assert.Equal(a.Tint.ToArgb(), b.Tint.ToArgb()); Assert.Equal(a.Shade, b.Shade); Assert.Equal(a.Nums, b.Nums);
             Assert.Empty(b.NoNums); Assert.Equal(a.Words, b.Words); Assert.Equal(a.Grid, b.Grid);
