@@ -43,6 +43,19 @@ namespace ZalviTo.Tests
             string dest = Path.Combine(root, "out", "big.txt");
             Assert.Equal(dest, loader.LoadFileAndSaveToDisk("sub/big.txt", dest, false));
             Assert.Equal(Text(300000), File.ReadAllBytes(dest));
+            var info = loader.GetPakDetailFile("sub/big.txt");
+            File.SetLastWriteTime(dest, DateTime.Now.AddDays(-3));
+            Assert.Equal(string.Empty, loader.LoadFileAndSaveToDisk("sub/big.txt", dest, false));
+            Assert.Equal(dest, loader.LoadFileAndSaveToDisk("sub/big.txt", dest, true, info));
+            Assert.True((File.GetLastWriteTime(Path.Combine(root, "sub", "big.txt")) - File.GetLastWriteTime(dest)).Duration().TotalSeconds < 1);
+
+            string pak2 = Path.Combine(root, "copy.vpa");
+            var copy = new NLVPAPacking(root, pak2);
+            Assert.True(copy.AddFileFromPAK(loader, "sub/big.txt", true));
+            copy.FinishPacking();
+            var loader2 = new NLVPALoader(pak2, null);
+            Assert.Equal(Text(300000), loader2.LoadFileBytes("sub/big.txt"));
+            Assert.Equal(info.FileModified, loader2.GetPakDetailFile("sub/big.txt").FileModified);
         }
     
         [Fact]
