@@ -57,12 +57,12 @@ namespace ZalviTo.Tests
             Assert.Equal(Text(300000), loader2.LoadFileBytes("sub/big.txt"));
             Assert.Equal(info.FileModified, loader2.GetPakDetailFile("sub/big.txt").FileModified);
         }
-    
+
         [Fact]
         public void VpaPasswordsAreCheckedAndAnyPasswordFindsTheHeader()
         {
             string pak = Path.Combine(root, "p.vpa");
-            Func<string, NLVPAPacking> pack = pw => { var p = new NLVPAPacking(root, pak, pw); p.AddBytes("a", new byte[] { 7 }); p.FinishPacking(); return p; };
+            Action<string> pack = pw => { var p = new NLVPAPacking(root, pak, pw); p.AddBytes("a", new byte[] { 7 }); p.FinishPacking(); };
             pack("right");
             Assert.Throws<Exception>(() => new NLVPALoader(pak, "wrong"));
             Assert.Equal(new byte[] { 7 }, new NLVPALoader(pak, "right").LoadFileBytes("a"));
@@ -85,7 +85,7 @@ namespace ZalviTo.Tests
             File.WriteAllText(pak, "not an archive");
             Assert.Throws<Exception>(() => new NLVPALoader(pak, null));
         }
-    
+
         [Fact]
         public void GzipPackingPairsUnpack()
         {
@@ -99,7 +99,7 @@ namespace ZalviTo.Tests
             Assert.Equal("0000200000", Encoding.ASCII.GetString(packed, packed.Length - 10, 10));
             Assert.Null(NLZip.UnPackingBytes(NLZip.CompressNativeGZ(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 })));
         }
-    
+
         const string Czech = "Příliš žluťoučký kůň úpěl ďábelské ódy 0123456789 !?<>&;";
 
         [Fact]
@@ -145,7 +145,7 @@ namespace ZalviTo.Tests
                 Assert.Equal(n, NLCrypts.AZ09ToInt(NLCrypts.IntToAZ09(n)));
             Assert.Equal(NLCrypts.IntToAZ09(1255), NLCrypts.StringToAZ09(new byte[] { 1, 255 }));
         }
-    
+
         [Fact]
         public void ObjectStoreReadsRowsByColumnNameAndType()
         {

@@ -5,115 +5,115 @@ using ZalviTo.DalsanoSerializer;
 
 namespace ZalviTo.Tests
 {
-    /// <summary>The way a [VIOS] class hands itself to the serializer.</summary>
-    public abstract class VObject : IObjectSaving
-    {
-        public byte[] WriteObjectBytes(VIOSSaver os) { VIOSSaver.AutoCreate(ref os); os.SaveThisContent(this); return os.Finish(true); }
-        public object ReadObjectBytes(VIOSLoader ol) { ol.LoadThisContent(this); return this; }
-    }
-
-    [VIOS("Part", "", ObjectAccess.Random)]
-    public class VPart : VObject
-    {
-        [VIOS("Code")] public int Code;
-        [VIOS("Label")] public string Label;
-    }
-
-    [VIOS("Record")]
-    public class VRecord : VObject
-    {
-        [VIOS("Id")] public int Id;
-        [VIOS("Name")] public string Name;
-        [VIOS("Big")] public long Big;
-        [VIOS("Ratio")] public double Ratio;
-        [VIOS("When")] public DateTime When;
-        [VIOS("Where")] public Point Where;
-        [VIOS("Tint")] public Color Tint;
-        [VIOS("Letter")] public char Letter;
-        [VIOS("Shade")] public Shade Shade;
-        [VIOS("Flag")] public bool Flag;
-        [VIOS("Area")] public RectangleF Area;
-        [VIOS("Signed")] public sbyte[] Signed;
-        [VIOS("Nums")] public int[] Nums;
-        [VIOS("Words")] public string[] Words;
-        [VIOS("Part")] public VPart Part;
-        [VIOS("Missing")] public VPart Missing;
-        [VIOS("Spare")] public VPart Spare;
-    }
-
-    [VIOS("Typed")]
-    public class VTyped : VObject
-    {
-        [VIOS("Count", "Int32")] public int Count;
-        [VIOS("Text", "String")] public string Text;
-        [VIOS("Blob")] public byte[] Blob;
-        [VIOS("Key")] public Guid Key;
-    }
-
-    /// <summary>Written by hand through VIOSSaver and read back in the same order, as VPAInfo does.</summary>
-    public class HandMade : IObjectSaving
-    {
-        public short[] Shorts; public ushort[] UShorts; public long[] Longs; public float[] Floats; public bool[] Flags;
-        public decimal[] Money; public string[] Words; public int[] None; public int[] Empty; public System.Collections.ArrayList List;
-        public byte[] WriteObjectBytes(VIOSSaver os)
-        {
-            os = new VIOSSaver();
-            os.Save(Shorts); os.Save(UShorts); os.Save(Longs); os.Save(Floats); os.Save(Flags);
-            os.Save(Money); os.Save(Words); os.Save(None); os.Save(Empty); os.Save(List);
-            return os.Finish();
-        }
-        public object ReadObjectBytes(VIOSLoader ol)
-        {
-            Shorts = ol.Load_SHORTS(); UShorts = ol.Load_USHORTS(); Longs = ol.Load_LONGS(); Floats = ol.Load_FLOATS(); Flags = ol.Load_BOOLS();
-            Money = ol.Load_DECIMALS(); Words = ol.Load_STRINGS(); None = ol.Load_INTS(); Empty = ol.Load_INTS(); List = ol.Load_ARRAYLIST();
-            return this;
-        }
-    }
-
-    public enum Shade : byte { Low, High = 200 }
-
-    [VIOS("Kid")]
-    public class XKid
-    {
-        [VIOS("Age")] public int Age;
-        [VIOS("Nick")] public string Nick;
-    }
-
-    [VIOS("Doc")]
-    public class XDoc
-    {
-        [VIOS("Id")] public int Id;
-        [VIOS("Big")] public long Big;
-        [VIOS("Small")] public sbyte Small;
-        [VIOS("Wide")] public uint Wide;
-        [VIOS("Signs")] public sbyte[] Signs;
-        [VIOS("Ratio")] public double Ratio;
-        [VIOS("Scale")] public float Scale;
-        [VIOS("On")] public bool On;
-        [VIOS("Name")] public string Name;
-        [VIOS("When")] public DateTime When;
-        [VIOS("Box")] public Rectangle Box;
-        [VIOS("Tint")] public Color Tint;
-        [VIOS("Shade")] public Shade Shade;
-        [VIOS("Nums")] public int[] Nums;
-        [VIOS("NoNums")] public int[] NoNums;
-        [VIOS("Words")] public string[] Words;
-        [VIOS("Grid")] public int[,] Grid;
-        [VIOS("Kid")] public XKid Kid;
-        [VIOS("Kids")] public XKid[] Kids;
-        [VIOS("Tags")] public System.Collections.Generic.List<string> Tags;
-        [VIOS("Gone")] public string Gone;
-        [VIOS("Ver")] public Version Ver;
-    }
-
-    [VIOS("Odd")]
-    public class XOdd
-    {
-        [VIOS("Link")] public Uri Link;
-    }
-
     public class SerializationTests
     {
+        /// <summary>The way a [VIOS] class hands itself to the serializer.</summary>
+        public abstract class VObject : IObjectSaving
+        {
+            public byte[] WriteObjectBytes(VIOSSaver os) { VIOSSaver.AutoCreate(ref os); os.SaveThisContent(this); return os.Finish(true); }
+            public object ReadObjectBytes(VIOSLoader ol) { ol.LoadThisContent(this); return this; }
+        }
+
+        [VIOS("Part", "", ObjectAccess.Random)]
+        public class VPart : VObject
+        {
+            [VIOS("Code")] public int Code;
+            [VIOS("Label")] public string Label;
+        }
+
+        [VIOS("Record")]
+        public class VRecord : VObject
+        {
+            [VIOS("Id")] public int Id;
+            [VIOS("Name")] public string Name;
+            [VIOS("Big")] public long Big;
+            [VIOS("Ratio")] public double Ratio;
+            [VIOS("When")] public DateTime When;
+            [VIOS("Where")] public Point Where;
+            [VIOS("Tint")] public Color Tint;
+            [VIOS("Letter")] public char Letter;
+            [VIOS("Shade")] public Shade Shade;
+            [VIOS("Flag")] public bool Flag;
+            [VIOS("Area")] public RectangleF Area;
+            [VIOS("Signed")] public sbyte[] Signed;
+            [VIOS("Nums")] public int[] Nums;
+            [VIOS("Words")] public string[] Words;
+            [VIOS("Part")] public VPart Part;
+            [VIOS("Missing")] public VPart Missing;
+            [VIOS("Spare")] public VPart Spare;
+        }
+
+        [VIOS("Typed")]
+        public class VTyped : VObject
+        {
+            [VIOS("Count", "Int32")] public int Count;
+            [VIOS("Text", "String")] public string Text;
+            [VIOS("Blob")] public byte[] Blob;
+            [VIOS("Key")] public Guid Key;
+        }
+
+        /// <summary>Written by hand through VIOSSaver and read back in the same order, as VPAInfo does.</summary>
+        public class HandMade : IObjectSaving
+        {
+            public short[] Shorts; public ushort[] UShorts; public long[] Longs; public float[] Floats; public bool[] Flags;
+            public decimal[] Money; public string[] Words; public int[] None; public int[] Empty; public System.Collections.ArrayList List;
+            public byte[] WriteObjectBytes(VIOSSaver os)
+            {
+                os = new VIOSSaver();
+                os.Save(Shorts); os.Save(UShorts); os.Save(Longs); os.Save(Floats); os.Save(Flags);
+                os.Save(Money); os.Save(Words); os.Save(None); os.Save(Empty); os.Save(List);
+                return os.Finish();
+            }
+            public object ReadObjectBytes(VIOSLoader ol)
+            {
+                Shorts = ol.Load_SHORTS(); UShorts = ol.Load_USHORTS(); Longs = ol.Load_LONGS(); Floats = ol.Load_FLOATS(); Flags = ol.Load_BOOLS();
+                Money = ol.Load_DECIMALS(); Words = ol.Load_STRINGS(); None = ol.Load_INTS(); Empty = ol.Load_INTS(); List = ol.Load_ARRAYLIST();
+                return this;
+            }
+        }
+
+        public enum Shade : byte { Low, High = 200 }
+
+        [VIOS("Kid")]
+        public class XKid
+        {
+            [VIOS("Age")] public int Age;
+            [VIOS("Nick")] public string Nick;
+        }
+
+        [VIOS("Doc")]
+        public class XDoc
+        {
+            [VIOS("Id")] public int Id;
+            [VIOS("Big")] public long Big;
+            [VIOS("Small")] public sbyte Small;
+            [VIOS("Wide")] public uint Wide;
+            [VIOS("Signs")] public sbyte[] Signs;
+            [VIOS("Ratio")] public double Ratio;
+            [VIOS("Scale")] public float Scale;
+            [VIOS("On")] public bool On;
+            [VIOS("Name")] public string Name;
+            [VIOS("When")] public DateTime When;
+            [VIOS("Box")] public Rectangle Box;
+            [VIOS("Tint")] public Color Tint;
+            [VIOS("Shade")] public Shade Shade;
+            [VIOS("Nums")] public int[] Nums;
+            [VIOS("NoNums")] public int[] NoNums;
+            [VIOS("Words")] public string[] Words;
+            [VIOS("Grid")] public int[,] Grid;
+            [VIOS("Kid")] public XKid Kid;
+            [VIOS("Kids")] public XKid[] Kids;
+            [VIOS("Tags")] public System.Collections.Generic.List<string> Tags;
+            [VIOS("Gone")] public string Gone;
+            [VIOS("Ver")] public Version Ver;
+        }
+
+        [VIOS("Odd")]
+        public class XOdd
+        {
+            [VIOS("Link")] public Uri Link;
+        }
+
         public SerializationTests()
         {
             // DalsanoXmlSerializer's constructor turns engine exceptions off for the whole process.
@@ -132,7 +132,8 @@ namespace ZalviTo.Tests
         {
             Assert.Equal(a.Id, b.Id); Assert.Equal(a.Name, b.Name); Assert.Equal(a.Big, b.Big); Assert.Equal(a.Ratio, b.Ratio);
             Assert.Equal(a.When, b.When); Assert.Equal(a.Where, b.Where); Assert.Equal(a.Tint.ToArgb(), b.Tint.ToArgb());
-            Assert.Equal(a.Letter, b.Letter); Assert.Equal(a.Shade, b.Shade); Assert.Equal(a.Flag, b.Flag); Assert.Equal(a.Area, b.Area); Assert.Equal(a.Signed, b.Signed); Assert.Equal(a.Nums, b.Nums); Assert.Equal(a.Words, b.Words);
+            Assert.Equal(a.Letter, b.Letter); Assert.Equal(a.Shade, b.Shade); Assert.Equal(a.Flag, b.Flag); Assert.Equal(a.Area, b.Area);
+            Assert.Equal(a.Signed, b.Signed); Assert.Equal(a.Nums, b.Nums); Assert.Equal(a.Words, b.Words);
             Assert.Equal(a.Part.Code, b.Part.Code); Assert.Equal(a.Part.Label, b.Part.Label); Assert.Null(b.Missing);
             Assert.Equal(a.Spare.Code, b.Spare.Code); Assert.Equal(a.Spare.Label, b.Spare.Label);
         }
@@ -148,7 +149,7 @@ namespace ZalviTo.Tests
             new DalsanoSerializer.DalsanoSerializer(randomAccess).Deserialize(ser.GetData(), back);
             AssertSame(Sample(), back);
         }
-    
+
         [Fact]
         public void ShortTypeNamesLongLengthsAndOwnResolversRoundTrip()
         {
@@ -208,10 +209,11 @@ namespace ZalviTo.Tests
             }
             finally { System.IO.File.Delete(file); }
         }
-    
+
         static XDoc XSample() => new XDoc
         {
-            Id = -4, Big = 1L << 40, Small = -5, Wide = uint.MaxValue, Signs = new sbyte[] { -1, 2 }, Ratio = 0.1 + 0.2, Scale = 2.5f, On = true, Name = "a <b> & č", When = new DateTime(2021, 1, 2, 3, 4, 5),
+            Id = -4, Big = 1L << 40, Small = -5, Wide = uint.MaxValue, Signs = new sbyte[] { -1, 2 }, Ratio = 0.1 + 0.2, Scale = 2.5f,
+            On = true, Name = "a <b> & č", When = new DateTime(2021, 1, 2, 3, 4, 5),
             Box = new Rectangle(1, 2, 30, 40), Tint = Color.FromArgb(1, 2, 3, 4), Shade = Shade.High, Nums = new[] { 5, -6 }, NoNums = new int[0],
             Words = new[] { "x", "y z" }, Grid = new[,] { { 1, 2, 3 }, { 4, 5, 6 } }, Kid = new XKid { Age = 3, Nick = "k" },
             Kids = new[] { new XKid { Age = 1, Nick = "p" }, new XKid { Age = 2, Nick = "q" } },
@@ -244,7 +246,7 @@ namespace ZalviTo.Tests
             doc.LoadXml(xml);
             Assert.Equal(1, doc.DocumentElement.SelectNodes("Ver").Count);
         }
-    
+
         [Fact]
         public void XmlPackedAndFiledFormsLoadBack()
         {
@@ -255,25 +257,20 @@ namespace ZalviTo.Tests
             {
                 Assert.True(x.SaveXml(xmlFile));
                 Assert.True(x.SaveBinary(binFile));
-                var loads = new System.Collections.Generic.List<XDoc>();
-                foreach (Func<DalsanoXmlSerializer, XDoc, bool> load in new Func<DalsanoXmlSerializer, XDoc, bool>[] {
-                    (r, d) => r.Deserialize(x.GetXml(false), d), (r, d) => r.Deserialize(x.GetXmlZipped(), d),
-                    (r, d) => r.DeserializeFile(xmlFile, d), (r, d) => r.DeserializeFile(binFile, d),
-                    (r, d) => r.Deserialize(x.GetXml(true), null, typeof(XDoc)) })
+                foreach (Func<DalsanoXmlSerializer, bool> load in new Func<DalsanoXmlSerializer, bool>[] {
+                    r => r.Deserialize(x.GetXml(false), new XDoc()), r => r.Deserialize(x.GetXmlZipped(), new XDoc()),
+                    r => r.DeserializeFile(xmlFile, new XDoc()), r => r.DeserializeFile(binFile, new XDoc()),
+                    r => r.Deserialize(x.GetXml(true), null, typeof(XDoc)) })
                 {
                     var r = XmlWithVersions();
-                    var d = new XDoc();
-                    Assert.True(load(r, d));
-                    loads.Add((XDoc)r.ResultObject);
-                }
-                foreach (XDoc d in loads)
-                {
+                    Assert.True(load(r));
+                    var d = (XDoc)r.ResultObject;
                     Assert.Equal(1L << 40, d.Big); Assert.Equal("a <b> & č", d.Name); Assert.Equal(new Version(1, 2, 3), d.Ver);
                 }
             }
             finally { System.IO.File.Delete(xmlFile); System.IO.File.Delete(binFile); }
         }
-    
+
         [Fact]
         public void XmlRefusesUnsupportedFieldsAndLoadsWhatAForeignDocumentHas()
         {
