@@ -170,7 +170,7 @@ namespace ZalviTo.SQL
             if (!String.IsNullOrEmpty(allowColumns)) this.ENTITY_AllowColumns(allowColumns);
             if (!String.IsNullOrEmpty(ignoreColumns)) this.ENTITY_IgnoreColumns(ignoreColumns);
             if (columnsSubs != null) this.columnsSubs = columnsSubs;
-            String sql = sqlEntEngine.CreateSelectSql(id, ignore_columns, allow_columns, columnsSubs, where);
+            String sql = sqlEntEngine.CreateSelectSql(id, ignore_columns, allow_columns, this.columnsSubs, where);
             SqlDataReader dr = null;
             this.loaded_object = false;
             try {
@@ -203,11 +203,11 @@ namespace ZalviTo.SQL
             if (sqlAccess == null) return false;
             this.testSqlEntityEngine();
             String sql = this.sqlEntEngine.CreateUpdateSql(this, this.ignore_columns, this.allow_columns, this.loaded_values);
-            if (String.IsNullOrEmpty(sql)) return false;
+            if (String.IsNullOrEmpty(sql)) { sqlAccess.DisposeSqlAccess(); return false; }
             bool ok = true;
             try { sqlAccess.UseCzech = USE_CZECH_LANGUAGE; sqlAccess.Update(sql); }
             catch (Exception ex) { ok = false; NLSqlEntityEngine.throwMyException("UpdateMe#208", sql, ex); }
-            sqlAccess.DisposeSqlAccess();
+            finally { sqlAccess.DisposeSqlAccess(); }
             return ok;
         }
 
@@ -220,7 +220,7 @@ namespace ZalviTo.SQL
             if (sqlAccess == null) return false;
             this.testSqlEntityEngine();
             String sql = this.sqlEntEngine.CreateInsertSql(this);
-            if (String.IsNullOrEmpty(sql)) return false;
+            if (String.IsNullOrEmpty(sql)) { sqlAccess.DisposeSqlAccess(); return false; }
             if (this.ENTITY_AutoUpdateID) sql = sql + " SELECT isnull( @@IDENTITY, 0 )";
             bool ok = true;
             try {
@@ -231,7 +231,7 @@ namespace ZalviTo.SQL
                 this.inserted_object = true;
             }
             catch (Exception ex) { ok = false; NLSqlEntityEngine.throwMyException("InsertMe#239", sql, ex); }
-            sqlAccess.DisposeSqlAccess();
+            finally { sqlAccess.DisposeSqlAccess(); }
             return ok;
         }
 

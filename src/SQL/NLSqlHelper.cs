@@ -278,8 +278,6 @@ namespace ZalviTo.SQL
                     NLTexts.RemoveIfEnd(ref strbc, ",");
                     strb.AppendFormat("VALUES( {0} ) ", strbc.ToString());
                     //
-                    if (!String.IsNullOrEmpty(where))
-                        strb.Append(where);
                     if (!String.IsNullOrEmpty(select_id))
                         strb.Append(select_id);
                     break;

@@ -197,7 +197,7 @@ namespace ZalviTo.SQL
                     String fmt = "('{0}')";
                     if (NLConvs.PInt(tc.DefaultValue, int.MinValue) != int.MinValue || 
                         NLConvs.PDouble(tc.DefaultValue, double.MinValue) != double.MinValue) fmt = "({0})";
-                    if (tc.Type == DataSqlTypes.Date || tc.Type == DataSqlTypes.DateTime) fmt = "({0})";
+                    if ((tc.Type == DataSqlTypes.Date || tc.Type == DataSqlTypes.DateTime) && tc.DefaultValue != null) fmt = "({0})";
                     fmt = String.Format(fmt, tc.DefaultValue);
                     strb.AppendFormat("ALTER TABLE [dbo].[{0}] ADD CONSTRAINT [DF_{0}_{1}]  DEFAULT ({2}) FOR [{1}] ",
                         tabName, tc.Column, fmt);

@@ -201,6 +201,8 @@ namespace SqlServerStandIn
                 object sql = scalar("SELECT sql FROM sqlite_master WHERE type='table' AND name=@p0 COLLATE NOCASE", null, ctx, table);
                 if (sql == null) throw new TdsError(4902, "Cannot find the object \"" + table + "\" because it does not exist or you do not have permissions.");
                 string created = TSql.SetDefault((string)sql, t[forAt + 1].Text, t.GetRange(def + 1, forAt - def - 1));
+                nonQuery("CREATE TEMP TABLE [__check] " + created.Substring(created.IndexOf('(')));
+                nonQuery("DROP TABLE temp.[__check]");
                 long version = Convert.ToInt64(scalar("PRAGMA schema_version", null, ctx));
                 nonQuery("PRAGMA writable_schema=ON");
                 try
@@ -446,6 +448,7 @@ namespace SqlServerStandIn
                 return;
             }
             var inv = CultureInfo.InvariantCulture;
+            if (c.Kind != Kind.NVarChar && c.Kind != Kind.VarBinary && c.Kind != Kind.DateTime && v is string && ((string)v).Trim() == "") v = 0L; // '' converts to 0
             switch (c.Kind)
             {
                 case Kind.Int:

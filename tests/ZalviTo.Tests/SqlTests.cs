@@ -1,5 +1,8 @@
+using System;
 using System.Collections;
 using ZalviTo;
+using ZalviTo.SQL;
+using ZalviTo.TelmeVel;
 using Xunit;
 
 namespace ZalviTo.Tests
@@ -46,6 +49,74 @@ namespace ZalviTo.Tests
             pars.AddParam("@MinPrice", 3m);
             ArrayList list = NLSql.SelectSP("P_J10_LIST", pars.ToArray());
             Assert.Equal(new[] { "b", "c" }, new[] { ((ArrayList)list[0])[0], ((ArrayList)list[1])[0] });
+        }
+    
+        const string usersTable = "CREATE TABLE ZenteZa_Users ([ZenteZa_Users] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, "
+            + "[App] [nvarchar](50) NOT NULL, [AppVer] [int] NOT NULL, [Panel] [tinyint] NOT NULL, [AppSpace] [int] NOT NULL, "
+            + "[UserLevel] [tinyint] NOT NULL, [UserMode] [tinyint] NOT NULL, [Login] [nvarchar](50) NOT NULL, [Pass] [nvarchar](50) NOT NULL, "
+            + "[Lang] [nvarchar](10) NOT NULL, [UserNick] [nvarchar](50) NULL, [UserInfo] [nvarchar](max) NULL, [DateChanged] [datetime] NOT NULL, "
+            + "[DateCreated] [datetime] NOT NULL, [DateLogin] [datetime] NULL, [DateLoginLast] [datetime] NULL, [Cfg] [nvarchar](max) NULL, "
+            + "[UserData] [nvarchar](max) NULL, [UserDataText] [nvarchar](max) NULL, [NextId1] [int] NULL, [NextId2] [int] NULL)";
+
+        /// <summary> ZenteZa_Users with alice (Manager, id 1) and bob (Executor, id 2). </summary>
+        void users()
+        {
+            NLSqlEntityEngine.SetConnectionString(db.ConnectionString);
+            NLSql.Update("IF EXISTS (SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME='ZenteZa_Users') DROP TABLE ZenteZa_Users " + usersTable);
+            var alice = new ZenteZaUser("app", 3, "alice", "pw", ZenteZaUserLevel.Manager) { Lang = "cs", DateCreated = new DateTime(2024, 5, 16, 7, 8, 9) };
+            Assert.True(alice.ENTITY_InsertMe());
+            Assert.Equal(1, alice.ID);
+            Assert.True(ZenteZaUser.CreateExecutor("app", "bob", "pw2").ENTITY_InsertMe());
+        }
+
+        [Fact]
+        public void J11_EntitiesInsertedLoadedListedUpdated()
+        {
+            users();
+            var u = new ZenteZaUser();
+            Assert.True(u.ENTITY_LoadMe(1));
+            Assert.Equal("alice", u.Login);
+            Assert.Equal(ZenteZaUserLevel.Manager, u.GetUserLevel);
+            Assert.Equal(new DateTime(2024, 5, 16, 7, 8, 9), u.DateCreated);
+            u.Login = "alice2";
+            Assert.True(u.ENTITY_UpdateMe());
+
+            var list = new ZenteZaUserList();
+            list.Load("App='app' ORDER BY [Login]");
+            Assert.Equal(new[] { "alice2", "bob" }, new[] { list[0].Login, list[1].Login });
+            Assert.Equal(ZenteZaUserLevel.Executor, list[1].GetUserLevel);
+            Assert.Equal(2, list[1].ID);
+        }
+    
+        [Fact]
+        public void J12_TableBuiltAndHelperSqlRun()
+        {
+            var tb = new NLSqlTableBuilder(db.ConnectionString);
+            Assert.False(tb.IsTableExists("J12"));
+            Assert.Equal("", tb.CreateTableStart("J12"));
+            tb.AddColumnUnique("J12");
+            tb.AddColumn("Name", DataSqlTypes.NVarChar, 50, false, defaultValue: "none");
+            tb.AddColumn("Qty", DataSqlTypes.Int, 0, false, defaultValue: 1);
+            tb.AddColumn("Created", DataSqlTypes.DateTime, 0, false);
+            tb.AddColumn("Note", DataSqlTypes.NVarChar, 100);
+            Assert.Equal("", tb.CreateTableFinalize(true));
+            Assert.True(tb.IsTableExists("J12"));
+
+            var h = new NLSqlHelper("J12", NLSqlHelper.TypeSql.INSERT);
+            h.AddColumn("J12", null, NLSqlHelper.TypeApostrophUsing.Autodetect, true);
+            h.AddColumn("Name", "pen");
+            h.AddColumn("Qty", 3);
+            h.AddWhere("[Name]='{0}'", "pen");
+            h.AddSelectIdentity();
+            Assert.Equal(1m, NLSql.UpdateAndResult(h.GetSql()));
+            h.SetColumn("Qty", 5);
+            Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.UPDATE)));
+            h.AddTop(1);
+            ArrayList row = NLSql.Select_OneRow(h.GetThisSql(NLSqlHelper.TypeSql.SELECT));
+            Assert.Equal(new object[] { 1, "pen", 5 }, row.ToArray());
+            Assert.Equal(new DateTime(1900, 1, 1), NLSql.Select_OneRow("SELECT [Created] FROM J12")[0]);
+            Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.DELETE)));
+            Assert.Equal(0, NLSql.Select_Int("SELECT COUNT(*) FROM J12"));
         }
     }
 }
