@@ -435,9 +435,9 @@ public class NLSqlEntityEngine {
             {
                 where = where.Trim();
                 String lower = where.ToLower();
-                if (lower.IndexOf("where") != -1)
+                if (lower.StartsWith("where"))
                 {
-                    where = NLTexts.ReplaceNoCaseSensitive(where, "where", "");
+                    where = where.Substring(5);
                 }
                 if (lower.StartsWith("order"))
                 {

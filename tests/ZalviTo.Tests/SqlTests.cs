@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Data.SqlClient;
+using System.Linq;
 using ZalviTo;
 using ZalviTo.SQL;
 using ZalviTo.TelmeVel;
@@ -117,6 +119,76 @@ namespace ZalviTo.Tests
             Assert.Equal(new DateTime(1900, 1, 1), NLSql.Select_OneRow("SELECT [Created] FROM J12")[0]);
             Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.DELETE)));
             Assert.Equal(0, NLSql.Select_Int("SELECT COUNT(*) FROM J12"));
+        }
+    
+        [NLSqlEntity("J11_Missing:Id")]
+        public class MissingEntity : NLSqlEntityObject
+        {
+            [NLSqlEntity("Id", false, false)] public int Id;
+            [NLSqlEntity("Name")] public string Name;
+        }
+
+        [Fact]
+        public void FailingStatements_RaiseAndFreeThePoolSlot()
+        {
+            users();
+            Assert.Equal(208, Assert.Throws<SqlException>(() => NLSql.Update("INSERT J11_Missing ([Name]) VALUES ('x')")).Number);
+            Assert.Equal(2812, Assert.Throws<SqlException>(() => NLSql.UpdateSP("P_NONE", new SqlParameter[0])).Number);
+            Assert.StartsWith("ERR#321", new NLSqlTableBuilder(db.ConnectionString, false).CreateTableStart("ZenteZa_Users"));
+
+            int used = NLSql.GetAllocateUsed();
+            Assert.ThrowsAny<Exception>(() => new MissingEntity { Name = "x" }.ENTITY_InsertMe());
+            Assert.Equal(used, NLSql.GetAllocateUsed());
+            var u = new ZenteZaUser();
+            Assert.True(u.ENTITY_LoadMe(2));
+            Assert.False(u.ENTITY_UpdateMe());
+            Assert.Equal(used, NLSql.GetAllocateUsed());
+        }
+
+        [Fact]
+        public void MissingRows_GiveEmptyResults()
+        {
+            users();
+            const string none = "SELECT [Login] FROM ZenteZa_Users WHERE [ZenteZa_Users]=99";
+            Assert.Equal("", NLSql.Select_OneRowCol(none));
+            Assert.Empty(NLSql.Select_OneRow(none));
+            Assert.Null(NLSql.ExecuteScalar(null, none));
+            Assert.Null(new NLSqlClass(db.ConnectionString).MySqlQuery_Binary(none));
+            var u = new ZenteZaUser();
+            Assert.False(u.ENTITY_LoadMe(99));
+            Assert.False(u.ENTITY_IsLoaded);
+            var list = new ZenteZaUserList();
+            list.Load("[Login]='nobody'");
+            Assert.Empty(list);
+        }
+
+        [Fact]
+        public void EntityEngine_WhereOrderTopColumnsAndSubstitution()
+        {
+            users();
+            Assert.True(new ZenteZaUser("app", 3, "somewhere", "pw").ENTITY_InsertMe());
+            var list = new ZenteZaUserList();
+            list.Load("WHERE [App]='app'");
+            Assert.Equal(3, list.Count);
+            list = new ZenteZaUserList();
+            list.Load("[Login]='somewhere'");
+            Assert.Equal(3, Assert.Single(list).ID);
+            list = new ZenteZaUserList();
+            list.Load("ORDER BY [Login] DESC", 1);
+            Assert.Equal("somewhere", Assert.Single(list).Login);
+            list = new ZenteZaUserList();
+            list.Load("[Login]='alice'", 0, null, "Login");
+            Assert.Equal(new object[] { 1, "alice", null }, new object[] { list[0].ID, list[0].Login, list[0].Password });
+            var generic = new NLSqlEntityList<ZenteZaUser>();
+            generic.Load("[UserLevel]=" + (int)ZenteZaUserLevel.Executor);
+            Assert.Equal("bob", ((ZenteZaUser)generic.Single()).Login);
+
+            var subs = new NLSqlEntitySubstitution();
+            subs.AddSubstitution("UserNick", "upper([Login]) AS [UserNick]");
+            var u = new ZenteZaUser();
+            u.ENTITY_ColumnsSubstitution(subs);
+            Assert.True(u.ENTITY_LoadMe(1));
+            Assert.Equal("ALICE", u.UserNick);
         }
     }
 }
