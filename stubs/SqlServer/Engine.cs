@@ -38,6 +38,7 @@ namespace SqlServerStandIn
                     string file = Path.Combine(server.DataDir, currentDb.ToLowerInvariant() + ".db");
                     c = new SqliteConnection("Data Source=" + file + ";Version=3;");
                     c.Open();
+                    using (var cmd = c.CreateCommand()) { cmd.CommandText = "PRAGMA synchronous=OFF"; cmd.ExecuteNonQuery(); }
                     conns[currentDb] = c;
                 }
                 return c;
