@@ -9,7 +9,8 @@ namespace ZalviTo.Tests
     /// <summary>
     /// Tests that need SQL Server put [Collection("SqlServer")] on their class and take a SqlServerFixture in
     /// the constructor: one stand-in (stubs/SqlServer) runs in this process on a free loopback port for the
-    /// whole collection, so the library's static connection strings and pooled NLSqlClass instances stay valid.
+    /// whole collection, so the library's static connection strings and pooled NLSqlClass instances stay valid
+    /// (pooled instances keep the connection string they were made with: use ConnectionString with them).
     /// </summary>
     [CollectionDefinition("SqlServer")]
     public class SqlServerCollection : ICollectionFixture<SqlServerFixture> { }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using ZalviTo;
 using ZalviTo.SQL;
@@ -11,15 +12,20 @@ namespace ZalviTo.Tests
 {
     /// <summary> J10-J12 against the SQL Server stand-in (stubs/SqlServer). </summary>
     [Collection("SqlServer")]
-    public class SqlTests
+    public class SqlTests : IDisposable
     {
         readonly SqlServerFixture db;
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         public SqlTests(SqlServerFixture db)
         {
             this.db = db;
             NLSql.ConnectionString = db.ConnectionString;
+            // the library writes dates into its SQL text in the current culture's format
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
+
+        public void Dispose() { CultureInfo.CurrentCulture = culture; }
 
         [Fact]
         public void J10_QueriesProceduresAndNewIds()
