@@ -58,7 +58,7 @@ namespace ZalviTo.Tests
             ArrayList list = NLSql.SelectSP("P_J10_LIST", pars.ToArray());
             Assert.Equal(new[] { "b", "c" }, new[] { ((ArrayList)list[0])[0], ((ArrayList)list[1])[0] });
         }
-    
+
         const string usersTable = "CREATE TABLE ZenteZa_Users ([ZenteZa_Users] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, "
             + "[App] [nvarchar](50) NOT NULL, [AppVer] [int] NOT NULL, [Panel] [tinyint] NOT NULL, [AppSpace] [int] NOT NULL, "
             + "[UserLevel] [tinyint] NOT NULL, [UserMode] [tinyint] NOT NULL, [Login] [nvarchar](50) NOT NULL, [Pass] [nvarchar](50) NOT NULL, "
@@ -95,7 +95,7 @@ namespace ZalviTo.Tests
             Assert.Equal(ZenteZaUserLevel.Executor, list[1].GetUserLevel);
             Assert.Equal(2, list[1].ID);
         }
-    
+
         [Fact]
         public void J12_TableBuiltAndHelperSqlRun()
         {
@@ -126,7 +126,7 @@ namespace ZalviTo.Tests
             Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.DELETE)));
             Assert.Equal(0, NLSql.Select_Int("SELECT COUNT(*) FROM J12"));
         }
-    
+
         [NLSqlEntity("J11_Missing:Id")]
         public class MissingEntity : NLSqlEntityObject
         {
