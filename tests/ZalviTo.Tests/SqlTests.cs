@@ -1,20 +1,31 @@
+using System;
 using System.Collections;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Linq;
 using ZalviTo;
+using ZalviTo.SQL;
+using ZalviTo.TelmeVel;
 using Xunit;
 
 namespace ZalviTo.Tests
 {
     /// <summary> J10-J12 against the SQL Server stand-in (stubs/SqlServer). </summary>
     [Collection("SqlServer")]
-    public class SqlTests
+    public class SqlTests : IDisposable
     {
         readonly SqlServerFixture db;
+        readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         public SqlTests(SqlServerFixture db)
         {
             this.db = db;
             NLSql.ConnectionString = db.ConnectionString;
+            // the library writes dates into its SQL text in the current culture's format
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
+
+        public void Dispose() { CultureInfo.CurrentCulture = culture; }
 
         [Fact]
         public void J10_QueriesProceduresAndNewIds()
@@ -46,6 +57,144 @@ namespace ZalviTo.Tests
             pars.AddParam("@MinPrice", 3m);
             ArrayList list = NLSql.SelectSP("P_J10_LIST", pars.ToArray());
             Assert.Equal(new[] { "b", "c" }, new[] { ((ArrayList)list[0])[0], ((ArrayList)list[1])[0] });
+        }
+
+        const string usersTable = "CREATE TABLE ZenteZa_Users ([ZenteZa_Users] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, "
+            + "[App] [nvarchar](50) NOT NULL, [AppVer] [int] NOT NULL, [Panel] [tinyint] NOT NULL, [AppSpace] [int] NOT NULL, "
+            + "[UserLevel] [tinyint] NOT NULL, [UserMode] [tinyint] NOT NULL, [Login] [nvarchar](50) NOT NULL, [Pass] [nvarchar](50) NOT NULL, "
+            + "[Lang] [nvarchar](10) NOT NULL, [UserNick] [nvarchar](50) NULL, [UserInfo] [nvarchar](max) NULL, [DateChanged] [datetime] NOT NULL, "
+            + "[DateCreated] [datetime] NOT NULL, [DateLogin] [datetime] NULL, [DateLoginLast] [datetime] NULL, [Cfg] [nvarchar](max) NULL, "
+            + "[UserData] [nvarchar](max) NULL, [UserDataText] [nvarchar](max) NULL, [NextId1] [int] NULL, [NextId2] [int] NULL)";
+
+        /// <summary> ZenteZa_Users with alice (Manager, id 1) and bob (Executor, id 2). </summary>
+        void users()
+        {
+            NLSqlEntityEngine.SetConnectionString(db.ConnectionString);
+            NLSql.Update("IF EXISTS (SELECT 1 FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME='ZenteZa_Users') DROP TABLE ZenteZa_Users " + usersTable);
+            var alice = new ZenteZaUser("app", 3, "alice", "pw", ZenteZaUserLevel.Manager) { Lang = "cs", DateCreated = new DateTime(2024, 5, 16, 7, 8, 9) };
+            Assert.True(alice.ENTITY_InsertMe());
+            Assert.Equal(1, alice.ID);
+            Assert.True(ZenteZaUser.CreateExecutor("app", "bob", "pw2").ENTITY_InsertMe());
+        }
+
+        [Fact]
+        public void J11_EntitiesInsertedLoadedListedUpdated()
+        {
+            users();
+            var u = new ZenteZaUser();
+            Assert.True(u.ENTITY_LoadMe(1));
+            Assert.Equal("alice", u.Login);
+            Assert.Equal(ZenteZaUserLevel.Manager, u.GetUserLevel);
+            Assert.Equal(new DateTime(2024, 5, 16, 7, 8, 9), u.DateCreated);
+            u.Login = "alice2";
+            Assert.True(u.ENTITY_UpdateMe());
+
+            var list = new ZenteZaUserList();
+            list.Load("App='app' ORDER BY [Login]");
+            Assert.Equal(new[] { "alice2", "bob" }, new[] { list[0].Login, list[1].Login });
+            Assert.Equal(ZenteZaUserLevel.Executor, list[1].GetUserLevel);
+            Assert.Equal(2, list[1].ID);
+        }
+
+        [Fact]
+        public void J12_TableBuiltAndHelperSqlRun()
+        {
+            var tb = new NLSqlTableBuilder(db.ConnectionString);
+            Assert.False(tb.IsTableExists("J12"));
+            Assert.Equal("", tb.CreateTableStart("J12"));
+            tb.AddColumnUnique("J12");
+            tb.AddColumn("Name", DataSqlTypes.NVarChar, 50, false, defaultValue: "none");
+            tb.AddColumn("Qty", DataSqlTypes.Int, 0, false, defaultValue: 1);
+            tb.AddColumn("Created", DataSqlTypes.DateTime, 0, false);
+            tb.AddColumn("Note", DataSqlTypes.NVarChar, 100);
+            Assert.Equal("", tb.CreateTableFinalize(true));
+            Assert.True(tb.IsTableExists("J12"));
+
+            var h = new NLSqlHelper("J12", NLSqlHelper.TypeSql.INSERT);
+            h.AddColumn("J12", null, NLSqlHelper.TypeApostrophUsing.Autodetect, true);
+            h.AddColumn("Name", "pen");
+            h.AddColumn("Qty", 3);
+            h.AddWhere("[Name]='{0}'", "pen");
+            h.AddSelectIdentity();
+            Assert.Equal(1m, NLSql.UpdateAndResult(h.GetSql()));
+            h.SetColumn("Qty", 5);
+            Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.UPDATE)));
+            h.AddTop(1);
+            ArrayList row = NLSql.Select_OneRow(h.GetThisSql(NLSqlHelper.TypeSql.SELECT));
+            Assert.Equal(new object[] { 1, "pen", 5 }, row.ToArray());
+            Assert.Equal(new DateTime(1900, 1, 1), NLSql.Select_OneRow("SELECT [Created] FROM J12")[0]);
+            Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.DELETE)));
+            Assert.Equal(0, NLSql.Select_Int("SELECT COUNT(*) FROM J12"));
+        }
+
+        [NLSqlEntity("J11_Missing:Id")]
+        public class MissingEntity : NLSqlEntityObject
+        {
+            [NLSqlEntity("Id", false, false)] public int Id;
+            [NLSqlEntity("Name")] public string Name;
+        }
+
+        [Fact]
+        public void FailingStatements_RaiseAndFreeThePoolSlot()
+        {
+            users();
+            Assert.Equal(208, Assert.Throws<SqlException>(() => NLSql.Update("INSERT J11_Missing ([Name]) VALUES ('x')")).Number);
+            Assert.Equal(2812, Assert.Throws<SqlException>(() => NLSql.UpdateSP("P_NONE", new SqlParameter[0])).Number);
+            Assert.StartsWith("ERR#321", new NLSqlTableBuilder(db.ConnectionString, false).CreateTableStart("ZenteZa_Users"));
+
+            int used = NLSql.GetAllocateUsed();
+            Assert.ThrowsAny<Exception>(() => new MissingEntity { Name = "x" }.ENTITY_InsertMe());
+            Assert.Equal(used, NLSql.GetAllocateUsed());
+            var u = new ZenteZaUser();
+            Assert.True(u.ENTITY_LoadMe(2));
+            Assert.False(u.ENTITY_UpdateMe());
+            Assert.Equal(used, NLSql.GetAllocateUsed());
+        }
+
+        [Fact]
+        public void MissingRows_GiveEmptyResults()
+        {
+            users();
+            const string none = "SELECT [Login] FROM ZenteZa_Users WHERE [ZenteZa_Users]=99";
+            Assert.Equal("", NLSql.Select_OneRowCol(none));
+            Assert.Empty(NLSql.Select_OneRow(none));
+            Assert.Null(NLSql.ExecuteScalar(null, none));
+            Assert.Null(new NLSqlClass(db.ConnectionString).MySqlQuery_Binary(none));
+            var u = new ZenteZaUser();
+            Assert.False(u.ENTITY_LoadMe(99));
+            Assert.False(u.ENTITY_IsLoaded);
+            var list = new ZenteZaUserList();
+            list.Load("[Login]='nobody'");
+            Assert.Empty(list);
+        }
+
+        [Fact]
+        public void EntityEngine_WhereOrderTopColumnsAndSubstitution()
+        {
+            users();
+            Assert.True(new ZenteZaUser("app", 3, "somewhere", "pw").ENTITY_InsertMe());
+            var list = new ZenteZaUserList();
+            list.Load("WHERE [App]='app'");
+            Assert.Equal(3, list.Count);
+            list = new ZenteZaUserList();
+            list.Load("[Login]='somewhere'");
+            Assert.Equal(3, Assert.Single(list).ID);
+            list = new ZenteZaUserList();
+            list.Load("ORDER BY [Login] DESC", 1);
+            Assert.Equal("somewhere", Assert.Single(list).Login);
+            list = new ZenteZaUserList();
+            list.Load("[Login]='alice'", 0, null, "Login");
+            Assert.Equal(new object[] { 1, "alice", null }, new object[] { list[0].ID, list[0].Login, list[0].Password });
+            var generic = new NLSqlEntityList<ZenteZaUser>();
+            generic.Load("[UserLevel]=" + (int)ZenteZaUserLevel.Executor);
+            Assert.Equal("bob", ((ZenteZaUser)generic.Single()).Login);
+
+            var subs = new NLSqlEntitySubstitution();
+            subs.AddSubstitution("UserNick", "upper([Login]) AS [UserNick]");
+            var u = new ZenteZaUser();
+            u.ENTITY_ColumnsSubstitution(subs);
+            Assert.True(u.ENTITY_LoadMe(1));
+            Assert.Equal("ALICE", u.UserNick);
         }
     }
 }
