@@ -16,34 +16,6 @@ namespace ZalviTo.Tests
     public class HelpersTests
     {
         [Fact]
-        public void ThreadManagerReportsTheEndAndStartsAgain()
-        {
-            var mgr = new NLThreadManager(10);
-            object ended = null;
-            mgr.OnThreadEnded += (s, e) => ended = s;
-            var started = new ManualResetEventSlim();
-            var release = new ManualResetEventSlim();
-            int index = mgr.StartThread(() => { started.Set(); release.Wait(); });
-            Assert.Equal(0, index);
-            Assert.True(started.Wait(5000));
-            Assert.True(mgr.IsRunningThread(index));
-            Assert.False(mgr.StartThread(index));   // still running
-            release.Set();
-            var sw = Stopwatch.StartNew();
-            while (ended == null && sw.ElapsedMilliseconds < 5000)
-            {
-                System.Windows.Forms.Application.DoEvents();
-                Thread.Sleep(5);
-            }
-            Assert.IsType<Thread>(ended);
-            Assert.False(mgr.IsRunningThread(index));
-            Assert.True(mgr.StartThread(index));
-            Assert.True(mgr.EndThread(index, false));
-            Assert.False(mgr.IsRunningThread(index));
-            Assert.Equal(0, mgr.EndAllThreads(false));
-        }
-
-        [Fact]
         public void TimerWatchFlagsOnlySlowRuns()
         {
             NLTimerWatch fast = null;
@@ -166,13 +138,55 @@ namespace ZalviTo.Tests
         }
     }
 
-    // ZalvitoExceptions keeps one static slot that every library call clears or sets: the tests that read it run alone.
-    [CollectionDefinition("ZalvitoExceptions", DisableParallelization = true)]
-    public class ZalvitoExceptionsCollection { }
+    // Run alone: ZalvitoExceptions keeps one static slot that every library call clears or sets, and Mono's
+    // Windows Forms timers tick only while no other thread drives Windows Forms.
+    [CollectionDefinition("HelpersRunAlone", DisableParallelization = true)]
+    public class HelpersRunAloneCollection { }
 
-    [Collection("ZalvitoExceptions")]
-    public class ZalvitoExceptionsTests
+    [Collection("HelpersRunAlone")]
+    public class HelpersRunAloneTests
     {
+        [Fact]
+        public void ThreadManagerReportsTheEndAndStartsAgain()
+        {
+            // The manager's timer ticks in the message loop of the thread that starts it: a thread of its own,
+            // with its message queue made (Mono starts no timer on a thread without one).
+            NLThreadManager mgr = null;
+            object ended = null;
+            int index = -1;
+            var started = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            var running = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                System.Windows.Forms.Application.DoEvents();
+                mgr = new NLThreadManager(10);
+                mgr.OnThreadEnded += (s, e) => ended = s;
+                index = mgr.StartThread(() => { running.Set(); release.Wait(); });
+                started.Set();
+                var sw = Stopwatch.StartNew();
+                while (ended == null && sw.ElapsedMilliseconds < 5000)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    Thread.Sleep(5);
+                }
+            });
+            ui.Start();
+            Assert.True(started.Wait(5000));
+            Assert.Equal(0, index);
+            Assert.True(running.Wait(5000));
+            Assert.True(mgr.IsRunningThread(index));
+            Assert.False(mgr.StartThread(index));   // still running
+            release.Set();
+            ui.Join();
+            Assert.IsType<Thread>(ended);
+            Assert.False(mgr.IsRunningThread(index));
+            Assert.True(mgr.StartThread(index));
+            Assert.True(mgr.EndThread(index, false));
+            Assert.False(mgr.IsRunningThread(index));
+            Assert.Equal(0, mgr.EndAllThreads(false));
+        }
+
         [Fact]
         public void RunThreadingRunsAThreadToItsEnd()
         {
@@ -201,7 +215,7 @@ namespace ZalviTo.Tests
 
             Assert.Null(NLFiles.LoadBytesFile(missing));
             Assert.False(NLFiles.SaveBytesFile(missing, new byte[1]));
-            NLFiles.LoadTextFile(typeof(ZalvitoExceptionsTests).Assembly.Location);   // a file that is there
+            NLFiles.LoadTextFile(typeof(HelpersRunAloneTests).Assembly.Location);   // a file that is there
             Assert.Null(ZalvitoExceptions.LastException);
             ZalvitoExceptions.AutoThrowLastException("nothing to throw");
             Assert.Equal("", ZalvitoExceptions.LastExceptionMessage);
