@@ -100,7 +100,8 @@ namespace ZalviTo
 			if( fromString.Length > 25 )
 			{
 				// A parse failure is kept in LOAD_EXCEPTION and IsLoaded reports false, but the
-				// instance still gets a fresh root named by the whole input string.
+				// instance still gets a fresh root named by the whole input string (characters a
+				// name cannot hold are encoded).
 				try
 				{
 					// xml file
@@ -122,7 +123,7 @@ namespace ZalviTo
 			// Short strings get a new root here while the flag stays true, so IsLoaded does not turn
 			// false for them.
 			if( !xml_sucessfully_loaded || rootElem == null )
-				create_root( fromString, DEFAULT_XML_ENCODING, true );
+				create_root( XmlConvert.EncodeLocalName( fromString ), DEFAULT_XML_ENCODING, true );
 		}
 
 		/// <summary>

@@ -44,6 +44,16 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void SimpleXmlFromBrokenXmlReportsItNotLoaded()
+        {
+            var xml = new NLSimpleXml("<root><a>never closed</root> and some more text");
+            Assert.False(xml.IsLoaded);
+            Assert.IsAssignableFrom<XmlException>(xml.LOAD_EXCEPTION);
+            Assert.True(xml.AddElement("a", 1));
+            Assert.Equal(1, xml.GetItemsCount("a"));
+        }
+
+        [Fact]
         public void EmulatorWritesTheSameShapeWithoutADocument()
         {
             var em = new NLSimpleXmlEmulator("r");
