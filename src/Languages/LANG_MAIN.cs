@@ -157,10 +157,7 @@ namespace ZalviTo.Languages
         /// </summary>
         public LangItem GetLanguage(string name)
         {
-            if (!name.StartsWith("["))
-            {
-                name = string.Format("[{0}]", name);
-            }
+            name = NLLangs.GetLangName(name);
             for (int i = 0; i < this.Count; i++)
             {
                 if (this[i].Name == name)

@@ -108,7 +108,8 @@ namespace ZalviTo.Tests
             {
                 Assert.False(langs.SetDefaultLanguage("xx"));
                 Assert.Equal("[cz]", langs.DefaultLanguageName);
-                Assert.True(langs.SetDefaultLanguage("en"));
+                Assert.Equal("Deutsche", langs.GetLanguageByName("DE").Title);
+                Assert.True(langs.SetDefaultLanguage("EN"));
                 Assert.Equal("[en]", langs.DefaultLanguageName);
                 Assert.Equal("Hi", langs.GetLangText("fr", "[cz]Ahoj[en]Hi[/]"));
             }
