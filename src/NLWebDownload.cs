@@ -104,9 +104,14 @@ namespace ZalviTo
 
 
 
+        /// <summary>
+        /// Adresy, které CheckForInternetConnection pinguje (oddělené ';')
+        /// </summary>
+        public static string PingAddresses = "8.8.8.8;http://www.google.com;http://www.microsoft.com;http://www.seznam.cz";
+
         public static bool CheckForInternetConnection()
         {
-            string[] pingY = "8.8.8.8;http://www.google.com;http://www.microsoft.com;http://www.seznam.cz".Split(';');
+            string[] pingY = PingAddresses.Split(';');
             bool connnect = false;
 
             try

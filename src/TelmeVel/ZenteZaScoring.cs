@@ -243,7 +243,7 @@ namespace ZalviTo.TelmeVel
             if (!string.IsNullOrEmpty(pass))
                 data = NLCrypts.GetDecryptCA24R11_String(data, pass);
             if (data.StartsWith(ZenteZaScoreItem.FLAG_HIDDEN))
-                data = NLCrypts.DecryptOvString(data);
+                data = NLCrypts.DecryptOvString(data.Substring(ZenteZaScoreItem.FLAG_HIDDEN.Length));
 
             vdsi = new ZenteZaScoreItem();
             NLStringCfg cfg = new NLStringCfg(data);

@@ -238,7 +238,7 @@ namespace ZalviTo.TelmeVel
             try
             {
                 int i = 0;
-                str = NLCrypts.GetDecryptCA24R11_String(str, "");
+                str = NLCrypts.GetDecryptCA24R11_String(str, "RECORD_KEY_PLACEHOLDER");
                 string[] f = str.Split(new char[] { "*"[0] });
                 this.ID = NLConvs.PInt(f[i++], 0);
                 this.App = NLConvs.PString(f[i++]);

@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using TelmeVelServer;
+using Xunit;
+using ZalviTo.TelmeVel;
+
+namespace ZalviTo.Tests
+{
+    /// <summary>Starts the TelmeVel stand-in on a free loopback port with a fresh data folder.</summary>
+    public class TelmeVelFixture : IDisposable
+    {
+        public const string App = "testapp", Pass = "apppass", Key = "123456789", Admin = "admin", AdminPass = "adminpass";
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "zalvito_telmevel_" + Guid.NewGuid().ToString("N"));
+        public readonly TelmeVelStandIn Server;
+
+        public TelmeVelFixture()
+        {
+            Directory.CreateDirectory(Data);
+            File.WriteAllText(Path.Combine(Data, "apps.txt"), string.Join("|", App, Pass, Key, Admin, AdminPass) + "\n");
+            File.WriteAllText(Path.Combine(Data, "news.txt"), "testapp|100020000|2026-01-02|[en]Second[/]|patch.vpa|0|[cz]Opravy[/][en]Fixes[/]\n"
+                + "testapp|100010000|2025-05-01|[en]First[/]||0|[en]Old[/]\n");
+            File.WriteAllText(Path.Combine(Data, "patch.vpa"), "patch bytes");
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server = new TelmeVelStandIn(port, Data);
+            Server.Start();
+            NLWebDownload.PingAddresses = "127.0.0.1";
+            Client().SetZenteZaServerUrl(Server.Url, false);
+        }
+
+        public NLTelmeVel Client(int version = 100010000, string key = Key)
+        {
+            return new NLTelmeVel(App, Pass, version, key);
+        }
+
+        public ZenteZaUser Executor() { return ZenteZaUser.CreateExecutor(App, Admin, AdminPass); }
+
+        public void Dispose()
+        {
+            Server.Stop();
+            Directory.Delete(Data, true);
+        }
+    }
+
+    [CollectionDefinition("TelmeVel")]
+    public class TelmeVelCollection : ICollectionFixture<TelmeVelFixture> { }
+
+    [Collection("TelmeVel")]
+    public class TelmeVelTests
+    {
+        readonly TelmeVelFixture fx;
+        public TelmeVelTests(TelmeVelFixture fx) { this.fx = fx; }
+
+        [Fact]
+        public void J2_FindsTheServerReadsItsVersionAndTestsTheConnection()
+        {
+            NLTelmeVel tv = fx.Client();
+            Assert.Equal(fx.Server.Url, tv.FindTelmeVelServer(fx.Server.Url));
+            Assert.Equal(1100, tv.GetTelmeVelServerVersion(fx.Server.Url));
+            Assert.True(tv.SetZenteZaServerUrl(fx.Server.Url, true));
+            Assert.Equal(fx.Server.Url, NLTelmeVel.GetTelmeVelURL);
+            Assert.True(tv.TestInternetConnection());
+        }
+
+        [Fact]
+        public void J3_NewsSettingsAndDownloadUrl()
+        {
+            NLTelmeVel tv = fx.Client();
+            Assert.NotEqual("", tv.GetNews(int.MinValue, true, "en"));
+            Assert.Equal(100020000, tv.LastNews_UpdateVersion);
+            Assert.Equal("Second", tv.LastNews_Titulek);
+            Assert.Equal("Fixes", tv.LastNews_Popis);
+            Assert.Equal(new DateTime(2026, 1, 2), tv.LastNews_Datum);
+            Assert.Equal(fx.Server.BaseUrl + "patch.vpa", tv.LastNews_Url);
+            Assert.Equal("", fx.Client(100020000).GetNews(int.MinValue));
+
+            File.WriteAllText(Path.Combine(fx.Data, "settings.txt"), "max_users=12\n");
+            Assert.Equal("12", tv.GetServerSettings("max_users", null));
+            Assert.Equal(fx.Server.BaseUrl + "patch.vpa", tv.GetZenteZaDownloadUrl("patch.vpa"));
+            Assert.Equal("patch bytes", NLWebDownload.DownloadWebPage(tv.GetZenteZaDownloadUrl("patch.vpa")));
+        }
+
+        [Fact]
+        public void J4_LogLineIsStored()
+        {
+            Assert.Equal("", fx.Client().SendToLog(ZenteZaLogLevels.Warning, "joe", "J4 place", "J4 detail"));
+            string log = File.ReadAllText(Path.Combine(fx.Data, "log.txt"));
+            Assert.Contains("Warning\tjoe\tJ4%20place\tJ4%20detail", log);
+        }
+
+        [Fact]
+        public void J5_ScoresAreSentAndListedBest()
+        {
+            NLTelmeVel tv = fx.Client();
+            ZenteZaScoreItem low = new ZenteZaScoreItem { UserNick = "low", SessionId = "s1" };
+            low.SetScore(0, 10);
+            ZenteZaScoreItem high = new ZenteZaScoreItem { UserNick = "high", SessionId = "s2", GameID = "g" };
+            high.SetScore(0, 99);
+            ZenteZaScoreList back;
+            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore(low.CreateTextData(false), 0, null, "j5", out back));
+            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore(high.CreateTextData(true), 5, "score0", "j5", out back));
+            Assert.Equal(new[] { "high" }, back.Select(s => s.UserNick));
+            Assert.Equal(1, back[0].Place);
+#pragma warning disable 618
+            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore("old", "info", "comm", "g", "j5", 50, 7));
+#pragma warning restore 618
+            ZenteZaScoreList all = tv.GetScores(null, 10, "score0", "j5");
+            Assert.Equal(new[] { "high", "old", "low" }, all.Select(s => s.UserNick));
+            Assert.Equal(new[] { 1, 2, 3 }, all.Select(s => s.Place));
+            Assert.Equal(7, all[1].GetScore(1));
+            Assert.Equal(TelmeVelFixture.App, all[0].App);
+
+            high.ID = 42;
+            ZenteZaScoreItem copy = ZenteZaScoreItem.CreateFromTextData(high.CreateTextData(true, "k"), "k");
+            Assert.Equal(new object[] { 42, "high", "s2", 99 }, new object[] { copy.ID, copy.UserNick, copy.SessionId, copy.GetScore(0) });
+        }
+
+        [Fact]
+        public void J6_MailLandsInThePickupFolder()
+        {
+            NLTelmeVel tv = fx.Client();
+            Assert.Equal("", tv.SendEmail(fx.Executor(), "app@localhost", "joe@localhost", "J6 subject", "J6 body", false));
+            string mail = File.ReadAllText(Directory.GetFiles(Path.Combine(fx.Data, "mail")).Single());
+            Assert.Contains("joe@localhost", mail);
+            Assert.Contains("J6 subject", mail);
+            Assert.Contains("J6 body", mail);
+        }
+
+        [Fact]
+        public void J7_UsersAreAddedUpdatedReadAndLoggedInAndOut()
+        {
+            NLTelmeVel tv = fx.Client();
+            ZenteZaUser exec = fx.Executor();
+            ZenteZaUser joe = new ZenteZaUser(tv, "joe7", "pw7") { UserNick = "Joe", Lang = "en", AppSpace = tv.GetAppSpace(exec, "j7space") };
+            Assert.Equal(1, joe.AppSpace);
+            Assert.Equal("", tv.AddUser(exec, joe));
+
+            ZenteZaUser got = tv.GetUser("joe7", "pw7", true);
+            Assert.Equal("Joe", got.UserNick);
+            Assert.Equal((byte)ZenteZaUserLevel.User, got.UserLevel);
+
+            got.PrepareForUpdate();
+            got.UserNick = "Joseph";
+            Assert.Equal("", tv.UpdateUser(exec, got, null, "pw7b"));
+
+            ZenteZaUser logged = tv.LoginUser("joe7", "pw7b");
+            Assert.Equal("Joseph", logged.UserNick);
+            Assert.Equal(got.ID, logged.ID);
+            Assert.Equal("en", logged.Lang);
+            Assert.Equal(new[] { "joe7" }, tv.GetUsers(exec, 1).Select(u => u.Login));
+            Assert.True(tv.LogoutUser(logged));
+            Assert.False(tv.LogoutUser(logged));
+        }
+
+        [Fact]
+        public void J8_DataStoreAddsUpdatesGetsAndFinds()
+        {
+            NLTelmeVel tv = fx.Client();
+            ZenteZaUser exec = fx.Executor();
+            Assert.True(tv.DataStore_Add(exec, "j8", "a", "apple"));
+            Assert.True(tv.DataStore_Add(exec, "j8", "b", "banana", "x"));
+            Assert.False(tv.DataStore_Add(exec, "j8", "a", "again"));
+            Assert.True(tv.DataStore_Update(exec, "j8", "a", "apricot"));
+            Assert.Equal("apricot", tv.DataStore_Get("j8", "a"));
+            Assert.Equal("", tv.DataStore_Get("j8", "c"));
+            NLArraySquare found = tv.DataStore_Find("j8", "ban");
+            Assert.Equal(1, found.Rows);
+            Assert.Equal("x", found.Get(1, 0));
+        }
+    }
+}
