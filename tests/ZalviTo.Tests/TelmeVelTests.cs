@@ -172,5 +172,53 @@ namespace ZalviTo.Tests
             Assert.Equal(1, found.Rows);
             Assert.Equal("x", found.Get(1, 0));
         }
+
+        [Fact]
+        public void WrongPasswordAndRefusedOpsFailWithTheServersReason()
+        {
+            NLTelmeVel tv = fx.Client();
+            ZenteZaUser ann = new ZenteZaUser(tv, "ann", "good");
+            Assert.Equal("", tv.AddUser(fx.Executor(), ann));
+            Assert.Null(tv.LoginUser("ann", "bad"));
+            Assert.Null(tv.GetUser("ann", "bad", true));
+            Assert.NotNull(tv.LoginUser("ann", "good"));
+
+            // A plain user may not act as executor, nor a wrong admin password.
+            Assert.Equal("executor refused", tv.AddUser(ann, new ZenteZaUser(tv, "bob", "x")));
+            Assert.Equal("executor refused", tv.AddUser(ZenteZaUser.CreateExecutor(TelmeVelFixture.App, TelmeVelFixture.Admin, "bad"), new ZenteZaUser(tv, "bob", "x")));
+            Assert.Equal("login exists", tv.AddUser(fx.Executor(), new ZenteZaUser(tv, "ann", "x")));
+            Assert.Null(tv.GetUser("bob", "x", false));
+            Assert.Empty(tv.GetUsers(ann));
+            Assert.False(tv.DataStore_Update(fx.Executor(), "err", "none", "d"));
+            Assert.Equal("no such data item", tv.LAST_SERVER_RESPONSE);
+
+            NLTelmeVel badKey = fx.Client(100010000, "wrong key");
+            Assert.Equal("", badKey.GetNews(int.MinValue));
+            Assert.Equal("bad application key", badKey.LAST_SERVER_RESPONSE);
+            ZenteZaScoreList none;
+            Assert.Equal(NLTelmeVel.ERRCODE_EXCEPTION, badKey.SendScore("usernick[x];", 0, null, null, out none));
+            Assert.False(new NLTelmeVel("unknownapp", "p", 1, "k").TestInternetConnection());
+        }
+
+        [Fact]
+        public void NoServerAtTheUrl()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string dead = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/zenteza.aspx";
+            probe.Stop();
+            NLTelmeVel tv = fx.Client();
+            try
+            {
+                Assert.False(tv.SetZenteZaServerUrl(dead, true));
+                Assert.True(tv.GetTelmeVelServerVersion(dead) < 1100);
+                Assert.True(tv.SetZenteZaServerUrl(dead, false));
+                Assert.False(tv.TestInternetConnection());
+                Assert.Equal("", tv.GetNews(int.MinValue));
+                Assert.NotEqual("", tv.SendToLog(ZenteZaLogLevels.Info, "u", "i", "d"));
+                Assert.Null(tv.LoginUser("ann", "good"));
+            }
+            finally { tv.SetZenteZaServerUrl(fx.Server.Url, false); }
+        }
     }
 }
