@@ -224,8 +224,8 @@ namespace ZalviTo.TelmeVel
             sb.Append(__sep); sb.Append(NLCrypts.GetCryptCA24R11_String(this.Login, "FIELD_KEY_PLACEHOLDER"));
             sb.Append(__sep); sb.Append(NLCrypts.GetCryptCA24R11_String(this.Password, "FIELD_KEY_PLACEHOLDER"));
             sb.Append(__sep); sb.Append(NLCrypts.GetCryptCA24R11_String(this.Cfg, "FIELD_KEY_PLACEHOLDER"));
-            sb.Append(__sep); sb.Append(this.UserNick);
-            sb.Append(__sep); sb.Append(this.UserInfo);
+            sb.Append(__sep); sb.Append(toSafe(this.UserNick));
+            sb.Append(__sep); sb.Append(toSafe(this.UserInfo));
             return NLCrypts.GetCryptCA24R11_String(sb.ToString(), "RECORD_KEY_PLACEHOLDER");
         }
 
@@ -251,8 +251,8 @@ namespace ZalviTo.TelmeVel
                 this.Login = NLCrypts.GetDecryptCA24R11_String(f[i++], "FIELD_KEY_PLACEHOLDER");
                 this.Password = NLCrypts.GetDecryptCA24R11_String(f[i++], "FIELD_KEY_PLACEHOLDER");
                 this.Cfg = NLCrypts.GetDecryptCA24R11_String(f[i++], "FIELD_KEY_PLACEHOLDER");
-                this.UserNick = f[i++];
-                this.UserInfo = f[i++];
+                this.UserNick = fromSafe(f[i++]);
+                this.UserInfo = fromSafe(f[i++]);
             }
             catch(Exception exc)
             {

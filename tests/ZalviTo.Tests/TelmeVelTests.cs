@@ -145,11 +145,11 @@ namespace ZalviTo.Tests
             Assert.Equal((byte)ZenteZaUserLevel.User, got.UserLevel);
 
             got.PrepareForUpdate();
-            got.UserNick = "Joseph";
+            got.UserNick = "Jo*seph";
             Assert.Equal("", tv.UpdateUser(exec, got, null, "pw7b"));
 
             ZenteZaUser logged = tv.LoginUser("joe7", "pw7b");
-            Assert.Equal("Joseph", logged.UserNick);
+            Assert.Equal("Jo*seph", logged.UserNick);
             Assert.Equal(got.ID, logged.ID);
             Assert.Equal("en", logged.Lang);
             Assert.Equal(new[] { "joe7" }, tv.GetUsers(exec, 1).Select(u => u.Login));
