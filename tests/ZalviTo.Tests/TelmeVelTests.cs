@@ -1,8 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
 using TelmeVelServer;
 using Xunit;
 using ZalviTo.TelmeVel;
@@ -55,6 +58,82 @@ namespace ZalviTo.Tests
     {
         readonly TelmeVelFixture fx;
         public TelmeVelTests(TelmeVelFixture fx) { this.fx = fx; }
+
+        // Closes each modal dialog (message box) the call opens with the given answer.
+        static T Answering<T>(DialogResult answer, Func<T> call)
+        {
+            using (Timer t = new Timer { Interval = 200 })
+            {
+                t.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.DialogResult = answer; };
+                t.Start();
+                return call();
+            }
+        }
+
+        // The processes whose command line names the folder (the updaters a test started there), ended by their id.
+        static int EndStartedIn(string dir)
+        {
+            int n = 0;
+            foreach (string proc in Directory.GetDirectories("/proc").Where(d => Path.GetFileName(d).All(char.IsDigit)))
+            {
+                try
+                {
+                    if (!File.ReadAllText(Path.Combine(proc, "cmdline")).Contains(dir)) continue;
+                    Process.GetProcessById(int.Parse(Path.GetFileName(proc))).Kill();
+                    n++;
+                }
+                catch (Exception) { }
+            }
+            return n;
+        }
+
+        static string Arg(string args, string name)
+        {
+            string a = args.Split(' ').First(x => x.StartsWith("/" + name));
+            string value = a.Substring(name.Length + 1);
+            return "appname startafter appkey".Contains(name)
+                ? NLCrypts.GetDecryptCA24R11_String(value, (string)typeof(NLTelmeVel).GetField("CRYPT_STRING2", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                : value;
+        }
+
+        [Fact]
+        public void J1_NewVersionIsOfferedAndTheUpdaterStarted()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "zalvito_j1_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string f in new[] { "ZenteZa.exe", "ZalviTo.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(dir, f));
+            string cfg = Path.Combine(dir, NLTelmeVel.FILE_ZENTEZA_CFG);
+            Process mother = Process.Start(new ProcessStartInfo("sleep", "30") { UseShellExecute = false });
+            NLTelmeVel tv = fx.Client();
+            string offered = null;
+            tv.OnNewVersionTested += (s, e) => offered = (string)s;
+            try
+            {
+                Assert.True(Answering(DialogResult.Yes, () => tv.TestNewVersionForm(100010000, dir, "J1 app", false, langVersion: "en", runAsAdmin: false, myMotherProcess: mother)));
+                Assert.Contains("patch.vpa", offered);
+                Assert.True(File.Exists(cfg));
+                string args = tv.DEBUG_LastCallArguments;
+                Assert.Equal(new[] { "testapp*apppass", "100010000", "sleep", mother.Id.ToString(), TelmeVelFixture.Key, "en" },
+                    new[] { Arg(args, "appname"), Arg(args, "appver"), Arg(args, "startafter"), Arg(args, "mpid"), Arg(args, "appkey"), Arg(args, "lang") });
+                Assert.Equal("", tv.EndZenteZaCfg());
+                Assert.False(File.Exists(cfg));
+
+                // The library's example: nothing newer for this version, so no dialog; then the updater is started.
+                NLTelmeVel current = fx.Client(100020000);
+                Assert.False(current.TestNewVersionForm(100020000, dir, "J1 app", false));
+                Assert.Equal("", current.PrepareZenteZaCfg(dir, "J1 app (c)", null));
+                Assert.Equal("J1 app (c)", new ZenteZaCfgFile(cfg).Title);
+                Assert.Equal("", current.StartZenteZaExe(dir, null, null, null, 0));
+                Assert.Equal("100020000", Arg(current.DEBUG_LastCallArguments, "appver"));
+            }
+            finally
+            {
+                EndStartedIn(dir);
+                mother.Kill();
+                Directory.Delete(dir, true);
+            }
+        }
 
         [Fact]
         public void J2_FindsTheServerReadsItsVersionAndTestsTheConnection()
