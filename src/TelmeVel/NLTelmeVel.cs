@@ -502,7 +502,7 @@ namespace ZalviTo.TelmeVel {
 				}
 				LastStartProcessSelected = startAfter;
 
-				string exe = NLTexts.PathCombine( now_folder, zenteza_exe );
+				string exe = Path.Combine( now_folder, zenteza_exe );
 				StringBuilder out_args = new StringBuilder();
 				string s;
 

@@ -22,9 +22,9 @@ namespace ZalviTo.Tests
         public TelmeVelFixture()
         {
             Directory.CreateDirectory(Data);
-            File.WriteAllText(Path.Combine(Data, "apps.txt"), string.Join("|", App, Pass, Key, Admin, AdminPass) + "\n");
+            File.WriteAllText(Path.Combine(Data, "apps.txt"), string.Join("|", App, Pass, Key, Admin, AdminPass) + "\np2app|p2pass|p2key|a|b\n");
             File.WriteAllText(Path.Combine(Data, "news.txt"), "testapp|100020000|2026-01-02|[en]Second[/]|patch.vpa|0|[cz]Opravy[/][en]Fixes[/]\n"
-                + "testapp|100010000|2025-05-01|[en]First[/]||0|[en]Old[/]\n");
+                + "testapp|100010000|2025-05-01|[en]First[/]||0|[en]Old[/]\np2app|100020000|2026-02-03|[en]P2[/]|p2.vpa|0|[en]New[/]\n");
             File.WriteAllText(Path.Combine(Data, "patch.vpa"), "patch bytes");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -34,6 +34,8 @@ namespace ZalviTo.Tests
             Server.Start();
             NLWebDownload.PingAddresses = "127.0.0.1";
             Client().SetZenteZaServerUrl(Server.Url, false);
+            // for the updaters the tests start (ZenteZa.exe's P2)
+            Environment.SetEnvironmentVariable("ZENTEZA_SERVER_URL", Server.Url);
         }
 
         public NLTelmeVel Client(int version = 100010000, string key = Key)
@@ -126,12 +128,55 @@ namespace ZalviTo.Tests
                 Assert.Equal("J1 app (c)", new ZenteZaCfgFile(cfg).Title);
                 Assert.Equal("", current.StartZenteZaExe(dir, null, null, null, 0));
                 Assert.Equal("100020000", Arg(current.DEBUG_LastCallArguments, "appver"));
+                Assert.True(EndStartedIn(dir) > 0);
             }
             finally
             {
                 EndStartedIn(dir);
                 mother.Kill();
                 Directory.Delete(dir, true);
+            }
+        }
+
+        static bool WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                try { if (done()) return true; } catch (IOException) { }
+                System.Threading.Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        [Fact]
+        public void P2_TheUpdaterFindsDownloadsAndAppliesTheNewVersion()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "zalvito_p2_" + Guid.NewGuid().ToString("N"));
+            string work = Path.Combine(dir, "work"), vpa = Path.Combine(fx.Data, "p2.vpa");
+            Directory.CreateDirectory(work);
+            File.WriteAllText(Path.Combine(dir, "app.txt"), "old app");
+            File.WriteAllText(Path.Combine(work, "app.txt"), "new app");
+            NLVPAPacking pack = new NLVPAPacking(work, vpa, "pw");
+            pack.AddFile(Path.Combine(work, "app.txt"));
+            ZenteZaPatchData pdata = new ZenteZaPatchData(0, "1.2") { AppVersion = 100020000 };
+            pdata.PatchedFiles.Add(new ZenteZaPatchItem(Path.Combine(work, "app.txt"), work, null));
+            pack.AddBytes("pinfo.patch", pdata.WriteObjectBytes());
+            pack.FinishPacking();
+            Directory.Delete(work, true);
+            foreach (string f in new[] { "ZenteZa.exe", "ZalviTo.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(dir, f));
+            try
+            {
+                // No /patch: the updater asks the stand-in for news, downloads p2.vpa beside the app and applies it.
+                Assert.Equal("", new NLTelmeVel("p2app", "p2pass", 100010000, "p2key").StartZenteZaExe(dir, null, "pw", null, null, 0, NLTelmeVel.FILE_ZENTEZA_EXE, false, null, "en", false));
+                Assert.True(WaitFor(() => File.ReadAllText(Path.Combine(dir, "app.txt")) == "new app"));
+                Assert.True(WaitFor(() => !File.Exists(Path.Combine(dir, "p2.vpa"))));
+            }
+            finally
+            {
+                EndStartedIn(dir);
+                Directory.Delete(dir, true);
+                File.Delete(vpa);
             }
         }
 

@@ -64,7 +64,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// prubeh aktualizace: P3 (patch), pak P4 (restart aplikace)
+        /// prubeh aktualizace: P2 (bez /patch hleda a stahne novou verzi), P3 (patch), pak P4 (restart aplikace)
         /// </summary>
         internal void RunUpdate()
         {
@@ -72,18 +72,46 @@ namespace Britetix.TelmeVel.ZenteZaClient
             EndMotherProcess(WaitMotherMs);
 
             string patch = Program.PatchFile;
-            // P2 patri sem: bez /patch najde novou verzi (NLTelmeVel.GetNews, texty zenteza_search_new_ver_*),
-            // stahne jeji Url pres NLWebDownloadAsync do appFolder (zenteza_download_new_ver_*, progress) a nastavi patch.
+            if (string.IsNullOrEmpty(patch)) patch = FindNewVersion();
 
             bool start = true;
             if (!string.IsNullOrEmpty(patch))
             {
                 ZenteZaPatchResults res = ApplyPatch(patch);
+                if (patch != Program.PatchFile) File.Delete(patch);
                 if (res != ZenteZaPatchResults.OK) NLWinForms.MessageError(string.Format("{0}\r\n{1}", res, LastException), Text);
                 start = res == ZenteZaPatchResults.OK && ask("ending", Program.StartAfter);
             }
             if (start) StartApp();
             RemoveCfg();
+        }
+
+        /// <summary>
+        /// P2: najde novou verzi (NLTelmeVel.GetNews) a stahne jeji Url do appFolder; vraci stazeny patch nebo null.
+        /// Server: promenna prostredi ZENTEZA_SERVER_URL, jinak NLTelmeVel.GetTelmeVelURL.
+        /// </summary>
+        internal string FindNewVersion()
+        {
+            NLTelmeVel tv = new NLTelmeVel(Program.AppName, Program.Appp, Program.AppVersion, Program.AppKey, ZenteZaAppEditionType.Free, Program.AppLevel);
+            string server = Environment.GetEnvironmentVariable("ZENTEZA_SERVER_URL");
+            if (!string.IsNullOrEmpty(server)) tv.SetZenteZaServerUrl(server, false);
+            setStatus(text("zenteza_search_new_ver", NLTelmeVel.GetZenteZaVersion(Program.AppVersion), Program.AppName));
+            if (string.IsNullOrEmpty(tv.GetNews(Program.AppVersion, true, Program.Lang)) || string.IsNullOrEmpty(tv.LastNews_Url)) return null;
+
+            setStatus(text("zenteza_download_new_ver", NLTelmeVel.GetZenteZaVersion(tv.LastNews_UpdateVersion), tv.LastNews_Datum.ToShortDateString()));
+            string name = Path.GetFileName(new Uri(tv.LastNews_Url).AbsolutePath);
+            NLWebDownloadAsync download = new NLWebDownloadAsync();
+            bool end = false, ok = false;
+            download.OnTransferComplete += (s, e) => { ok = true; end = true; };
+            download.OnError += (s, e) => { LastException = s as string; end = true; };
+            if (download.StartAsyncDownload(tv.LastNews_Url, appFolder, name).Length > 0) return null;
+            while (!end)
+            {
+                progress.Value = Math.Max(0, Math.Min(100, (int)download.DownloadPercentComplete));
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            return ok ? NLTexts.PathCombine(appFolder, name) : null;
         }
 
         /// <summary>
