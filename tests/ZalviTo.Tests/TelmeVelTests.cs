@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -6,6 +8,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
+using SqlServerStandIn;
 using TelmeVelServer;
 using Xunit;
 using ZalviTo.TelmeVel;
@@ -18,6 +21,8 @@ namespace ZalviTo.Tests
         public const string App = "testapp", Pass = "apppass", Key = "123456789", Admin = "admin", AdminPass = "adminpass";
         public readonly string Data = Path.Combine(Path.GetTempPath(), "zalvito_telmevel_" + Guid.NewGuid().ToString("N"));
         public readonly TelmeVelStandIn Server;
+        public readonly TdsServer Sql;
+        public readonly string SqlConnection;
 
         public TelmeVelFixture()
         {
@@ -30,7 +35,10 @@ namespace ZalviTo.Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Server = new TelmeVelStandIn(port, Data);
+            Sql = new TdsServer(0, Path.Combine(Data, "sql"));
+            Sql.Start();
+            SqlConnection = "server=127.0.0.1," + Sql.Port + ";database=j9;user id=tester;password=secret;Connect Timeout=10";
+            Server = new TelmeVelStandIn(port, Data, SqlConnection);
             Server.Start();
             NLWebDownload.PingAddresses = "127.0.0.1";
             Client().SetZenteZaServerUrl(Server.Url, false);
@@ -48,6 +56,8 @@ namespace ZalviTo.Tests
         public void Dispose()
         {
             Server.Stop();
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
+            Sql.Stop();
             Directory.Delete(Data, true);
         }
     }
@@ -295,6 +305,22 @@ namespace ZalviTo.Tests
             NLArraySquare found = tv.DataStore_Find("j8", "ban");
             Assert.Equal(1, found.Rows);
             Assert.Equal("x", found.Get(1, 0));
+        }
+
+        [Fact]
+        public void J9_RemoteSelectRunsOnTheSqlServer()
+        {
+            using (SqlConnection c = new SqlConnection(fx.SqlConnection))
+            {
+                c.Open();
+                new SqlCommand("CREATE TABLE J9 ([Name] [nvarchar](50) NULL, [Qty] [int] NULL) INSERT J9 ([Name],[Qty]) VALUES ('pear', 3) INSERT J9 ([Name],[Qty]) VALUES ('fig', 1)", c).ExecuteNonQuery();
+            }
+            NLTelmeVel tv = fx.Client();
+            ArrayList rows = tv.GetRemoteSelect("SELECT [Name], [Qty] FROM J9 ORDER BY [Qty]", "c", TelmeVelFixture.Pass);
+            Assert.Equal(new[] { "fig|1", "pear|3" }, rows.Cast<ArrayList>().Select(r => r[0] + "|" + r[1]));
+            Assert.Null(tv.GetRemoteSelect("SELECT [Name] FROM J9", "c"));
+            Assert.Null(tv.GetRemoteSelect("DELETE J9", "c", TelmeVelFixture.Pass));
+            Assert.Null(tv.GetRemoteSelect("SELECT [Name] FROM Missing", "c", TelmeVelFixture.Pass));
         }
 
         [Fact]
