@@ -1,6 +1,7 @@
 // TelmeVelServer: what the TelmeVel stand-in keeps, in memory and in plain files of its data folder.
 // Read as they stand: apps.txt (name|password|appkey|admin login|admin password), news.txt
-// (app|appver|date|title|url|app_level|description), settings.txt (name=value) and the files served over GET.
+// (app|appver|date|title|url|app_level|description), settings.txt (name=value), langs.txt (app|id|title|image link)
+// and the files served over GET.
 // Written: users.txt, scores.txt, data.txt, appspaces.txt (tab-separated escaped fields), log.txt, mail/ (pickup folder).
 using System;
 using System.Collections.Generic;
@@ -71,6 +72,11 @@ namespace TelmeVelServer
         {
             return plain("news.txt", '|', 7).Where(f => f[0] == app && int.Parse(f[1]) > appVer && (level == 0 || f[5] == "0" || int.Parse(f[5]) == level))
                 .OrderByDescending(f => int.Parse(f[1])).FirstOrDefault();
+        }
+
+        public IEnumerable<string[]> Languages(string app)
+        {
+            return plain("langs.txt", '|', 4).Where(f => f[0] == app);
         }
 
         public string Setting(string app, string name)

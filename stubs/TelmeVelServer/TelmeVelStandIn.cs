@@ -1,5 +1,5 @@
-// TelmeVelServer: stand-in for the TelmeVel server (zenteza.aspx). HTTP on 127.0.0.1: GET answers the version probe or
-// serves a file of the data folder; POST takes NLTelmeVel's encrypted requests (NLCrypts CA24R11 + NLSimpleXml, as
+// TelmeVelServer: stand-in for the TelmeVel server (zenteza.aspx). HTTP on 127.0.0.1: GET answers the version probe, the
+// language list (online_zalvito.aspx?mode=lang) or serves a file of the data folder; POST takes NLTelmeVel's encrypted requests (NLCrypts CA24R11 + NLSimpleXml, as
 // ServerComm sends them) and answers every op from what Store keeps.
 using System;
 using System.Collections;
@@ -15,6 +15,7 @@ using System.Text;
 using System.Threading;
 using ZalviTo;
 using ZalviTo.TelmeVel;
+using ZalviTo.WebCommunication;
 
 namespace TelmeVelServer
 {
@@ -84,12 +85,27 @@ namespace TelmeVelServer
                 string path = Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).TrimStart('/');
                 string file = store.FilePath(path);
                 if (path.Length == 0 || path == "zenteza.aspx") body = Encoding.UTF8.GetBytes(VERSION);
+                else if (path == NLWebComm.DEFAULT_SCRIPT && ctx.Request.QueryString["mode"] == "lang") body = Encoding.UTF8.GetBytes(languages(ctx.Request.QueryString["appid"]));
                 else if (file != null) body = File.ReadAllBytes(file);
                 else { ctx.Response.StatusCode = 404; body = Encoding.UTF8.GetBytes("not found: " + path); }
             }
             ctx.Response.ContentLength64 = body.Length;
             ctx.Response.OutputStream.Write(body, 0, body.Length);
             ctx.Response.Close();
+        }
+
+        // NLLangs.LoadAvailableLanguages: an NLWebComm packet with the app's <lang id title image_link/> from langs.txt.
+        string languages(string appId)
+        {
+            NLSimpleXml x = new NLSimpleXml();
+            foreach (string[] l in store.Languages(appId))
+            {
+                x.AddElement("lang");
+                x.AddAttribute("id", l[1]);
+                x.AddAttribute("title", l[2]);
+                x.AddAttribute("image_link", l[3]);
+            }
+            return NLWebComm.CreateContent(NLWebPacket.CreateMe(NLWebContentStatus.OK, x.GetString()));
         }
 
         string answer(string text)

@@ -324,6 +324,15 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void J23_LanguagesComeFromTheServer()
+        {
+            File.WriteAllText(Path.Combine(fx.Data, "langs.txt"), "testapp|sk|Slovensky|sk.png\ntestapp|pl|Polski|\nother|de|Deutsch|\n");
+            ZalviTo.Languages.NLLangs langs = new ZalviTo.Languages.NLLangs(false);
+            Assert.Equal("", langs.LoadAvailableLanguages("testapp", fx.Server.Url));
+            Assert.Equal(new[] { "Slovensky", "Polski" }, langs.GetAvailableLanguages().Select(l => l.Title));
+        }
+
+        [Fact]
         public void WrongPasswordAndRefusedOpsFailWithTheServersReason()
         {
             NLTelmeVel tv = fx.Client();
