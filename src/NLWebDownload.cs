@@ -287,8 +287,9 @@ namespace ZalviTo
                 BinaryReader binaryStream = new BinaryReader(webResponse.GetResponseStream(), myEncoding);
 
 
-                int fileSize = (int)webResponse.ContentLength;
-                outBytes = binaryStream.ReadBytes(fileSize);
+                MemoryStream allBytes = new MemoryStream();
+                binaryStream.BaseStream.CopyTo(allBytes);
+                outBytes = allBytes.ToArray();
 
                 binaryStream.Close();
                 webResponse.Close();

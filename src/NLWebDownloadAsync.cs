@@ -271,6 +271,7 @@ namespace ZalviTo
           rs.response.Close();
           if (fsFile != null)
             fsFile.Close();
+          fsFile = null;
 
           if (this.OnTransferComplete != null)
             this.OnTransferComplete(this, EventArgs.Empty);

@@ -219,8 +219,7 @@ namespace ZalviTo.Ftp
         private void call_OnFtpSuccessfullyEnd(string result)
         {
             if (OnFtpSuccessfullyEnd == null) return;
-            // Here the sender is the result string, empty on success; a failed async transfer
-            // still raises this event after OnFtpFailed.
+            // Here the sender is the result string, empty on success.
             OnFtpSuccessfullyEnd(result, EventArgs.Empty);
         }
         private void call_OnFtpProgress(int percent)
@@ -346,7 +345,7 @@ namespace ZalviTo.Ftp
                 case "STOR"   : result = __uploadFile();   break;
                 case "RETR"  : result = __downloadFile(); break;
             }
-            call_OnFtpSuccessfullyEnd(result);
+            if (string.IsNullOrEmpty(result)) call_OnFtpSuccessfullyEnd(result);
         }
 
         private void startProgress()
