@@ -69,8 +69,6 @@ namespace ZalviTo
             if (string.IsNullOrEmpty(ip))
                 ip = string.Empty;
 
-            ip = ip.Replace(" ", "");
-
             if (!separator.HasValue)
             {
                 ip = NLTexts.MultipleReplace(ip, " ,-/", ";");

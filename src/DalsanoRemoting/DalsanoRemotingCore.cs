@@ -16,7 +16,7 @@ namespace ZalviTo.DalsanoRemoting
             if (method == null) return string.Empty;
             
                  String data = NLFiles.SaveXml(method, method.GetType());
-                 String strType = method.GetType().FullName;
+                 String strType = method.GetType().AssemblyQualifiedName;
                  data = NLCrypts.IntToAZ09(strType.Length).PadRight(MAX_TYPE_LEN, '_') + strType + data; // delka nazvu typu, nazev typu, data
                  data = NLConvs.StringTo64(data);
                  return data;

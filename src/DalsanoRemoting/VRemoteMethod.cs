@@ -189,6 +189,7 @@ namespace ZalviTo.DalsanoRemoting
     {
         public String Name;
         public Object Value;
+        [System.Xml.Serialization.XmlIgnore]
         public Type Type;
         public TypeByVal CallType;
 

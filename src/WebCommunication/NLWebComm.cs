@@ -353,12 +353,11 @@ namespace ZalviTo.WebCommunication {
 			string content = CreateContent(packet);
 			string downloadException = null;
 			string downloadedText = NLWebComm.HttpSend(url, content, out downloadException);
-			// The response header fills the packet, but Content is then overwritten with the text
-			// GetContent has already unpacked. HTTP and parse errors are not reported in the
-			// return value, which is always empty from here on.
-			NLWebComm.GetContent(ref downloadedText, out packet);
+			// The response header and status fill the packet, and Content is the text GetContent
+			// has unpacked with the packet's password. An HTTP error is the return value.
+			packet.Status = NLWebComm.GetContent(ref downloadedText, out packet, packet.Password);
 			packet.Content = downloadedText;
-			return string.Empty;
+			return downloadException;
 		}// Send
 
 		#endregion ----- static web server methods
