@@ -47,7 +47,7 @@ namespace ZalviTo
         /// <summary>
         /// Uzavre otevrene tagy...
         /// </summary>
-        private void closeTags()
+        private void closeTags(bool row = true, bool table = true)
         {
             if (this.open_col)
             {
@@ -55,13 +55,13 @@ namespace ZalviTo
                 this.open_col = false;
             }
 
-            if (this.open_row)
+            if (row && this.open_row)
             {
                 strb.Append("</tr>");
                 this.open_row = false;
             }
 
-            if (open_table)
+            if (table && open_table)
             {
                 strb.Append("</table>");
                 this.open_table = false;
@@ -104,7 +104,7 @@ namespace ZalviTo
 
         public bool AddRow(int setHeight = 0 )
         {
-            closeTags();
+            closeTags(true, false);
 
             strb.Append("<tr");
 
@@ -120,7 +120,7 @@ namespace ZalviTo
         public bool AddCol(int setCols = 0, int setWidthPerc = 0, int setWidthPix = 0, string setClass = null,
             string setStyle = null)
         {
-            closeTags();
+            closeTags(false, false);
 
             strb.Append("<td");
 

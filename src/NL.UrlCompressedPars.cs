@@ -262,7 +262,7 @@ namespace ZalviTo
             // obecny pripad...
             parName += "=";
 
-            string val = string.Empty;
+            string val = defaultValue;
             for (int x = 1; x < _values.Length; x++)
             {
                 if (_values[x].ToLower().StartsWith(parName))
@@ -283,7 +283,7 @@ namespace ZalviTo
         /// <param name="defaultValue">Vychozi prazdna hodnota</param>
         public int GetValueInt(string parName, int defaultValue = 0)
         {
-            return NLConvs.PInt(GetValue(parName), 0);
+            return NLConvs.PInt(GetValue(parName), defaultValue);
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace ZalviTo
                     HttpContext.Current.User = new GenericPrincipal(id,null);
 
                     // pokud do kazde stranky se predava cookie, ktera je ale starsi nez System.DateTime.Now.DateDiff...
-                    if ((ticket.Expiration - System.DateTime.Now).Minutes  <= ExpireRenew )
+                    if ((ticket.Expiration - System.DateTime.Now).TotalMinutes  <= ExpireRenew )
                         MakeAuth(cookieName, id.Name, id.RawData);
                 }
             }

@@ -308,7 +308,7 @@ namespace ZalviTo
                 // a missing file.
                 html = NLFiles.LoadTextFile(path, null, "Windows-1250");
                 if (html != string.Empty && UseCache)
-                    saveCache(MyKey(fileName, ""), html);
+                    saveCache(MyKey(path, ""), html);
             }
 
             // ****** vypust, neni to ani v cachi, ani se tam nepovedlo najit ...

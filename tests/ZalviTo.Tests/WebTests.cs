@@ -1,4 +1,7 @@
 using System;
+using System.Drawing;
+using System.IO;
+using System.Net;
 using Xunit;
 using ZalviTo;
 using ZalviTo.DalsanoRemoting;
@@ -26,6 +29,15 @@ namespace ZalviTo.Tests
     {
         readonly AspNetHost host;
         public WebTests(AspNetHost host) { this.host = host; }
+
+        /// <summary>GET a host page; cookies (may be null) carry the session and login.</summary>
+        string Page(string query, CookieContainer cookies = null, Func<HttpWebResponse, string> read = null)
+        {
+            var req = (HttpWebRequest)WebRequest.Create(host.Url + "helpers.aspx?" + query);
+            req.CookieContainer = cookies ?? new CookieContainer();
+            using (var res = (HttpWebResponse)req.GetResponse())
+                return read != null ? read(res) : new StreamReader(res.GetResponseStream()).ReadToEnd().TrimEnd();
+        }
 
         [Fact]
         public void J27_PacketGoesToThePageAndBack()
@@ -67,6 +79,60 @@ namespace ZalviTo.Tests
             method.AddPar("a", 1);
             VRemoteMethod back = new DalsanoRemotingClient(host.Url, script).CallMethod(method, "Add");
             Assert.Equal(answered, back != null && Equals(back.Result, 1));
+        }
+
+        [Fact]
+        public void J31_HelpersWorkInsideARequest()
+        {
+            Assert.Equal("a_b|d|3|7|True|1,2|1; _drop_ table x|<script type=\"text/javascript\"> var a = 5; </script>",
+                Page("case=url&s=a'b&n=3&b=true&l=1;2"));
+            Assert.StartsWith("d|d|7|7|", Page("case=redirect"));
+            Assert.Equal("v1", Page("case=cache&v=v1"));
+            Assert.Equal("v1", Page("case=cache"));
+            Assert.Equal("<table padding='0' spacing='0' border='0'><tr><td>a</td><td>b</td></tr><tr><td>c", Page("case=table"));
+            Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
+            Assert.Equal("True|True|False|False|True", Page("case=errs"));
+            Assert.Equal("12|5|True|12", Page("case=config"));
+        }
+
+        [Fact]
+        public void J31_FileLoadersCacheTheRegionUntilCleared()
+        {
+            string file = Path.Combine(host.Root, "regions.html");
+            File.WriteAllText(file, "<html>#REGION[head]h#ENDREGION #REGION[body]one<!-- note -->#ENDREGION</html>");
+            Assert.Equal("one|one", Page("case=files&clear=1"));
+            File.WriteAllText(file, "<html>#REGION[body]two#ENDREGION</html>");
+            Assert.Equal("one|one", Page("case=files"));
+            Assert.Equal("two|two", Page("case=files&clear=1&cache=reset"));
+            Assert.Contains("'nosuch'", Page("case=noregion"));
+        }
+
+        [Theory]
+        [InlineData(65, false)]
+        [InlineData(5, true)]
+        public void J31_LoginCookieGivesTheIdentityAndIsRenewedNearItsEnd(int minutes, bool renewed)
+        {
+            var cookies = new CookieContainer();
+            Assert.Equal("False", Page("case=whoami", cookies));
+            Assert.Equal("in", Page("case=login&minutes=" + minutes, cookies));
+            string setCookie = null;
+            Assert.Equal("jan|7|data", Page("case=whoami", cookies, res => { setCookie = res.Headers["Set-Cookie"] ?? ""; return new StreamReader(res.GetResponseStream()).ReadToEnd().TrimEnd(); }));
+            Assert.Equal(renewed, setCookie.Contains("zl="));
+        }
+
+        [Fact]
+        public void J31_CaptchaChecksTheAnswerKeptInTheSession()
+        {
+            var cookies = new CookieContainer();
+            Assert.Equal("False", Page("case=captcha&step=check&answer=0", cookies));
+            string[] sum = Page("case=captcha&step=new", cookies).Split('+');
+            int answer = int.Parse(sum[0].Trim()) + int.Parse(sum[1].Trim());
+            Assert.Equal("200x50", Page("case=captcha&step=image", cookies, res =>
+            {
+                using (var img = Image.FromStream(res.GetResponseStream())) return img.Width + "x" + img.Height;
+            }));
+            Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
+            Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
         }
     }
 }

@@ -61,7 +61,7 @@ namespace ZalviTo.Tests
             var res = ctx.Response;
             res.StatusCode = status;
             for (int i = 0; i + 1 < outHeaders.Length; i += 2)
-                if (outHeaders[i] != "Content-Length" && outHeaders[i] != "Transfer-Encoding") res.AddHeader(outHeaders[i], outHeaders[i + 1]);
+                if (outHeaders[i] != "Content-Length" && outHeaders[i] != "Transfer-Encoding") res.AppendHeader(outHeaders[i], outHeaders[i + 1]);
             res.OutputStream.Write(reply, 0, reply.Length);
             res.Close();
         }
