@@ -5,6 +5,7 @@ using System.Net;
 using Xunit;
 using ZalviTo;
 using ZalviTo.DalsanoRemoting;
+using ZalviTo.Support.Britetix.ArxTextsOnline;
 using ZalviTo.WebCommunication;
 
 namespace ZalviTo.Tests
@@ -133,6 +134,16 @@ namespace ZalviTo.Tests
             }));
             Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
             Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
+        }
+
+        [Fact]
+        public void J28_ClientSeesAReachableServerAsReadyAndAnUnreachableOneAsNot()
+        {
+            var arx = new ArxTextsOnline();
+            arx.CreateClientInstance("app", host.Url);
+            Assert.Equal("", arx.CLIENT_TestServerReady());
+            arx.CLIENT_SetUsedUrl("http://127.0.0.1:" + LoopbackServer.FreePort() + "/");
+            Assert.StartsWith("SERVER IS NOT READY: ", arx.CLIENT_TestServerReady());
         }
     }
 }

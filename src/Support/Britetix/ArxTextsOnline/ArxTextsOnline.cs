@@ -78,11 +78,11 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
           ZalviTo.WebCommunication.NLWebPacket.CreateMe(ZalviTo.WebCommunication.NLWebContentStatus.REQ, null,
             this.my_appname, mode, operace, null);
         packet.Content = content;
-        ZalviTo.WebCommunication.NLWebComm.Send(ref packet, this.my_url, "online_zalvito.aspx");
+        string error = ZalviTo.WebCommunication.NLWebComm.Send(ref packet, this.my_url, "online_zalvito.aspx");
 
         // -> it checks also the url
         this.my_url = ZalviTo.WebCommunication.NLWebComm.GetUsedUrl;
-        return packet.Content;
+        return string.IsNullOrEmpty(error) ? packet.Content : error;
       }
 
       string make_app, make_mode, make_oper, make_content;
