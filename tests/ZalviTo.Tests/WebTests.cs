@@ -145,5 +145,36 @@ namespace ZalviTo.Tests
             arx.CLIENT_SetUsedUrl("http://127.0.0.1:" + LoopbackServer.FreePort() + "/");
             Assert.StartsWith("SERVER IS NOT READY: ", arx.CLIENT_TestServerReady());
         }
+
+        VRemoteMethod CallArx(string method, params object[] parsAndValues)
+        {
+            var m = new ArxTextRemote();
+            for (int i = 0; i < parsAndValues.Length; i += 2) m.AddPar((string)parsAndValues[i], parsAndValues[i + 1]);
+            return new DalsanoRemotingClient(host.Url, "arxremote.aspx").CallMethod(m, method);
+        }
+
+        [Fact]
+        public void J28_TextsInstalledSavedAndReadThroughTheServer()
+        {
+            string db = Path.Combine(host.Root, "arxdb.txt");
+            using (var sql = new SqlServerFixture())
+            try
+            {
+                File.WriteAllText(db, sql.ConnectionString);
+                var arx = new ArxTextsOnline();
+                arx.CreateClientInstance("app", host.Url);
+                Assert.Equal("", arx.CLIENT_InstallArxTextsDb());
+
+                var list = new RemoteArxTextList { new RemoteArxTextItem { Index = 1, Id = "hello", Lang = "cz", Text = "Ahoj", Cfg = "c" } };
+                VRemoteMethod saved = CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7);
+                Assert.Equal("", saved.Result);
+                list[0].Text = "Nazdar";
+                Assert.Equal("", CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7).Result);
+
+                var texts = (RemoteArxTextList)CallArx("GetArxTexts", "langName", "cz").Result;
+                Assert.Equal(new[] { "hello Nazdar c 2 jan" }, texts.ConvertAll(t => string.Join(" ", t.Id, t.Text, t.Cfg, t.TextVersion, t.User)));
+            }
+            finally { File.Delete(db); }
+        }
     }
 }

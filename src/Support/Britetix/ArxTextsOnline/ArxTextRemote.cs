@@ -13,6 +13,7 @@ using ZalviTo.DalsanoRemoting;
 namespace ZalviTo.Support.Britetix.ArxTextsOnline
 {
 	[Serializable]
+	[System.Xml.Serialization.XmlInclude(typeof(RemoteArxTextList))]
 	public class ArxTextRemote : VRemoteMethod
 	{
 		public static string ConnectionString = string.Empty;

@@ -37,6 +37,7 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
         if (string.IsNullOrEmpty(conn_string_db))
           conn_string_db = "server=.\\SqlExpress;database=db591;Integrated Security=true;";
         this.my_conn_string = conn_string_db;
+        ArxTextRemote.ConnectionString = conn_string_db;
         ZalviTo.SQL.NLSqlEntityEngine.SetConnectionString(conn_string_db);
       }
 
@@ -181,6 +182,8 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
           ntb.AddColumn("Lang", ZalviTo.SQL.DataSqlTypes.NVarChar, 5, true, false, 1, 1, null);
           ntb.AddColumn("Text", ZalviTo.SQL.DataSqlTypes.NText, 0, true, false, 1, 1, null);
           ntb.AddColumn("Info", ZalviTo.SQL.DataSqlTypes.NVarChar, 200, true, false, 1, 1, null);
+          ntb.AddColumn("Cfg", ZalviTo.SQL.DataSqlTypes.NVarChar, 200, true, false, 1, 1, null);
+          ntb.AddColumn("Version", ZalviTo.SQL.DataSqlTypes.Int, 0, false, false, 1, 1, 0);
           ntb.AddColumn("TextStatus", ZalviTo.SQL.DataSqlTypes.TinyInt, 0, false, false, 1, 1, 0);
           ntb.AddColumn("UserId", ZalviTo.SQL.DataSqlTypes.Int, 0, false, false, 1, 1, 0);
           ntb.AddColumn("UserName", ZalviTo.SQL.DataSqlTypes.NVarChar, 30, true, false, 1, 1, null);
@@ -201,6 +204,7 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
           ntb.AddColumn("Lang", ZalviTo.SQL.DataSqlTypes.NVarChar, 5, true, false, 1, 1, null);
           ntb.AddColumn("OldText", ZalviTo.SQL.DataSqlTypes.NText, 0, true, false, 1, 1, null);
           ntb.AddColumn("OldTextStatus", ZalviTo.SQL.DataSqlTypes.TinyInt, 0, false, false, 1, 1, 0);
+          ntb.AddColumn("Version", ZalviTo.SQL.DataSqlTypes.Int, 0, false, false, 1, 1, 0);
           sbErr.Append(NLTexts.StringFormatAdd("/ ERR#228: {0}", ntb.CreateTableFinalize(true)));
         }
         return sbErr.ToString();
