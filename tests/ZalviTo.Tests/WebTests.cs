@@ -166,8 +166,7 @@ namespace ZalviTo.Tests
                 Assert.Equal("", arx.CLIENT_InstallArxTextsDb());
 
                 var list = new RemoteArxTextList { new RemoteArxTextItem { Index = 1, Id = "hello", Lang = "cz", Text = "Ahoj", Cfg = "c" } };
-                VRemoteMethod saved = CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7);
-                Assert.Equal("", saved.Result);
+                Assert.Equal("", CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7).Result);
                 list[0].Text = "Nazdar";
                 Assert.Equal("", CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7).Result);
 
