@@ -634,18 +634,17 @@ namespace ZalviTo.WindowsForms
             this.p_dest = pan_dest;
             this.show_page = show_page;
 
-            if (tc_source != null)
+            if (tc_source != null && pan_dest_autosize)
             {
                 foreach (TabPage tp in tc_source.TabPages)
                 {
                     if (tp == null || tp.Controls.Count == 0) continue;
                     // Only the first control of each tab is used for sizing. The destination panel
-                    // grows to that size, but it is resized to the last oversized page, not the
-                    // largest one.
+                    // grows until every page fits.
                     Size actSize = tp.Controls[0].Size;
                     if (actSize.Width > p_dest.Width || actSize.Height > p_dest.Height)
                     {
-                        p_dest.Size = actSize;
+                        p_dest.Size = new Size(Math.Max(actSize.Width, p_dest.Width), Math.Max(actSize.Height, p_dest.Height));
                     }
                 }
             }
@@ -964,7 +963,7 @@ namespace ZalviTo.WindowsForms
         private void rtb_TextChanged(object sender, EventArgs e)
         {
             // This only marks the row-start cache as stale. It is skipped while this class edits
-            // the text itself, because those edits manage the cache directly.
+            // the text itself, because those edits mark it directly.
             if (__blockEvent_rtb_TextChanged) return;
 
             text_is_changed = true;
@@ -1078,9 +1077,9 @@ namespace ZalviTo.WindowsForms
                     result.AppendLine(row);
                 }
             }
-            // TextChanged is suppressed here, so the row-start cache is not marked stale by this
-            // write.
+            // TextChanged is suppressed here, so the row-start cache is marked stale directly.
             rtb.Text = result.ToString();
+            text_is_changed = true;
 
             __blockEvent_rtb_TextChanged = false;
 
@@ -1102,6 +1101,7 @@ namespace ZalviTo.WindowsForms
                 result.Append(text);
             }
             rtb.Text = result.ToString();
+            text_is_changed = true;
             __blockEvent_rtb_TextChanged = false;
         }
 
@@ -1144,9 +1144,7 @@ namespace ZalviTo.WindowsForms
             string line = rtb.Text;
             int start = 0;
             int find = 0;
-            // Line 0 starts at 0. Each later entry stores the position of the "\n" itself, not the
-            // one after it, so later lines start at that newline. For example, "ab\ncd" gives
-            // entries 0 and 2.
+            // Line 0 starts at 0, each later line just after its "\n"; "ab\ncd" gives 0 and 3.
             startRows.Add(0);
 
             while (true)
@@ -1154,7 +1152,7 @@ namespace ZalviTo.WindowsForms
                 find = line.IndexOf('\n', start);
                 if (find == -1) break;
                 start = find + 1;
-                startRows.Add(find);
+                startRows.Add(start);
             }
             // The cache is marked fresh again; SetRow rebuilds it only after a TextChanged that
             // was not suppressed.

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 using ZalviTo;
@@ -11,11 +12,11 @@ using ZalviTo.TelmeVel;
 namespace Britetix.TelmeVel.ZenteZaClient
 {
     /// <summary>
-    /// hlavni okno: titulky, obrazky a barvy ze zenteza.cfg, aplikuje patch (P3) a znovu spusti aplikaci (P4)
+    /// main window: titles, images and colours from zenteza.cfg; applies the patch (P3) and restarts the application (P4)
     /// </summary>
     internal class ZenteZaForm : Form
     {
-        /// <summary> nastavuji jen testy: kazda otazka je zodpovezena "ano" bez dialogu </summary>
+        /// <summary> set only by tests: every question is answered "yes" without a dialog </summary>
         internal static bool AnswerYes;
         internal static int WaitMotherMs = 10000;
 
@@ -34,6 +35,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
             Text = ZENTEZA_MY_APP.MyVersion;
             ClientSize = new Size(560, 230);
             FormBorderStyle = FormBorderStyle.FixedDialog;
+            ControlBox = false;
             StartPosition = FormStartPosition.CenterScreen;
             BackgroundImage = NLDraw.ImageFromBytes(cfg.ImageBackground);
 
@@ -64,7 +66,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// prubeh aktualizace: P2 (bez /patch hleda a stahne novou verzi), P3 (patch), pak P4 (restart aplikace)
+        /// the update: P2 (with no /patch, finds and downloads the new version), P3 (patch), then P4 (restart the application)
         /// </summary>
         internal void RunUpdate()
         {
@@ -87,8 +89,8 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// P2: najde novou verzi (NLTelmeVel.GetNews) a stahne jeji Url do appFolder; vraci stazeny patch nebo null.
-        /// Server: promenna prostredi ZENTEZA_SERVER_URL, jinak NLTelmeVel.GetTelmeVelURL.
+        /// P2: finds the new version (NLTelmeVel.GetNews) and downloads its Url into appFolder; returns the downloaded patch or null.
+        /// Server: the environment variable ZENTEZA_SERVER_URL, else NLTelmeVel.GetTelmeVelURL.
         /// </summary>
         internal string FindNewVersion()
         {
@@ -109,13 +111,13 @@ namespace Britetix.TelmeVel.ZenteZaClient
             {
                 progress.Value = Math.Max(0, Math.Min(100, (int)download.DownloadPercentComplete));
                 Application.DoEvents();
-                System.Threading.Thread.Sleep(50);
+                Thread.Sleep(50);
             }
             return ok ? NLTexts.PathCombine(appFolder, name) : null;
         }
 
         /// <summary>
-        /// ceka na konec aplikace /mpid, pokud porad bezi, zepta se (killing_apps_*) a ukonci ji
+        /// waits for the application /mpid to end; if it still runs, asks (killing_apps_*) and ends it
         /// </summary>
         internal void EndMotherProcess(int waitMs)
         {
@@ -123,7 +125,13 @@ namespace Britetix.TelmeVel.ZenteZaClient
             Process p;
             try { p = Process.GetProcessById(Program.MotherPid); }
             catch (ArgumentException) { return; }
-            if (!p.WaitForExit(waitMs) && ask("killing_apps"))
+            // polled: under Mono WaitForExit(ms) returns at once for a process that is not our child
+            for (int ms = 0; ms < waitMs && !p.HasExited; ms += 100)
+            {
+                Thread.Sleep(100);
+                Application.DoEvents();
+            }
+            if (!p.HasExited && ask("killing_apps"))
             {
                 p.Kill();
                 p.WaitForExit(waitMs);
@@ -131,7 +139,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// otestuje a aplikuje patch do slozky aplikace, ukaze vysledek
+        /// tests and applies the patch to the application's folder, shows the result
         /// </summary>
         internal ZenteZaPatchResults ApplyPatch(string patch)
         {
@@ -151,7 +159,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// spusti /startafter ze slozky aplikace
+        /// starts /startafter from the application's folder
         /// </summary>
         internal bool StartApp()
         {
@@ -181,7 +189,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         private void setStatus(string status)
         {
             labStatus.Text = status;
-            Refresh();
+            Application.DoEvents();
         }
 
         internal static string text(string name, params object[] pars)
