@@ -1,0 +1,179 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Net;
+using Xunit;
+using ZalviTo;
+using ZalviTo.DalsanoRemoting;
+using ZalviTo.Support.Britetix.ArxTextsOnline;
+using ZalviTo.WebCommunication;
+
+namespace ZalviTo.Tests
+{
+    [CollectionDefinition("web")]
+    public class WebCollection : ICollectionFixture<AspNetHost> { }
+
+    /// <summary>The remote method of J26; the page finds it in the host's bin/ZalviTo.Tests.dll.</summary>
+    public class AddNumbers : VRemoteMethod
+    {
+        public override VRemoteMethod MethodOnServer(string methodName)
+        {
+            if (methodName != "Add") { Message = GetErrorUnknownMethod(methodName); return this; }
+            Result = GetPar_Int("a") + GetPar_Int("b");
+            AddPar("text", "sum " + Result, typeof(string), TypeByVal.Out);
+            return this;
+        }
+    }
+
+    [Collection("web")]
+    public class WebTests
+    {
+        readonly AspNetHost host;
+        public WebTests(AspNetHost host) { this.host = host; }
+
+        /// <summary>GET a host page; cookies (may be null) carry the session and login.</summary>
+        string Page(string query, CookieContainer cookies = null, Func<HttpWebResponse, string> read = null)
+        {
+            var req = (HttpWebRequest)WebRequest.Create(host.Url + "helpers.aspx?" + query);
+            req.CookieContainer = cookies ?? new CookieContainer();
+            using (var res = (HttpWebResponse)req.GetResponse())
+                return read != null ? read(res) : new StreamReader(res.GetResponseStream()).ReadToEnd().TrimEnd();
+        }
+
+        [Fact]
+        public void J27_PacketGoesToThePageAndBack()
+        {
+            NLWebPacket packet = NLWebPacket.CreateMe(NLWebContentStatus.REQ, "ahoj světe", "app", "mode", "op", "pagepw");
+            Assert.Equal("", NLWebComm.Send(ref packet, host.Url, "webcomm.aspx"));
+            Assert.Equal(NLWebContentStatus.OK, packet.Status);
+            Assert.Equal("REQ app/mode/op: ahoj světe", packet.Content);
+        }
+
+        [Fact]
+        public void J27_SendReportsAServerThatIsDown()
+        {
+            NLWebPacket packet = NLWebPacket.CreateMe(NLWebContentStatus.REQ, "x", "pagepw");
+            Assert.NotEqual("", NLWebComm.Send(ref packet, "http://127.0.0.1:" + LoopbackServer.FreePort() + "/", "webcomm.aspx"));
+        }
+
+        [Fact]
+        public void J26_RemoteMethodRunsOnThePage()
+        {
+            var method = new AddNumbers();
+            method.AddPar("a", 2, typeof(int));
+            method.AddPar("b", 40);
+            VRemoteMethod back = new DalsanoRemotingClient(host.Url, "remoting.aspx").CallMethod(method, "Add");
+            Assert.Null(back.ExceptionMessage);
+            Assert.Equal(42, back.Result);
+            Assert.Equal("sum 42", back.GetPar("text"));
+            Assert.False(back.Parameters.ExistsParameter("a"));
+        }
+
+        [Theory]
+        [InlineData("remoting.aspx?allow=127.0.0.1", true)]
+        [InlineData("remoting.aspx?allow=10.0.0.1%20127.0.0.1", true)]
+        [InlineData("remoting.aspx?allow=10.0.0.1", false)]
+        [InlineData("remoting.aspx?deny=127.0.0.1", false)]
+        public void J26_AllowAndDenyListsDecide(string script, bool answered)
+        {
+            var method = new AddNumbers();
+            method.AddPar("a", 1);
+            VRemoteMethod back = new DalsanoRemotingClient(host.Url, script).CallMethod(method, "Add");
+            Assert.Equal(answered, back != null && Equals(back.Result, 1));
+        }
+
+        [Fact]
+        public void J31_HelpersWorkInsideARequest()
+        {
+            Assert.Equal("a_b|d|3|7|True|1,2|1; _drop_ table x|<script type=\"text/javascript\"> var a = 5; </script>",
+                Page("case=url&s=a'b&n=3&b=true&l=1;2"));
+            Assert.StartsWith("d|d|7|7|", Page("case=redirect"));
+            Assert.Equal("v1", Page("case=cache&v=v1"));
+            Assert.Equal("v1", Page("case=cache"));
+            Assert.Equal("<table padding='0' spacing='0' border='0'><tr><td>a</td><td>b</td></tr><tr><td>c", Page("case=table"));
+            Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
+            Assert.Equal("True|True|False|False|True", Page("case=errs"));
+            Assert.Equal("12|5|True|12", Page("case=config"));
+        }
+
+        [Fact]
+        public void J31_FileLoadersCacheTheRegionUntilCleared()
+        {
+            string file = Path.Combine(host.Root, "regions.html");
+            File.WriteAllText(file, "<html>#REGION[head]h#ENDREGION #REGION[body]one<!-- note -->#ENDREGION</html>");
+            Assert.Equal("one|one", Page("case=files&clear=1"));
+            File.WriteAllText(file, "<html>#REGION[body]two#ENDREGION</html>");
+            Assert.Equal("one|one", Page("case=files"));
+            Assert.Equal("two|two", Page("case=files&clear=1&cache=reset"));
+            Assert.Contains("'nosuch'", Page("case=noregion"));
+        }
+
+        [Theory]
+        [InlineData(65, false)]
+        [InlineData(5, true)]
+        public void J31_LoginCookieGivesTheIdentityAndIsRenewedNearItsEnd(int minutes, bool renewed)
+        {
+            var cookies = new CookieContainer();
+            Assert.Equal("False", Page("case=whoami", cookies));
+            Assert.Equal("in", Page("case=login&minutes=" + minutes, cookies));
+            string setCookie = null;
+            Assert.Equal("jan|7|data", Page("case=whoami", cookies, res => { setCookie = res.Headers["Set-Cookie"] ?? ""; return new StreamReader(res.GetResponseStream()).ReadToEnd().TrimEnd(); }));
+            Assert.Equal(renewed, setCookie.Contains("zl="));
+        }
+
+        [Fact]
+        public void J31_CaptchaChecksTheAnswerKeptInTheSession()
+        {
+            var cookies = new CookieContainer();
+            Assert.Equal("False", Page("case=captcha&step=check&answer=0", cookies));
+            string[] sum = Page("case=captcha&step=new", cookies).Split('+');
+            int answer = int.Parse(sum[0].Trim()) + int.Parse(sum[1].Trim());
+            Assert.Equal("200x50", Page("case=captcha&step=image", cookies, res =>
+            {
+                using (var img = Image.FromStream(res.GetResponseStream())) return img.Width + "x" + img.Height;
+            }));
+            Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
+            Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
+        }
+
+        [Fact]
+        public void J28_ClientSeesAReachableServerAsReadyAndAnUnreachableOneAsNot()
+        {
+            var arx = new ArxTextsOnline();
+            arx.CreateClientInstance("app", host.Url);
+            Assert.Equal("", arx.CLIENT_TestServerReady());
+            arx.CLIENT_SetUsedUrl("http://127.0.0.1:" + LoopbackServer.FreePort() + "/");
+            Assert.StartsWith("SERVER IS NOT READY: ", arx.CLIENT_TestServerReady());
+        }
+
+        VRemoteMethod CallArx(string method, params object[] parsAndValues)
+        {
+            var m = new ArxTextRemote();
+            for (int i = 0; i < parsAndValues.Length; i += 2) m.AddPar((string)parsAndValues[i], parsAndValues[i + 1]);
+            return new DalsanoRemotingClient(host.Url, "arxremote.aspx").CallMethod(m, method);
+        }
+
+        [Fact]
+        public void J28_TextsInstalledSavedAndReadThroughTheServer()
+        {
+            string db = Path.Combine(host.Root, "arxdb.txt");
+            using (var sql = new SqlServerFixture())
+            try
+            {
+                File.WriteAllText(db, sql.ConnectionString);
+                var arx = new ArxTextsOnline();
+                arx.CreateClientInstance("app", host.Url);
+                Assert.Equal("", arx.CLIENT_InstallArxTextsDb());
+
+                var list = new RemoteArxTextList { new RemoteArxTextItem { Index = 1, Id = "hello", Lang = "cz", Text = "Ahoj", Cfg = "c" } };
+                Assert.Equal("", CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7).Result);
+                list[0].Text = "Nazdar";
+                Assert.Equal("", CallArx("SaveArxTexts", "langName", "cz", "list", list, "userLogin", "jan", "userId", 7).Result);
+
+                var texts = (RemoteArxTextList)CallArx("GetArxTexts", "langName", "cz").Result;
+                Assert.Equal(new[] { "hello Nazdar c 2 jan" }, texts.ConvertAll(t => string.Join(" ", t.Id, t.Text, t.Cfg, t.TextVersion, t.User)));
+            }
+            finally { File.Delete(db); }
+        }
+    }
+}
