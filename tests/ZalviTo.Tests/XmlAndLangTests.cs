@@ -1,5 +1,8 @@
 using System;
 using System.Collections;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml;
 using Xunit;
 using ZalviTo;
@@ -132,6 +135,33 @@ namespace ZalviTo.Tests
             Assert.Throws<Exception>(() => langs.AddLanguage("toolong", "Long"));
             Assert.Equal(1, langs.GetAvailableLanguages().GetLanguageIndex("es-mx"));
             Assert.Equal("Español", langs.GetLanguageByTitle("ESPAÑOL").Title);
+        }
+    }
+
+    // J23's download of the language list, on the TelmeVel stand-in of TelmeVelTests.cs.
+    [Collection("TelmeVel")]
+    public class LangServerTests
+    {
+        readonly TelmeVelFixture fx;
+        public LangServerTests(TelmeVelFixture fx) { this.fx = fx; }
+
+        [Fact]
+        public void TheServersListReplacesTheLanguagesOnlyWhenItComes()
+        {
+            File.WriteAllText(Path.Combine(fx.Data, "langs.txt"), "testapp|sk|Slovensky|sk.png\ntestapp|en|English|\n");
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string nowhere = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/zenteza.aspx";
+            probe.Stop();
+
+            var langs = new NLLangs(true);
+            Assert.NotEqual("", langs.LoadAvailableLanguages("testapp", nowhere));
+            Assert.Equal(4, langs.GetAvailableLanguages().Count);
+
+            Assert.Equal("", langs.LoadAvailableLanguages("testapp", fx.Server.Url));
+            Assert.Equal("sk.png", langs.GetLanguageByName("sk").ImagePath);
+            Assert.Equal(1, langs.GetLanguageByName("en").Index);
+            Assert.Equal("Ahoj", langs.GetLangText("sk", "[en]Hi[sk]Ahoj[/]"));
         }
     }
 }
