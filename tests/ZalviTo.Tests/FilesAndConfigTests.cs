@@ -212,6 +212,9 @@ namespace ZalviTo.Tests
             Assert.Equal("x", new NLRegs().LoadReg(name));
             string path = (string)typeof(NLRegs).GetField("regApp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(reg);
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(path);
+            string company = path.Substring(0, path.LastIndexOf('\\'));
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(company))
+                if (key.SubKeyCount == 0 && key.ValueCount == 0) Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(company);
         }
     }
 }
