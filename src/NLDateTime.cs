@@ -49,8 +49,8 @@ namespace ZalviTo
 
 		private static void initDefaults()
 		{
-			// Built-in names are loaded lazily on first use. A language added earlier with
-			// AddLangDays leaves the lists non-null, so the built-in days are then skipped.
+			// Built-in names are loaded lazily on first use, the first AddLangDays or AddLangMonths
+			// included, so added languages come on top of them.
 			if( days_names == null || days_short_names == null )
 			{
 				days_names = new NLListNames();
@@ -68,8 +68,7 @@ namespace ZalviTo
 			// months
 			if( months_names == null )
 			{
-				// Names added through AddLangMonths are kept; the built-in ones are then set over
-				// them.
+				months_names = new NLListNames();
 				string monthss = "Leden;Únor;Březen;Duben;Květen;Červen;Červenec;Srpen;Září;Říjen;Listopad;Prosinec";
 				AddLangMonths( "cz", monthss, ';' );
 				AddLangMonths( "cs", monthss, ';' );
@@ -93,6 +92,7 @@ namespace ZalviTo
 		{
 			if( string.IsNullOrEmpty( lang ) || string.IsNullOrEmpty( daysNames ) )
 				return false;
+			initDefaults();
 			string[] days = daysNames.Split( separator );
 			// A wrong count is reported but the names are still stored; the getters later return
 			// empty for lists that do not have exactly 7 or 12 entries.
@@ -134,6 +134,7 @@ namespace ZalviTo
 		{
 			if( string.IsNullOrEmpty( lang ) || string.IsNullOrEmpty( monthsNames ) )
 				return false;
+			initDefaults();
 			string[] labels = monthsNames.Split( separator );
 			if( labels.Length != 12 )
 				NLExcepts.ZalvitoException( "NLDateTime", "AddLangMonths#127", string.Format( "Bad number of months: {0} / {1}", labels.Length, 12 ), null );

@@ -143,6 +143,30 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void AddedDayAndMonthNamesKeepTheBuiltInOnes()
+        {
+            // The built-in names load on first use: a domain of its own, where nothing has used them yet.
+            AppDomain domain = AppDomain.CreateDomain("dates", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(AddSlovakThenReadOthers);
+                Assert.Equal("Monday|Leden|Utorok|Február", domain.GetData("titles"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void AddSlovakThenReadOthers()
+        {
+            NLDateTime.AddLangDays("sk", "Pondelok;Utorok;Streda;Štvrtok;Piatok;Sobota;Nedeľa", "Po;Ut;St;Št;Pi;So;Ne");
+            NLDateTime.AddLangMonths("sk", "Január;Február;Marec;Apríl;Máj;Jún;Júl;August;September;Október;November;December");
+            AppDomain.CurrentDomain.SetData("titles", string.Join("|", NLDateTime.GetDayTitle(new DateTime(2024, 1, 1), false, "en"),
+                NLDateTime.GetMonthTitle(1, "cz"), NLDateTime.GetDayTitle(new DateTime(2024, 1, 2), false, "sk"), NLDateTime.GetMonthTitle(2, "sk")));
+        }
+
+        [Fact]
         public void DatesGiveMonthLengthsAndNames()
         {
             Assert.Equal(29, NLDateTime.GetDaysOfMonth(2024, 2));
