@@ -1237,7 +1237,7 @@ namespace ZalviTo
    // overeni , zda se nejaka hodnota zmenila, jinak vracime puvodni url
    if ( newUrl.Length == 0 )
    {
-    return baseUrl;
+    return UrlAddAnchor( baseUrl, anchor, false );
    }
 
    if ( newUrl.StartsWith( "&" ) )

@@ -37,6 +37,8 @@ namespace ZalviTo.Tests
         [Theory]
         [InlineData("http://localhost/p?id=1&idx=2", "id", "http://localhost/p?idx=2")]     // whole names only
         [InlineData("http://localhost/p?a=1&b=2&c=3", "a&c", "http://localhost/p?b=2")]   // several names
+        [InlineData("http://localhost/p?id=1#top", "id", "http://localhost/p#top")]         // the last one
+        [InlineData("http://localhost/p?a=1#top", "zz", "http://localhost/p?a=1#top")]      // none of them
         public void UrlRemoveParDropsOnlyTheNamedParameters(string url, string pars, string expected)
         {
             Assert.Equal(expected, NLTexts.UrlRemovePar(url, pars));
