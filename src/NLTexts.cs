@@ -923,11 +923,10 @@ namespace ZalviTo
    string[] pars = url.Remove( 0, _otaznik + 1 ).Split( '&' );
    NLListString gene = new NLListString();
    string[] par_val = newParVal.Split( '=' );
-   // A new pair without "=" leaves the URL unchanged. The anchor has already been removed from url
-   // at this point.
+   // A new pair without "=" leaves the URL unchanged, its anchor put back.
    if ( par_val.Length < 2 )
    {
-    return url;
+    return UrlAddAnchor( url, _anchor, false );
    }
    // The name is matched together with "=", so "id" does not match "idx=1". Every existing
    // occurrence is replaced by the new pair.

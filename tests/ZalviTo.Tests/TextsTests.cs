@@ -29,6 +29,7 @@ namespace ZalviTo.Tests
         [Theory]
         [InlineData("http://localhost/p#top", "a=1", "http://localhost/p?a=1#top")]   // no query yet
         [InlineData("http://localhost/p?idx=1", "id=2", "http://localhost/p?idx=1&id=2")]
+        [InlineData("http://localhost/p?a=1#top", "b", "http://localhost/p?a=1#top")]   // no "=": unchanged
         public void UrlComposeAddsAPairAndKeepsTheAnchor(string url, string pair, string expected)
         {
             Assert.Equal(expected, NLTexts.UrlCompose(url, pair));
