@@ -1037,7 +1037,7 @@ namespace ZalviTo
    if ( i == -1 )
    {
     string s = String.Format( "{0}?{1}", url, newParsVals );
-    return s;
+    return UrlAddAnchor( s, anchor, false );
    }
    string webPath = url.Substring( 0, i );
    string[] pars = url.Remove( 0, i + 1 ).Split( '&' );
@@ -1071,14 +1071,14 @@ namespace ZalviTo
    {
     par = pars[k];
     vysledkyPos = -1;
-    // A URL parameter matches the first new name it starts with, so "id" also matches "idx=5". The
-    // matched name is stored in geneNew so it is not appended again below.
+    // A URL parameter matches the first new name that is its whole name, so "id" does not match
+    // "idx=5". The matched name is stored in geneNew so it is not appended again below.
     for ( int j = 0; j < newParsOnly.Length; j++ )
     {
      vysledkyPos = -1;
      spar = newParsOnly[j];
      // Test na nalezeni parametru
-     if ( par.StartsWith( spar ) )
+     if ( ( par + "=" ).StartsWith( spar + "=" ) )
      {
       geneNew.Add( spar );
       vysledkyPos = j;

@@ -36,6 +36,15 @@ namespace ZalviTo.Tests
         }
 
         [Theory]
+        [InlineData("http://localhost/p?a=1&b=2", "b=3&c=4", "http://localhost/p?a=1&b=3&c=4")]
+        [InlineData("http://localhost/p?idx=5#t", "id=1", "http://localhost/p?idx=5&id=1#t")]   // whole names only
+        [InlineData("http://localhost/p#t", "&a=1&b=2", "http://localhost/p?a=1&b=2#t")]        // no query yet
+        public void UrlComposeMultiSetsSeveralPairs(string url, string pairs, string expected)
+        {
+            Assert.Equal(expected, NLTexts.UrlComposeMulti(url, pairs));
+        }
+
+        [Theory]
         [InlineData("http://localhost/p?id=1&idx=2", "id", "http://localhost/p?idx=2")]     // whole names only
         [InlineData("http://localhost/p?a=1&b=2&c=3", "a&c", "http://localhost/p?b=2")]   // several names
         [InlineData("http://localhost/p?id=1#top", "id", "http://localhost/p#top")]         // the last one
