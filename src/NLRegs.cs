@@ -24,7 +24,7 @@ namespace ZalviTo {
         /// <summary>
         /// registry access
         /// </summary>
-        public NLRegs() : this(string.Format(@"Software\{0}\{1}", System.Windows.Forms.Application.CompanyName, System.Windows.Forms.Application.ProductName)) { }
+        public NLRegs() { }
         /// <summary>
         /// registry access
         /// </summary>

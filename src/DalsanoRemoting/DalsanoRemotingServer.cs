@@ -16,10 +16,10 @@ namespace ZalviTo.DalsanoRemoting
         private Boolean auto_cancel_request;
         private String url;
 
-        public DalsanoRemotingServer(HttpRequest httpRequest, HttpResponse httpResponse, Boolean autoCancelRequest = true, String allowIp = null, String deniedIp = null)
+        public DalsanoRemotingServer(HttpRequest httpRequest, HttpResponse httpResponse, Boolean autoCancelRequest = true)
         {
-            allow_ip = String.IsNullOrEmpty(allowIp) ? null : new NLIPCollection(allowIp);
-            denied_ip = new NLIPCollection(deniedIp);
+            allow_ip = new NLIPCollection();
+            denied_ip = new NLIPCollection();
 
             this.url = NLWeb.GetNowUrl(httpRequest);
             http_request = httpRequest;
@@ -48,10 +48,6 @@ namespace ZalviTo.DalsanoRemoting
             VRemoteMethod method = null;
             Boolean remoteSuccess = false;
             VRemoteMethod receivedMethod = null;
-            if ((allow_ip != null && !allow_ip.HaveMyIp(http_request)) || denied_ip.HaveMyIp(http_request))
-            {
-                return false;
-            }
             try
             {
                 receivedMethod = DalsanoRemotingCore.getIVRemoteMethod(http_request, pageContent);

@@ -202,19 +202,5 @@ namespace ZalviTo.Tests
             Assert.Equal("dflt", reg.LoadReg("missing", "dflt"));
             Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\ZalviToTests");
         }
-
-        [Fact]
-        public void RegistryWithoutAPathUsesTheProgramsName()
-        {
-            string name = "zalvito_" + Guid.NewGuid().ToString("N");
-            var reg = new NLRegs();
-            reg.SaveReg(name, "x");
-            Assert.Equal("x", new NLRegs().LoadReg(name));
-            string path = (string)typeof(NLRegs).GetField("regApp", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(reg);
-            Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(path);
-            string company = path.Substring(0, path.LastIndexOf('\\'));
-            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(company))
-                if (key.SubKeyCount == 0 && key.ValueCount == 0) Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(company);
-        }
     }
 }

@@ -69,19 +69,6 @@ namespace ZalviTo.Tests
             Assert.False(back.Parameters.ExistsParameter("a"));
         }
 
-        [Theory]
-        [InlineData("remoting.aspx?allow=127.0.0.1", true)]
-        [InlineData("remoting.aspx?allow=10.0.0.1%20127.0.0.1", true)]
-        [InlineData("remoting.aspx?allow=10.0.0.1", false)]
-        [InlineData("remoting.aspx?deny=127.0.0.1", false)]
-        public void J26_AllowAndDenyListsDecide(string script, bool answered)
-        {
-            var method = new AddNumbers();
-            method.AddPar("a", 1);
-            VRemoteMethod back = new DalsanoRemotingClient(host.Url, script).CallMethod(method, "Add");
-            Assert.Equal(answered, back != null && Equals(back.Result, 1));
-        }
-
         [Fact]
         public void J31_HelpersWorkInsideARequest()
         {

@@ -33,8 +33,8 @@ namespace ZalviTo.Tests
             Assert.NotEqual("", tv.StartZenteZaExe(app, "/tmp/new.vpa", "vpapw", null, me, 7, NLTelmeVel.FILE_ZENTEZA_EXE, true, null, "de", false));
 
             Program.ReadArgs(tv.DEBUG_LastCallArguments.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
-            Assert.Equal(new object[] { "TestApp", "apppw", 1020304, me.MainModule.ModuleName, me.Id, 7, "/tmp/new.vpa", "vpapw", "key123", ZenteZaAppLevels.Level2_Registered, "de", true },
-                new object[] { Program.AppName, Program.Appp, Program.AppVersion, Program.StartAfter, Program.MotherPid, Program.NewsId, Program.PatchFile, Program.Password, Program.AppKey, Program.AppLevel, Program.Lang, Program.UseDebug });
+            Assert.Equal(new object[] { "TestApp", "apppw", 1020304, me.MainModule.ModuleName, me.Id, "/tmp/new.vpa", "vpapw", "key123", ZenteZaAppLevels.Level2_Registered, "de", true },
+                new object[] { Program.AppName, Program.Appp, Program.AppVersion, Program.StartAfter, Program.MotherPid, Program.PatchFile, Program.Password, Program.AppKey, Program.AppLevel, Program.Lang, Program.UseDebug });
             Assert.Equal("Die neue Version wurde gepatcht.\nX starten ?", ZenteZaForm.text("ending", "X"));
             Program.ReadArgs(new[] { "/langpl" });
             Assert.StartsWith("New ver. was installed.", ZenteZaForm.text("ending"));

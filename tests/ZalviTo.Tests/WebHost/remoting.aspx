@@ -1,9 +1,9 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="ZalviTo.DalsanoRemoting" %>
 <script runat="server">
-// J26 server side: run the posted VRemoteMethod, only for the allowed and not denied addresses.
+// J26 server side: run the posted VRemoteMethod.
 void Page_Load(object sender, EventArgs e)
 {
-    new DalsanoRemotingServer(Request, Response, true, Request.QueryString["allow"], Request.QueryString["deny"]).ListenMethodCalling();
+    new DalsanoRemotingServer(Request, Response).ListenMethodCalling();
 }
 </script>

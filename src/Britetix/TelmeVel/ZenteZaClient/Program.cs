@@ -10,7 +10,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
     static class Program
     {
         internal static string AppName, Appp, StartAfter, PatchFile, Password, AppKey, Lang;
-        internal static int AppVersion, MotherPid, NewsId;
+        internal static int AppVersion, MotherPid;
         internal static ZenteZaAppLevels AppLevel;
         internal static bool UseDebug;
 
@@ -34,7 +34,6 @@ namespace Britetix.TelmeVel.ZenteZaClient
             AppVersion = NLConvs.PInt(NLWinForms.GetArg(args, "appver"), 0);
             StartAfter = decrypt(NLWinForms.GetArg(args, "startafter"));
             MotherPid = NLConvs.PInt(NLWinForms.GetArg(args, "mpid"), 0);
-            NewsId = NLConvs.PInt(NLWinForms.GetArg(args, "newsid"), 0);
             PatchFile = decrypt(NLWinForms.GetArg(args, "patch"));
             Password = decrypt(NLWinForms.GetArg(args, "pswd"));
             AppKey = decrypt(NLWinForms.GetArg(args, "appkey"));
