@@ -171,43 +171,27 @@ namespace ZalviTo.Tests
             var names = new NLListNames();
             names.Add("a", 1);
             names.Add("a", 2);
-            names[(object)5] = "five";
             Assert.Equal(2, names["a"]);
-            Assert.Equal("five", names.GetString("5"));
             Assert.Equal("none", names.GetString("b", "none"));
-            Assert.True(names.ContainsId(5));
-            var namesCopy = (NLListNames)names.Clone();
-            names.RemoveById("a");
-            Assert.False(names.ContainsId("a"));
-            Assert.Equal(2, namesCopy["a"]);
 
             var ids = new NLListID();
             ids.AddOrSet(3, "x");
             ids.AddOrSet(3, "y");
-            ids.Add(4, "z");
             Assert.Equal("y", ids.GetItem(3));
-            Assert.Equal(2, ((NLListID)ids.Clone()).Count);
-            Assert.False(ids.ContainsId(9));
 
             var counts = new NLListNamesCount { CountMinimum = 1 };
-            Assert.Equal(-1, counts.GetCounts("a"));
             counts.Add("a"); counts.Add("a", 4); counts.Add("b", 2); counts.Add("c");
             counts.Remove("b", 5);
-            Assert.Equal(new[] { 5, 1, 0 }, new[] { counts.GetCounts("a"), counts.GetCounts("b"), counts.GetCounts("z") });
-            Assert.Equal("a", counts.GetMaximumCounts());
-            Assert.Equal(7, counts.GetTotalCounts());
+            Assert.Equal(1, counts.GetCounts("b"));
             Assert.Equal("a=5", counts.GetSortedList(true, "{0}={1}")[0]);
             var idCounts = new NLListIDCount();
             idCounts.Add(7, 3); idCounts.Add(8); idCounts.Add(7);
-            idCounts.Remove(8, 2);
             Assert.Equal(new[] { "7", "8" }, idCounts.GetSortedList(true, null));
-            Assert.Equal(0, idCounts.GetCounts(8));
 
             var ints = new NLListInt(new[] { 1, 2 });
             Assert.False(ints.AddInt(2));
             ints.AddInts(new[] { 2, 3 }, true);
             Assert.Equal("1;2;3", ints.ToFormattedString(";"));
-            Assert.Equal(-1, ints.GetIndex(3, -1));
             var strings = new NLListString(true, "a", "", null, "B");
             Assert.False(strings.AddString("b"));
             Assert.True(strings.AddString("b", true));

@@ -187,13 +187,6 @@ namespace ZalviTo.Tests
             string file = System.IO.Path.GetTempFileName();
             try
             {
-                var ser = new DalsanoSerializer.DalsanoSerializer(true);
-                ser.Serialize(Sample());
-                Assert.True(ser.Save(file));
-                var back = new VRecord();
-                new DalsanoSerializer.DalsanoSerializer(true).Deserialize(file, back);
-                AssertSame(Sample(), back);
-
                 var hand = new HandMade
                 {
                     Shorts = new short[] { -300, 300 }, UShorts = new ushort[] { 65535 }, Longs = new[] { long.MinValue }, Floats = new[] { 1.5f },

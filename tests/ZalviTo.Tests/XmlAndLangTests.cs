@@ -65,7 +65,6 @@ namespace ZalviTo.Tests
             em.AddElement("b");
             Assert.False(em.AddAttr("", 1));
             Assert.Equal("<r><a k=\"v\">1</a><b /></r>", em.GetXml());
-            Assert.Equal("<r><a k=\"v\">1</a><b /></r>", em.GetXml());
         }
 
         [Fact]
