@@ -779,6 +779,7 @@ namespace ZalviTo.DalsanoSerializer
         case "long[]":
         case "ulong[]":
         case "float[]":
+        case "single[]":
         case "double[]":
         case "decimal[]":
         case "arraylist":

@@ -1280,6 +1280,7 @@ namespace ZalviTo.DalsanoSerializer
 					myObj = sLoader.Load_ULONGS();
 					break;
 				case "float[]":
+				case "single[]":
 					myObj = sLoader.Load_FLOATS();
 					break;
 				case "double[]":

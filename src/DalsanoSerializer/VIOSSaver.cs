@@ -977,6 +977,7 @@ namespace ZalviTo.DalsanoSerializer
                         break;
                     }
                 case "float[]":
+                case "single[]":
                     {
                         ser.Save((float[])valueObject);
                         break;
