@@ -362,6 +362,7 @@ namespace ZalviTo.DalsanoSerializer
 				case "long[]":
 				case "ulong[]":
 				case "float[]":
+				case "single[]":
 				case "double[]":
 				case "decimal[]":
 
@@ -383,6 +384,7 @@ namespace ZalviTo.DalsanoSerializer
 				case "uint64[,]":
 				case "ulong[,]":
 				case "float[,]":
+				case "single[,]":
 				case "double[,]":
 				case "decimal[,]":
 
@@ -429,15 +431,14 @@ namespace ZalviTo.DalsanoSerializer
 				case "long":
 				case "uint64":
 				case "ulong":
-					return NLConvs.PLong(data, 0).ToString();
+					return NLConvs.PDecimal(data, 0).ToString();
 				
 				case "char":
 					return data.ToString();
 
 				case "float":
 				case "single":
-					float fData = NLConvs.PFloat(data, 0);
-					return fData.ToString();
+					return ((float)data).ToString("R");
 				case "double":
 					return ((double)data).ToString("R");
 
@@ -533,6 +534,7 @@ namespace ZalviTo.DalsanoSerializer
 					return saveObjectArray(Array.ConvertAll((UInt64[])data, item => (object)item));
 
 				case "float[]":
+				case "single[]":
 					return saveObjectArray(Array.ConvertAll((float[])data, item => (object)item));
 
 				case "double[]":
@@ -560,6 +562,7 @@ namespace ZalviTo.DalsanoSerializer
 				case "uint64[,]":
 				case "ulong[,]":
 				case "float[,]":
+				case "single[,]":
 				case "double[,]":
 				case "decimal[,]":
 
@@ -639,7 +642,7 @@ namespace ZalviTo.DalsanoSerializer
 					return NLConvs.PLong(data, 0);
 				case "uint64":
 				case "ulong":
-					return (ulong)NLConvs.PLong(data, 0);
+					return (ulong)NLConvs.PDecimal(data, 0);
 				case "short":
 				case "int16":
 					return (short)NLConvs.PInt(data, 0);
@@ -672,7 +675,7 @@ namespace ZalviTo.DalsanoSerializer
 				case "pointf":
 					float[] parr2 = getFloatItems(data, 2);
 					if (parr2 != null)
-						return new System.Drawing.PointF((int)parr2[0], (int)parr2[1]);
+						return new System.Drawing.PointF(parr2[0], parr2[1]);
 					return System.Drawing.PointF.Empty;
 
 				case "size":
@@ -684,7 +687,7 @@ namespace ZalviTo.DalsanoSerializer
 				case "sizef":
 					float[] sizearr2 = getFloatItems(data, 2);
 					if (sizearr2 != null)
-						return new System.Drawing.SizeF((int)sizearr2[0], (int)sizearr2[1]);
+						return new System.Drawing.SizeF(sizearr2[0], sizearr2[1]);
 					return System.Drawing.SizeF.Empty;
 
 				case "rectangle":
@@ -753,9 +756,10 @@ namespace ZalviTo.DalsanoSerializer
 
 				case "ulong[]":
 				case "uint64[]":
-					return Array.ConvertAll(data.ToString().Split(';'), item => (ulong)NLConvs.PLong(item, 0));
+					return Array.ConvertAll(data.ToString().Split(';'), item => (ulong)NLConvs.PDecimal(item, 0));
 					
 				case "float[]":
+				case "single[]":
 					return Array.ConvertAll(data.ToString().Split(';'), item => NLConvs.PFloat(item, 0));
 
 				case "double[]":
@@ -783,6 +787,7 @@ namespace ZalviTo.DalsanoSerializer
 				case "uint64[,]":
 				case "ulong[,]":
 				case "float[,]":
+				case "single[,]":
 				case "double[,]":
 				case "decimal[,]":
 
@@ -851,12 +856,12 @@ namespace ZalviTo.DalsanoSerializer
 
 				case "byte[,]":
 				case "sbyte[,]":
-					byte[,] byteout = new byte[width, height];
+					Array byteout = Array.CreateInstance(my_type.GetElementType(), width, height);
 					for (int iiw = 0; iiw < outarr.GetLength(0); iiw++)
 					{
 						for (int jjh = 0; jjh < outarr.GetLength(1); jjh++)
 						{
-							byteout[iiw, jjh] = NLConvs.PByte(outarr[iiw, jjh], 0);
+							byteout.SetValue(tname == "sbyte[,]" ? (object)(sbyte)NLConvs.PInt(outarr[iiw, jjh], 0) : NLConvs.PByte(outarr[iiw, jjh], 0), iiw, jjh);
 						}
 					}
 					return byteout;
@@ -934,6 +939,7 @@ namespace ZalviTo.DalsanoSerializer
 					return uint64out;
 
 				case "float[,]":
+				case "single[,]":
 					float[,] floatout = new float[width, height];
 					for (int iiw = 0; iiw < outarr.GetLength(0); iiw++)
 					{
@@ -1740,7 +1746,8 @@ namespace ZalviTo.DalsanoSerializer
 				fs.Read(firstbytes, 0, firstbytes.Length);
 				fs.Close();
 
-				if (firstbytes[0] != 60) return false; // not '<'
+				int start = (firstbytes.Length > 3 && firstbytes[0] == 0xEF && firstbytes[1] == 0xBB && firstbytes[2] == 0xBF) ? 3 : 0; // after a UTF-8 BOM
+				if (firstbytes[start] != 60) return false; // not '<'
 				for (int i = 0; i < firstbytes.Length; i++)
 				{
 					// control characters cannot be part of XML strings

@@ -281,5 +281,42 @@ namespace ZalviTo.Tests
             Assert.True(new DalsanoXmlSerializer().Deserialize("<Other><Id>5</Id><Tags><ARI>z</ARI></Tags></Other>", d));
             Assert.Equal(5, d.Id); Assert.Equal("kept", d.Name); Assert.Equal(new[] { "z" }, d.Tags);
         }
+
+        [VIOS("Exact")]
+        public class XExact
+        {
+            [VIOS("Pi")] public float Pi;
+            [VIOS("Huge")] public ulong Huge;
+            [VIOS("Huges")] public ulong[] Huges;
+            [VIOS("Spot")] public PointF Spot;
+            [VIOS("Span")] public SizeF Span;
+            [VIOS("Floats")] public float[] Floats;
+            [VIOS("FloatGrid")] public float[,] FloatGrid;
+            [VIOS("SignGrid")] public sbyte[,] SignGrid;
+        }
+
+        [Fact]
+        public void XmlFileInUtf8KeepsFloatsUnsignedLongsAndSignedGrids()
+        {
+            var a = new XExact
+            {
+                Pi = 3.14159274f, Huge = ulong.MaxValue, Huges = new[] { 1UL << 63, 2UL }, Spot = new PointF(12.5f, -0.25f), Span = new SizeF(0.5f, 7.75f),
+                Floats = new[] { 1.5f, -2.25f }, FloatGrid = new[,] { { 0.5f, 1 }, { -1.5f, 2 } }, SignGrid = new sbyte[,] { { -1, 2 }, { 3, -4 } }
+            };
+            string file = System.IO.Path.GetTempFileName();
+            try
+            {
+                var x = new DalsanoXmlSerializer();
+                x.Serialize(a);
+                Assert.True(x.SaveXml(file, System.Text.Encoding.UTF8));
+                var b = new XExact();
+                Assert.True(new DalsanoXmlSerializer().DeserializeFile(file, b));
+                Assert.Equal(a.Pi, b.Pi); Assert.Equal(a.Huge, b.Huge); Assert.Equal(a.Huges, b.Huges); Assert.Equal(a.Spot, b.Spot); Assert.Equal(a.Span, b.Span);
+                Assert.Equal(a.Floats, b.Floats); Assert.Equal(a.FloatGrid, b.FloatGrid); Assert.Equal(a.SignGrid, b.SignGrid);
+                Assert.True(DalsanoSerializer.DalsanoSerializer.IsSupportedType(typeof(float[])));
+                Assert.True(DalsanoXmlSerializer.IsSupportedType(typeof(float[])) && DalsanoXmlSerializer.IsSupportedType(typeof(float[,])));
+            }
+            finally { System.IO.File.Delete(file); }
+        }
     }
 }
