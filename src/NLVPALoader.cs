@@ -183,13 +183,13 @@ namespace ZalviTo
                     }
                     else if (data_block == sbu.ToString())
                     {
-                        _pos = fs.Position;
-                        break;
+                        _pos = fs.Position; // the last marker is the archive's own (an archive packed inside holds one too)
                     }
                 }
             }
             if (_pos == -1L)
                 myException_LoaderHeader("header nelze nacist: mozne reseni zvetsit VPA20_DataEndSize !");
+            fs.Position = _pos;
 
             // načtení verze archivu
             sbu = new StringBuilder();

@@ -177,6 +177,7 @@ namespace ZalviTo.VPA
 		{
 			// toto je nutne takto...
 			this.FileName = ol.Load_STRING();
+			this.FileFolder = NLTexts.GetOnlyPath(this.FileName);
 			this.FileSize = ol.Load_LONG();
 			this.FileAttrib = (System.IO.FileAttributes)ol.Load_INT();
 			this.FileCreated = ol.Load_DATETIME();

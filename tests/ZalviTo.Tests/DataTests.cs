@@ -40,6 +40,7 @@ namespace ZalviTo.Tests
             Assert.Equal(Text(1000), loader.LoadFileBytes("mem.bin"));
             Assert.Equal(new[] { "sub/big.txt", "blob", "raw", "mem.bin" }, loader.GetPakFiles());
             Assert.Equal(300000, loader.GetPakDetailFile("sub/big.txt").FileSize);
+            Assert.Equal("sub", loader.GetPakDetailFile("sub/big.txt").FileFolder);
             string dest = Path.Combine(root, "out", "big.txt");
             Assert.Equal(dest, loader.LoadFileAndSaveToDisk("sub/big.txt", dest, false));
             Assert.Equal(Text(300000), File.ReadAllBytes(dest));
@@ -52,10 +53,12 @@ namespace ZalviTo.Tests
             string pak2 = Path.Combine(root, "copy.vpa");
             var copy = new NLVPAPacking(root, pak2);
             Assert.True(copy.AddFileFromPAK(loader, "sub/big.txt", true));
+            Assert.True(copy.AddFile(pak, false)); // a whole archive packed last
             copy.FinishPacking();
             var loader2 = new NLVPALoader(pak2, null);
             Assert.Equal(Text(300000), loader2.LoadFileBytes("sub/big.txt"));
             Assert.Equal(info.FileModified, loader2.GetPakDetailFile("sub/big.txt").FileModified);
+            Assert.Equal(File.ReadAllBytes(pak), loader2.LoadFileBytes("data.vpa"));
         }
 
         [Fact]
