@@ -525,11 +525,7 @@ namespace ZalviTo
                 provider.Key = Convert.FromBase64String(key);
                 provider.IV = Convert.FromBase64String(MyVector);
                 CryptoStream crStream = new CryptoStream(ms, provider.CreateDecryptor(), CryptoStreamMode.Read);
-                int maxsize = 64000; byte[] tmp = new byte[maxsize];
-
-                int outp = crStream.Read(tmp, 0, maxsize);
-
-                retval = Encoding.GetEncoding(encoding).GetString(tmp, 0, outp);
+                retval = new StreamReader(crStream, Encoding.GetEncoding(encoding), false).ReadToEnd();
 
                 crStream.Close(); ms.Close();
             }

@@ -110,7 +110,7 @@ namespace ZalviTo.Tests
         {
             string key = Convert.ToBase64String(System.Security.Cryptography.TripleDES.Create().Key);
             string other = Convert.ToBase64String(System.Security.Cryptography.TripleDES.Create().Key);
-            string longText = new StringBuilder().Insert(0, Czech, 200).ToString();
+            string longText = new StringBuilder().Insert(0, Czech, 1200).ToString(); // past the 64,000 bytes of one read
             var crypts = new NLCrypts(key);
             string secret = crypts.Crypt(Czech);
             Assert.DoesNotContain("ž", secret);
