@@ -86,7 +86,7 @@ namespace ZalviTo
 			if( val == null )
 				val = string.Empty;
 
-			strb.AppendFormat( " {0}=\"{1}\"", attr, val );
+			strb.AppendFormat( " {0}=\"{1}\"", attr, System.Security.SecurityElement.Escape( val.ToString() ) );
 
 			return true;
 		}
@@ -103,7 +103,7 @@ namespace ZalviTo
 			// value?
 			if( !string.IsNullOrEmpty( value_el ) )
 			{
-				strb.AppendFormat( ">{0}</{1}>", value_el, opened_el );
+				strb.AppendFormat( ">{0}</{1}>", System.Security.SecurityElement.Escape( value_el ), opened_el );
 			}
 			else
 				strb.Append( " />" );

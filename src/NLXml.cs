@@ -111,7 +111,7 @@ namespace ZalviTo
         {
             if (xml == null) return defaultSet;
             if (String.IsNullOrEmpty(attr)) return defaultSet;
-            attr = xml.GetAttribute(attr);
+            attr = xml.HasAttribute(attr) ? xml.GetAttribute(attr) : null;
             if (attr == null)
             {
                 attr = defaultSet;

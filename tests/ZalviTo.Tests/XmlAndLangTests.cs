@@ -89,6 +89,20 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void EmulatorTextIsReadBackWithItsDefaults()
+        {
+            var em = new NLSimpleXmlEmulator("r");
+            em.AddElement("dept", "R&D <lab>");
+            em.AddAttr("note", "say \"hi\" & go");
+            var doc = new XmlDocument();
+            doc.LoadXml(em.GetXml());
+            var dept = (XmlElement)doc.DocumentElement.FirstChild;
+            Assert.Equal("R&D <lab>", dept.InnerText);
+            Assert.Equal("say \"hi\" & go", NLXml.GetAttrString(dept, "note", "none"));
+            Assert.Equal("none", NLXml.GetAttrString(dept, "color", "none"));
+        }
+
+        [Fact]
         public void LanguageTextsAreSetAndRead()
         {
             var langs = new NLLangs();
