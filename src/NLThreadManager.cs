@@ -124,7 +124,7 @@ namespace ZalviTo
                 thr = list_thr[ i ];
                 if ( thr != null )
                 {
-                    if ( thr.ThreadState == ThreadState.Aborted || thr.ThreadState == ThreadState.Stopped )
+                    if ( ( thr.ThreadState & ( ThreadState.Aborted | ThreadState.Stopped ) ) != 0 )
                     {
                         OnThreadEnded( thr, null );
                         list_thr[ i ] = null;

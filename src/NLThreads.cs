@@ -35,8 +35,7 @@ namespace ZalviTo
             if ( thread.ThreadState == ThreadState.Running )
                 return false;
 
-            return ( thread.ThreadState == ThreadState.Stopped || thread.ThreadState == ThreadState.Aborted ||
-                     thread.ThreadState == ThreadState.Unstarted );
+            return ( thread.ThreadState & ( ThreadState.Stopped | ThreadState.Aborted | ThreadState.Unstarted ) ) != 0;
         }
 
 
@@ -49,7 +48,7 @@ namespace ZalviTo
 
             try
             {
-                if ( thread.ThreadState == ThreadState.Unstarted )
+                if ( ( thread.ThreadState & ThreadState.Unstarted ) != 0 )
                 {
                     thread.Start();
                 }

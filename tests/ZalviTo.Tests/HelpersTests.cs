@@ -152,8 +152,8 @@ namespace ZalviTo.Tests
             // The manager's timer ticks in the message loop of the thread that starts it: a thread of its own,
             // with its message queue made (Mono starts no timer on a thread without one).
             NLThreadManager mgr = null;
-            object ended = null;
-            int index = -1;
+            var ended = new List<object>();
+            int index = -1, aborted = -1;
             var started = new ManualResetEventSlim();
             var release = new ManualResetEventSlim();
             var running = new ManualResetEventSlim();
@@ -161,11 +161,12 @@ namespace ZalviTo.Tests
             {
                 System.Windows.Forms.Application.DoEvents();
                 mgr = new NLThreadManager(10);
-                mgr.OnThreadEnded += (s, e) => ended = s;
+                mgr.OnThreadEnded += (s, e) => ended.Add(s);
                 index = mgr.StartThread(() => { running.Set(); release.Wait(); });
+                aborted = mgr.StartThread(() => Thread.Sleep(Timeout.Infinite));
                 started.Set();
                 var sw = Stopwatch.StartNew();
-                while (ended == null && sw.ElapsedMilliseconds < 5000)
+                while (ended.Count < 2 && sw.ElapsedMilliseconds < 5000)
                 {
                     System.Windows.Forms.Application.DoEvents();
                     Thread.Sleep(5);
@@ -177,9 +178,10 @@ namespace ZalviTo.Tests
             Assert.True(running.Wait(5000));
             Assert.True(mgr.IsRunningThread(index));
             Assert.False(mgr.StartThread(index));   // still running
+            Assert.True(mgr.EndThread(aborted, true));
             release.Set();
             ui.Join();
-            Assert.IsType<Thread>(ended);
+            Assert.Equal(2, ended.Count);
             Assert.False(mgr.IsRunningThread(index));
             Assert.True(mgr.StartThread(index));
             Assert.True(mgr.EndThread(index, false));
@@ -191,7 +193,7 @@ namespace ZalviTo.Tests
         public void RunThreadingRunsAThreadToItsEnd()
         {
             int done = 0;
-            var thread = new Thread(() => done = 1);
+            var thread = new Thread(() => done = 1) { IsBackground = true };
             Assert.True(NLThreads.ThreadIsDead(thread));
             NLThreads.RunThreading(thread, false);
             thread.Join();
@@ -199,6 +201,13 @@ namespace ZalviTo.Tests
             Assert.True(NLThreads.ThreadIsDead(thread));
             NLThreads.RunThreading(thread, true);   // a finished long-life thread
             Assert.Null(ZalvitoExceptions.LastException);
+
+            var sleeper = new Thread(() => Thread.Sleep(Timeout.Infinite));
+            NLThreads.RunThreading(sleeper, false);
+            Assert.False(NLThreads.ThreadIsDead(sleeper));
+            NLThreads.CloseThreading(sleeper);
+            sleeper.Join();
+            Assert.True(NLThreads.ThreadIsDead(sleeper));
         }
 
         [Fact]
