@@ -99,9 +99,9 @@ namespace ZalviTo.RemoteObjects
                 DateCreated = fileInfo.CreationTime;
                 DateModified = fileInfo.LastWriteTime;
                 DateAccessed = fileInfo.LastAccessTime;
-                FileLength = fileInfo.Length;
                 FileAttrs = fileInfo.Attributes;
                 if (FileAttrs == FileAttributes.Directory) isFile = false;
+                else FileLength = fileInfo.Length;
             }
             FileContent = null;
             Data = null;

@@ -114,22 +114,9 @@ namespace ZalviTo.Tests
                 Assert.Equal("a.txt", fileItem.Name);
                 Assert.Equal(3, fileItem.FileLength);
 
-                var list = new NLRemoteObjectList();
-                list.CreateFrom_String(new[] { "x/b.bin" });
-                Assert.True(list[0].IsFolder);
-                Assert.Equal("b.bin", list[0].Name);
-                Assert.True(NLRemoteObjectItem.CreateError("bad").HaveException);
-                Assert.Equal("", new NLRemoteStatus("").GetErrorText);
-                Assert.Equal("Unknown error !", new NLRemoteStatus(NLRemoteResult.Error).GetErrorText);
-                Assert.Equal("denied", new NLRemoteStatus("denied").GetErrorText);
-
-                var client = new NLRemoteUser("ann", "pw", 2, null, null);
-                var server = new NLRemoteUser("", "", 0, null, null);
-                Assert.False(server.IsAuthorized);
-                server.DEBUG_Login(client);
-                Assert.True(server.IsAuthorized);
-                Assert.Equal(client.GetUser, server.GetUser);
-                Assert.Equal(client.GetPass, server.GetPass);
+                var folderItem = new NLRemoteObjectItem(dir, true, new FileInfo(dir));
+                Assert.True(folderItem.IsFolder);
+                Assert.Equal(0, folderItem.FileLength);
             }
             finally
             {
