@@ -64,9 +64,9 @@ namespace ZalviTo
         if (size <= 0) size = 1;
       }
       //maximum iterations (overflow exception)
-      err = (int)Math.Pow(sizeSquare + 1, 3);
+      err = (int)Math.Pow(size + 1, 3);
 
-      // The step limit above uses sizeSquare as given, e.g. 3 gives 64.
+      // The step limit above uses the clamped size, e.g. 3 gives 64.
       zx = 1;
       zy = 0;
       delk = 0;

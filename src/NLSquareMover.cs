@@ -66,12 +66,11 @@ namespace ZalviTo
       startx = startX;
       starty = startY;
       size = sizeSquare;
-      // Size is clamped to 1, but the step limit below uses sizeSquare as given: (sizeSquare+1)^3,
-      // e.g. 2 gives 27.
+      // Size is clamped to 1; the step limit below is (size+1)^3, e.g. 2 gives 27.
       if (size <= 0) size = 1;
       center = withCenter;
       //maximum iterations (overflow exception)
-      err = (int)Math.Pow(sizeSquare + 1, 3);
+      err = (int)Math.Pow(size + 1, 3);
 
       md = 0;
       mp = 0;

@@ -85,6 +85,25 @@ namespace ZalviTo.Tests
             Assert.Equal(new Point(10, 10), inward.Last());   // the walk ends at the start point
             Assert.Equal(ring.OrderBy(p => p.X * 100 + p.Y), inward.Take(24).OrderBy(p => p.X * 100 + p.Y));
             Assert.Equal(new Point(8, 8), inward[0]);           // outermost ring first
+
+            int walked = 0, overflows = 0;
+            EventHandler overflow = (s, e) => overflows++;
+            NLSquareMover.OnSquareMoverOverflow += overflow;
+            NLSquareInvertMover.OnSquareMoverOverflow += overflow;
+            try
+            {
+                mover.Clear(10, 10, 0, false);   // size 0 walks as size 1
+                do walked++; while (mover.MoveNext());
+                inv.Clear(10, 10, 0);
+                do walked++; while (inv.MoveNext());
+                Assert.Equal(8 + 9, walked);
+                Assert.Equal(0, overflows);
+            }
+            finally
+            {
+                NLSquareMover.OnSquareMoverOverflow -= overflow;
+                NLSquareInvertMover.OnSquareMoverOverflow -= overflow;
+            }
             Assert.Throws<Exception>(() => new NLSquareMover().MoveNext());
         }
 
