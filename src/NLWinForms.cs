@@ -548,6 +548,7 @@ namespace ZalviTo
                     lab.Height = height - this.marqueeSizeHeight - this.marqueeBottomLoc;
                     pb = new ProgressBar();
                     pb.Style = ProgressBarStyle.Marquee;
+                    pb.MarqueeAnimationSpeed = this.marqueeSpeed;
                     // The bar width is a percentage of the whole form width (including border),
                     // not of the client width. At 100 percent it equals formw.Width and centring
                     // puts it at x = 0.
@@ -2125,7 +2126,7 @@ namespace ZalviTo
             {
                 // An empty workDir becomes the folder of fileName. For a bare name like
                 // "notepad.exe" that folder is empty, which leaves the working directory unset.
-                workDir = NLTexts.GetOnlyPath(fileName);
+                workDir = fileName.IndexOfAny(new[] { '/', '\\' }) < 0 ? string.Empty : NLTexts.GetOnlyPath(fileName);
             }
             psi.WorkingDirectory = workDir;
             if (startAsAdmin)

@@ -136,17 +136,23 @@ namespace ZalviTo.Tests
             string name = "zts" + new Random().Next(100000, 999999);
             string exe = Path.Combine(Path.GetTempPath(), name);
             File.Copy("/bin/sleep", exe);
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetTempPath() + ":" + path);
             try
             {
-                Assert.True(NLWinForms.StartProcess(exe, "30"));
-                Thread.Sleep(300);
-                Assert.NotEmpty(Process.GetProcessesByName(name));
-                Assert.True(NLWinForms.KillProcess(name + ".exe") >= 1);
-                Thread.Sleep(300);
-                Assert.DoesNotContain(Process.GetProcessesByName(name), p => !p.HasExited);
+                foreach (string start in new[] { exe, name })   // a full path, and a bare name found on PATH
+                {
+                    Assert.True(NLWinForms.StartProcess(start, "30"));
+                    Thread.Sleep(300);
+                    Assert.NotEmpty(Process.GetProcessesByName(name));
+                    Assert.True(NLWinForms.KillProcess(name + ".exe") >= 1);
+                    Thread.Sleep(300);
+                    Assert.DoesNotContain(Process.GetProcessesByName(name), p => !p.HasExited);
+                }
             }
             finally
             {
+                Environment.SetEnvironmentVariable("PATH", path);
                 foreach (var p in Process.GetProcessesByName(name)) p.Kill();
                 File.Delete(exe);
             }
@@ -164,7 +170,7 @@ namespace ZalviTo.Tests
                 Form shown = Application.OpenForms.Cast<Form>().Single(f => f.Controls.Count == 2 && f.Controls[0].Text == "Working");
                 w.SetText("Step {0}", 2);
                 Assert.Equal("Step 2", shown.Controls[0].Text);
-                Assert.IsType<ProgressBar>(shown.Controls[1]);
+                Assert.Equal(50, Assert.IsType<ProgressBar>(shown.Controls[1]).MarqueeAnimationSpeed);
                 w.Close();
                 Assert.False(shown.Visible);
             });
