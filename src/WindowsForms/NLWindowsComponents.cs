@@ -1062,6 +1062,7 @@ namespace ZalviTo.WindowsForms
                 count = add_rows_count;
             }
             StringBuilder result = new StringBuilder(rtb.Text);
+            if (result.Length > 0 && result[result.Length - 1] != '\n') result.AppendLine();
             string row = null;
             for (int i = 0; i < count; i++)
             {
@@ -1092,6 +1093,7 @@ namespace ZalviTo.WindowsForms
             __blockEvent_rtb_TextChanged = true;
 
             StringBuilder result = new StringBuilder(rtb.Text);
+            if (result.Length > 0 && result[result.Length - 1] != '\n') result.AppendLine();
             if (!is_last_row)
             {
                 result.AppendLine(text);
@@ -1154,8 +1156,8 @@ namespace ZalviTo.WindowsForms
                 start = find + 1;
                 startRows.Add(start);
             }
-            // The cache is marked fresh again; SetRow rebuilds it only after a TextChanged that
-            // was not suppressed.
+            // The cache is marked fresh again; SetRow rebuilds it after the text changes (a
+            // TextChanged that was not suppressed, AddRow or AddRows).
             text_is_changed = false;
         }
 
@@ -1223,7 +1225,7 @@ namespace ZalviTo.WindowsForms
         /// <summary>Nastavi barevny styl pro jeden radek v Rtb - jen properties, upravene v aktualni tride</summary>
         public bool SetRow(int index, int startChange = -1, int lenChange = -1)
         {
-            // The line offsets are recomputed only when the text changed outside this class.
+            // The line offsets are recomputed only when the text changed since they were computed.
             if (text_is_changed)
             {
                 computeRowIndexes();
@@ -1232,12 +1234,12 @@ namespace ZalviTo.WindowsForms
             if (index < 0 || index >= startRows.Count) return false;
 
             int start = startRows[index];
-            // The last line runs to the end of the text. Other lines run up to the next stored
-            // offset.
+            // The last line runs to the end of the text. Other lines end before the line break
+            // just ahead of the next stored offset.
             int len = rtb.Text.Length - start;
             if (index + 1 < startRows.Count)
             {
-                len = startRows[index + 1] - start;
+                len = startRows[index + 1] - start - 1;
             }
             if(startChange >= 0)
             {

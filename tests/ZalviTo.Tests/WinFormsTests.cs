@@ -247,7 +247,10 @@ namespace ZalviTo.Tests
                     var rtb = new RichTextBox { Size = new Size(200, 100) };
                     form.Controls.Add(rtb);
                     var rc = new RtbColoring(rtb);
-                    rc.AddRows(new[] { "first", "second", "third" });
+                    rc.AddRows(new[] { "first", "second" });
+                    rc.AddRows(new[] { "third" });
+                    rc.AddRow("fourth");
+                    Assert.Equal(new[] { "second", "third", "fourth" }, new[] { rc.GetRow(1), rc.GetRow(2), rc.GetRow(3) });
                     Assert.True(rc.SetRow(1, Color.Red));
                     Assert.True(rc.SetRow(2, Color.Blue, startChange: 1, lenChange: 2));
                     int l1 = rtb.GetFirstCharIndexFromLine(1), l2 = rtb.GetFirstCharIndexFromLine(2);
@@ -255,6 +258,7 @@ namespace ZalviTo.Tests
                     Assert.Equal(Color.Black.ToArgb(), colorAt(1).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), colorAt(l1 + 1).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), colorAt(l1 + 5).ToArgb());
+                    Assert.Equal(Color.Black.ToArgb(), colorAt(l2).ToArgb());
                     // startChange counts from the row's first character: "third" -> "hi".
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 1).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 2).ToArgb());
