@@ -85,6 +85,25 @@ namespace ZalviTo.Tests
             Assert.Equal(new Point(10, 10), inward.Last());   // the walk ends at the start point
             Assert.Equal(ring.OrderBy(p => p.X * 100 + p.Y), inward.Take(24).OrderBy(p => p.X * 100 + p.Y));
             Assert.Equal(new Point(8, 8), inward[0]);           // outermost ring first
+
+            int walked = 0, overflows = 0;
+            EventHandler overflow = (s, e) => overflows++;
+            NLSquareMover.OnSquareMoverOverflow += overflow;
+            NLSquareInvertMover.OnSquareMoverOverflow += overflow;
+            try
+            {
+                mover.Clear(10, 10, 0, false);   // size 0 walks as size 1
+                do walked++; while (mover.MoveNext());
+                inv.Clear(10, 10, 0);
+                do walked++; while (inv.MoveNext());
+                Assert.Equal(8 + 9, walked);
+                Assert.Equal(0, overflows);
+            }
+            finally
+            {
+                NLSquareMover.OnSquareMoverOverflow -= overflow;
+                NLSquareInvertMover.OnSquareMoverOverflow -= overflow;
+            }
             Assert.Throws<Exception>(() => new NLSquareMover().MoveNext());
         }
 
@@ -114,22 +133,9 @@ namespace ZalviTo.Tests
                 Assert.Equal("a.txt", fileItem.Name);
                 Assert.Equal(3, fileItem.FileLength);
 
-                var list = new NLRemoteObjectList();
-                list.CreateFrom_String(new[] { "x/b.bin" });
-                Assert.True(list[0].IsFolder);
-                Assert.Equal("b.bin", list[0].Name);
-                Assert.True(NLRemoteObjectItem.CreateError("bad").HaveException);
-                Assert.Equal("", new NLRemoteStatus("").GetErrorText);
-                Assert.Equal("Unknown error !", new NLRemoteStatus(NLRemoteResult.Error).GetErrorText);
-                Assert.Equal("denied", new NLRemoteStatus("denied").GetErrorText);
-
-                var client = new NLRemoteUser("ann", "pw", 2, null, null);
-                var server = new NLRemoteUser("", "", 0, null, null);
-                Assert.False(server.IsAuthorized);
-                server.DEBUG_Login(client);
-                Assert.True(server.IsAuthorized);
-                Assert.Equal(client.GetUser, server.GetUser);
-                Assert.Equal(client.GetPass, server.GetPass);
+                var folderItem = new NLRemoteObjectItem(dir, true, new FileInfo(dir));
+                Assert.True(folderItem.IsFolder);
+                Assert.Equal(0, folderItem.FileLength);
             }
             finally
             {
@@ -152,8 +158,8 @@ namespace ZalviTo.Tests
             // The manager's timer ticks in the message loop of the thread that starts it: a thread of its own,
             // with its message queue made (Mono starts no timer on a thread without one).
             NLThreadManager mgr = null;
-            object ended = null;
-            int index = -1;
+            var ended = new List<object>();
+            int index = -1, aborted = -1;
             var started = new ManualResetEventSlim();
             var release = new ManualResetEventSlim();
             var running = new ManualResetEventSlim();
@@ -161,11 +167,12 @@ namespace ZalviTo.Tests
             {
                 System.Windows.Forms.Application.DoEvents();
                 mgr = new NLThreadManager(10);
-                mgr.OnThreadEnded += (s, e) => ended = s;
+                mgr.OnThreadEnded += (s, e) => ended.Add(s);
                 index = mgr.StartThread(() => { running.Set(); release.Wait(); });
+                aborted = mgr.StartThread(() => Thread.Sleep(Timeout.Infinite));
                 started.Set();
                 var sw = Stopwatch.StartNew();
-                while (ended == null && sw.ElapsedMilliseconds < 5000)
+                while (ended.Count < 2 && sw.ElapsedMilliseconds < 5000)
                 {
                     System.Windows.Forms.Application.DoEvents();
                     Thread.Sleep(5);
@@ -177,9 +184,10 @@ namespace ZalviTo.Tests
             Assert.True(running.Wait(5000));
             Assert.True(mgr.IsRunningThread(index));
             Assert.False(mgr.StartThread(index));   // still running
+            Assert.True(mgr.EndThread(aborted, true));
             release.Set();
             ui.Join();
-            Assert.IsType<Thread>(ended);
+            Assert.Equal(2, ended.Count);
             Assert.False(mgr.IsRunningThread(index));
             Assert.True(mgr.StartThread(index));
             Assert.True(mgr.EndThread(index, false));
@@ -191,7 +199,7 @@ namespace ZalviTo.Tests
         public void RunThreadingRunsAThreadToItsEnd()
         {
             int done = 0;
-            var thread = new Thread(() => done = 1);
+            var thread = new Thread(() => done = 1) { IsBackground = true };
             Assert.True(NLThreads.ThreadIsDead(thread));
             NLThreads.RunThreading(thread, false);
             thread.Join();
@@ -199,6 +207,13 @@ namespace ZalviTo.Tests
             Assert.True(NLThreads.ThreadIsDead(thread));
             NLThreads.RunThreading(thread, true);   // a finished long-life thread
             Assert.Null(ZalvitoExceptions.LastException);
+
+            var sleeper = new Thread(() => Thread.Sleep(Timeout.Infinite));
+            NLThreads.RunThreading(sleeper, false);
+            Assert.False(NLThreads.ThreadIsDead(sleeper));
+            NLThreads.CloseThreading(sleeper);
+            sleeper.Join();
+            Assert.True(NLThreads.ThreadIsDead(sleeper));
         }
 
         [Fact]

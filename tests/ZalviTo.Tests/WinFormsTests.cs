@@ -136,17 +136,23 @@ namespace ZalviTo.Tests
             string name = "zts" + new Random().Next(100000, 999999);
             string exe = Path.Combine(Path.GetTempPath(), name);
             File.Copy("/bin/sleep", exe);
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.GetTempPath() + ":" + path);
             try
             {
-                Assert.True(NLWinForms.StartProcess(exe, "30"));
-                Thread.Sleep(300);
-                Assert.NotEmpty(Process.GetProcessesByName(name));
-                Assert.True(NLWinForms.KillProcess(name + ".exe") >= 1);
-                Thread.Sleep(300);
-                Assert.DoesNotContain(Process.GetProcessesByName(name), p => !p.HasExited);
+                foreach (string start in new[] { exe, name })   // a full path, and a bare name found on PATH
+                {
+                    Assert.True(NLWinForms.StartProcess(start, "30"));
+                    Thread.Sleep(300);
+                    Assert.NotEmpty(Process.GetProcessesByName(name));
+                    Assert.True(NLWinForms.KillProcess(name + ".exe") >= 1);
+                    Thread.Sleep(300);
+                    Assert.DoesNotContain(Process.GetProcessesByName(name), p => !p.HasExited);
+                }
             }
             finally
             {
+                Environment.SetEnvironmentVariable("PATH", path);
                 foreach (var p in Process.GetProcessesByName(name)) p.Kill();
                 File.Delete(exe);
             }
@@ -164,7 +170,7 @@ namespace ZalviTo.Tests
                 Form shown = Application.OpenForms.Cast<Form>().Single(f => f.Controls.Count == 2 && f.Controls[0].Text == "Working");
                 w.SetText("Step {0}", 2);
                 Assert.Equal("Step 2", shown.Controls[0].Text);
-                Assert.IsType<ProgressBar>(shown.Controls[1]);
+                Assert.Equal(50, Assert.IsType<ProgressBar>(shown.Controls[1]).MarqueeAnimationSpeed);
                 w.Close();
                 Assert.False(shown.Visible);
             });
@@ -241,7 +247,10 @@ namespace ZalviTo.Tests
                     var rtb = new RichTextBox { Size = new Size(200, 100) };
                     form.Controls.Add(rtb);
                     var rc = new RtbColoring(rtb);
-                    rc.AddRows(new[] { "first", "second", "third" });
+                    rc.AddRows(new[] { "first", "second" });
+                    rc.AddRows(new[] { "third" });
+                    rc.AddRow("fourth");
+                    Assert.Equal(new[] { "second", "third", "fourth" }, new[] { rc.GetRow(1), rc.GetRow(2), rc.GetRow(3) });
                     Assert.True(rc.SetRow(1, Color.Red));
                     Assert.True(rc.SetRow(2, Color.Blue, startChange: 1, lenChange: 2));
                     int l1 = rtb.GetFirstCharIndexFromLine(1), l2 = rtb.GetFirstCharIndexFromLine(2);
@@ -249,6 +258,7 @@ namespace ZalviTo.Tests
                     Assert.Equal(Color.Black.ToArgb(), colorAt(1).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), colorAt(l1 + 1).ToArgb());
                     Assert.Equal(Color.Red.ToArgb(), colorAt(l1 + 5).ToArgb());
+                    Assert.Equal(Color.Black.ToArgb(), colorAt(l2).ToArgb());
                     // startChange counts from the row's first character: "third" -> "hi".
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 1).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 2).ToArgb());
