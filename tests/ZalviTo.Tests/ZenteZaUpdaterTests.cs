@@ -86,6 +86,15 @@ namespace ZalviTo.Tests
             for (int i = 0; i < 50 && !File.Exists(Path.Combine(app, "started.txt")); i++) Thread.Sleep(100);
             Assert.True(File.Exists(Path.Combine(app, "started.txt")));
             Assert.False(File.Exists(cfg));
+
+            // a Mono program started after the update finds its own folder: the restarted updater removes the zenteza.cfg there
+            foreach (string f in new[] { "ZenteZa.exe", "ZalviTo.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(app, f));
+            new ZenteZaCfgFile { Title = "Test" }.Save(cfg);
+            Program.StartAfter = "ZenteZa.exe";
+            Assert.True(new ZenteZaForm(app, new ZenteZaCfgFile(cfg)).StartApp());
+            for (int i = 0; i < 100 && File.Exists(cfg); i++) Thread.Sleep(100);
+            Assert.False(File.Exists(cfg));
         }
 
         private string makeFolder(string name, string file, string text)

@@ -167,7 +167,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
             if (string.IsNullOrEmpty(Program.StartAfter)) return false;
             try
             {
-                return NLWinForms.StartProcess(NLTexts.PathCombine(appFolder, Program.StartAfter), string.Empty, appFolder);
+                return NLWinForms.StartProcess(Path.Combine(appFolder, Program.StartAfter), string.Empty, appFolder);
             }
             catch (Exception ex)
             {
