@@ -38,6 +38,9 @@ namespace ZalviTo.Tests
             Assert.Equal("Die neue Version wurde gepatcht.\nX starten ?", ZenteZaForm.text("ending", "X"));
             Program.ReadArgs(new[] { "/langpl" });
             Assert.StartsWith("New ver. was installed.", ZenteZaForm.text("ending"));
+            // TestNewVersionForm passes NLLangs' default language name, kept in brackets
+            Program.ReadArgs(new[] { "/lang[cz]" });
+            Assert.Equal("cz", Program.Lang);
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
             Password = decrypt(NLWinForms.GetArg(args, "pswd"));
             AppKey = decrypt(NLWinForms.GetArg(args, "appkey"));
             AppLevel = (ZenteZaAppLevels)NLConvs.PInt(NLWinForms.GetArg(args, "applev"), 0);
-            Lang = NLWinForms.GetArg(args, "lang").ToLower();
+            Lang = ZalviTo.Languages.NLLangs.GetClearLangName(NLWinForms.GetArg(args, "lang"));
             if (Lang != "cz" && Lang != "de") Lang = "en";
             UseDebug = NLWinForms.IsArg(args, "debug");
         }
