@@ -695,6 +695,10 @@ namespace ZalviTo.TelmeVel {
 				string returnData = comm.Send( sendData );
 				ZenteZaPageFlags flag = ZenteZaPageFlags.NONE;
 				returnData = comm.GetCommDataDecrypt( returnData, out flag );
+				if ( flag == ZenteZaPageFlags.ERROR || flag == ZenteZaPageFlags.EXCEPTION ) {
+					LAST_SERVER_RESPONSE = returnData;
+					return string.Empty;
+				}
 				result = returnData;
 			} catch ( Exception x ) {
 				LAST_SERVER_RESPONSE = x.Message;

@@ -216,6 +216,10 @@ namespace ZalviTo.Tests
             File.WriteAllText(Path.Combine(fx.Data, "settings.txt"), "max_users=12\n");
             Assert.Equal("12", tv.GetServerSettings("max_users", null));
             Assert.Equal(fx.Server.BaseUrl + "patch.vpa", tv.GetZenteZaDownloadUrl("patch.vpa"));
+            // refused (wrong application password): no value, the reply kept
+            NLTelmeVel badPass = new NLTelmeVel(TelmeVelFixture.App, "wrong pass", 100010000, TelmeVelFixture.Key);
+            Assert.Equal(new[] { "", "" }, new[] { badPass.GetServerSettings("max_users", null), badPass.GetZenteZaDownloadUrl("patch.vpa") });
+            Assert.NotEqual("", badPass.LAST_SERVER_RESPONSE);
             Assert.Equal("patch bytes", NLWebDownload.DownloadWebPage(tv.GetZenteZaDownloadUrl("patch.vpa")));
         }
 
