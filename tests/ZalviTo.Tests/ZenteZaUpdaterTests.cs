@@ -38,6 +38,9 @@ namespace ZalviTo.Tests
             Assert.Equal("Die neue Version wurde gepatcht.\nX starten ?", ZenteZaForm.text("ending", "X"));
             Program.ReadArgs(new[] { "/langpl" });
             Assert.StartsWith("New ver. was installed.", ZenteZaForm.text("ending"));
+            // TestNewVersionForm passes NLLangs' default language name, kept in brackets
+            Program.ReadArgs(new[] { "/lang[cz]" });
+            Assert.Equal("cz", Program.Lang);
         }
 
         [Fact]
@@ -85,6 +88,15 @@ namespace ZalviTo.Tests
             Assert.True(mother.WaitForExit(2000));
             for (int i = 0; i < 50 && !File.Exists(Path.Combine(app, "started.txt")); i++) Thread.Sleep(100);
             Assert.True(File.Exists(Path.Combine(app, "started.txt")));
+            Assert.False(File.Exists(cfg));
+
+            // a Mono program started after the update finds its own folder: the restarted updater removes the zenteza.cfg there
+            foreach (string f in new[] { "ZenteZa.exe", "ZalviTo.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(app, f));
+            new ZenteZaCfgFile { Title = "Test" }.Save(cfg);
+            Program.StartAfter = "ZenteZa.exe";
+            Assert.True(new ZenteZaForm(app, new ZenteZaCfgFile(cfg)).StartApp());
+            for (int i = 0; i < 100 && File.Exists(cfg); i++) Thread.Sleep(100);
             Assert.False(File.Exists(cfg));
         }
 
