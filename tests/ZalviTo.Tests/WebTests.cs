@@ -172,6 +172,8 @@ namespace ZalviTo.Tests
 
                 var texts = (RemoteArxTextList)CallArx("GetArxTexts", "langName", "cz").Result;
                 Assert.Equal(new[] { "hello Nazdar c 2 jan" }, texts.ConvertAll(t => string.Join(" ", t.Id, t.Text, t.Cfg, t.TextVersion, t.User)));
+                var byId = (RemoteArxTextList)CallArx("GetArxText", "orId", "hello", "langName", "cz").Result;
+                Assert.Equal(new[] { "Nazdar" }, byId.ConvertAll(t => t.Text));
             }
             finally { File.Delete(db); }
         }

@@ -305,7 +305,7 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
 
 			if (!string.IsNullOrEmpty(orId))
 			{
-				index = 0;
+				index = -1;
 				sb.AppendFormat("TextId='{0}' AND ", sqlText(orId));
 			}
 
