@@ -174,6 +174,8 @@ namespace ZalviTo.Tests
                 Assert.Equal(new[] { "hello Nazdar c 2 jan" }, texts.ConvertAll(t => string.Join(" ", t.Id, t.Text, t.Cfg, t.TextVersion, t.User)));
                 var byId = (RemoteArxTextList)CallArx("GetArxText", "orId", "hello", "langName", "cz").Result;
                 Assert.Equal(new[] { "Nazdar" }, byId.ConvertAll(t => t.Text));
+                var logs = (RemoteArxTextLogList)CallArx("GetArxLogs", "getId", "hello").Result;
+                Assert.Equal(new[] { "update hello Ahoj" }, logs.ConvertAll(l => string.Join(" ", l.Event, l.TextId, l.OldText)));
             }
             finally { File.Delete(db); }
         }

@@ -14,6 +14,7 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
 {
 	[Serializable]
 	[System.Xml.Serialization.XmlInclude(typeof(RemoteArxTextList))]
+	[System.Xml.Serialization.XmlInclude(typeof(RemoteArxTextLogList))]
 	public class ArxTextRemote : VRemoteMethod
 	{
 		public static string ConnectionString = string.Empty;
