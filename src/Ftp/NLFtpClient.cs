@@ -488,8 +488,8 @@ namespace ZalviTo.Ftp
                 // infomation: detail path set
                 updatePath(remote_folder, ref __remoteFile, true);
                 updatePath(local_folder, ref __localFile, false);
-                ftpStream = prepareFtpWebRequest(__remoteFile, WebRequestMethods.Ftp.UploadFile).GetRequestStream();
                 fileStream = new FileStream(__localFile, FileMode.Open, FileAccess.Read);
+                ftpStream = prepareFtpWebRequest(__remoteFile, WebRequestMethods.Ftp.UploadFile).GetRequestStream();
                 fileStream.Position = 0;
                 byte[] bytes = new byte[BufferSize];
                 int available = fileStream.Read(bytes, 0, BufferSize);

@@ -212,6 +212,12 @@ namespace ZalviTo.Tests
                 ftp.SetFtpClient("ftp://127.0.0.1:" + server.Port + "/", "tester", "secret");
                 Assert.NotEqual("", ftp.DownloadFile("none.bin", Path.Combine(dir, "none.bin")));
                 Assert.NotEqual("", ftp.DeleteFile("none.bin"));
+                // a local file that does not exist leaves the remote file as it was, and makes none
+                File.WriteAllBytes(Path.Combine(dir, "kept.bin"), Data(123));
+                Assert.NotEqual("", ftp.UploadFile(Path.Combine(dir, "none.bin"), "kept.bin"));
+                Assert.NotEqual("", ftp.UploadFile(Path.Combine(dir, "none.bin"), "new.bin"));
+                Assert.Equal(Data(123), File.ReadAllBytes(Path.Combine(dir, "kept.bin")));
+                Assert.False(File.Exists(Path.Combine(dir, "new.bin")));
             }
         }
     }
