@@ -219,7 +219,7 @@ namespace ZalviTo.Ftp
         private void call_OnFtpSuccessfullyEnd(string result)
         {
             if (OnFtpSuccessfullyEnd == null) return;
-            // Here the sender is the result string, empty on success.
+            // Here the sender is the result string, always empty: the event fires only on success.
             OnFtpSuccessfullyEnd(result, EventArgs.Empty);
         }
         private void call_OnFtpProgress(int percent)
