@@ -351,7 +351,11 @@ public class NLWebCaptcha {
 
         Matrix m = new Matrix();
         m.Translate(0, 0);
+        GraphicsPath unwarped = (GraphicsPath)gpath.Clone();
         gpath.Warp(pf, rect, m, WarpMode.Perspective, 0);
+        // libgdiplus (Mono) does not implement Warp and leaves the path empty (points at 0,0
+        // only): the text is drawn unwarped then.
+        if (gpath.GetBounds().IsEmpty) gpath = unwarped;
 
         // Draw the background noise
         int lineCount = (int)((rect.Width * rect.Height) / 30f);

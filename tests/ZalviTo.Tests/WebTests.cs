@@ -128,10 +128,17 @@ namespace ZalviTo.Tests
             Assert.Equal("False", Page("case=captcha&step=check&answer=0", cookies));
             string[] sum = Page("case=captcha&step=new", cookies).Split('+');
             int answer = int.Parse(sum[0].Trim()) + int.Parse(sum[1].Trim());
+            // the text is drawn (unwarped where libgdiplus cannot warp it): some 1500 dark grey pixels, the noise dots some 300
+            int dark = 0;
             Assert.Equal("200x50", Page("case=captcha&step=image", cookies, res =>
             {
-                using (var img = Image.FromStream(res.GetResponseStream())) return img.Width + "x" + img.Height;
+                using (var img = new Bitmap(res.GetResponseStream()))
+                {
+                    for (int x = 0; x < img.Width; x++) for (int y = 0; y < img.Height; y++) if (img.GetPixel(x, y).R < 190) dark++;
+                    return img.Width + "x" + img.Height;
+                }
             }));
+            Assert.True(dark > 1000, dark + " dark pixels");
             Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
             Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
         }
