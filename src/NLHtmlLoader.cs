@@ -269,7 +269,7 @@ namespace ZalviTo
                 fileCovej = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
                 if (fileCovej != string.Empty)
                 {
-                    if (thisUseCache)
+                    if (UseCache)
                     {
                         NLWeb.CacheSave(MyKey(fileName, ""), fileCovej, CacheTime);
                     }
@@ -348,7 +348,7 @@ namespace ZalviTo
             fileCovej = NLTexts.RemoveWebRems(fileCovej, false);
 
 
-            if (thisUseCache)
+            if (UseCache)
             {
                 // The result after processing is cached under the region key. An empty region
                 // shares the key of the raw whole file and overwrites it with the processed text.

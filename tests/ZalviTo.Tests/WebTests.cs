@@ -105,6 +105,7 @@ namespace ZalviTo.Tests
             File.WriteAllText(file, "<html>#REGION[body]two#ENDREGION</html>");
             Assert.Equal("one|one", Page("case=files"));
             Assert.Equal("two|two", Page("case=files&clear=1&cache=reset"));
+            Assert.Equal("two|two", Page("case=files"));
             Assert.Contains("'nosuch'", Page("case=noregion"));
         }
 
