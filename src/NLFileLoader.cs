@@ -415,8 +415,8 @@ namespace ZalviTo
             html = NLTexts.RemoveWebRems(html, false);
 
 
-            // The result is saved under the file name and the resolved region, the same key the
-            // web cache lookup above uses.
+            // The result is saved in the internal cache under the file name and the resolved
+            // region; the web cache lookup above builds the same key but reads NLWeb's cache.
             if (UseCache)
                 saveCache(MyKey(fileName, region), html);
 
@@ -446,9 +446,10 @@ namespace ZalviTo
             // A ... zkus pole v pameti
             if (UseCache)
             {
-                html = loadCache(MyKey(path, string.Empty));
+                html = loadCache(MyKey(path, "ANY"));
                 // A cache hit is returned as stored; the tab and comment processing below ran
-                // before it was saved.
+                // before it was saved. Its region "ANY" is upper case, so no lowered region name
+                // of GetTextFile, nor its raw whole file (empty region), shares the key.
                 if (html != string.Empty) return html;
             }
 
@@ -491,7 +492,7 @@ namespace ZalviTo
 
 
             if (UseCache)
-                saveCache(MyKey(path, string.Empty), html);
+                saveCache(MyKey(path, "ANY"), html);
 
 
             return html;

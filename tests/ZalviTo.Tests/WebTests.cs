@@ -101,11 +101,12 @@ namespace ZalviTo.Tests
         {
             string file = Path.Combine(host.Root, "regions.html");
             File.WriteAllText(file, "<html>#REGION[head]h#ENDREGION #REGION[body]one<!-- note -->#ENDREGION</html>");
-            Assert.Equal("one|one", Page("case=files&clear=1"));
+            string one = "one|one|<html>#REGION[head]h#ENDREGION #REGION[body]one#ENDREGION</html>";
+            Assert.Equal(one, Page("case=files&clear=1"));
             File.WriteAllText(file, "<html>#REGION[body]two#ENDREGION</html>");
-            Assert.Equal("one|one", Page("case=files"));
-            Assert.Equal("two|two", Page("case=files&clear=1&cache=reset"));
-            Assert.Equal("two|two", Page("case=files"));
+            Assert.Equal(one, Page("case=files"));
+            Assert.Equal("two|two|<html>#REGION[body]two#ENDREGION</html>", Page("case=files&clear=1&cache=reset"));
+            Assert.Equal("two|two|<html>#REGION[body]two#ENDREGION</html>", Page("case=files"));
             Assert.Contains("'nosuch'", Page("case=noregion"));
         }
 

@@ -23,7 +23,7 @@ void Page_Load(object sender, EventArgs e)
         break;
     case "files":
         if (Request.QueryString["clear"] != null) NLFileLoader.ClearCache();
-        r = new object[] { NLFileLoader.GetText("regions.html", "body"), NLHtmlLoader.GetHtml("regions", "body", Request) };
+        r = new object[] { NLFileLoader.GetText("regions.html", "body"), NLHtmlLoader.GetHtml("regions", "body", Request), NLFileLoader.GetText("regions.html") };
         break;
     case "noregion":
         try { NLFileLoader.GetText("regions.html", "nosuch"); } catch (Exception x) { r = new object[] { x.Message }; }
