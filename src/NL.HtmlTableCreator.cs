@@ -200,6 +200,7 @@ namespace ZalviTo
 
         public string GetHtml()
         {
+            closeTags();
             return strb.ToString();
         }
 
