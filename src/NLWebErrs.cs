@@ -93,7 +93,7 @@ namespace ZalviTo
             StringBuilder sbu2 = new StringBuilder(TextStyle);
             sbu2.AppendFormat(TextList
                               , string.Format("<span class='nlwe_h nlwe_cerv'>{0}</span><br>", TextNadpis)
-                              , string.Format(sbu.ToString())
+                              , sbu.ToString()
                                 );
             return string.Format("<div>{0}</div>", sbu2.ToString());
         }

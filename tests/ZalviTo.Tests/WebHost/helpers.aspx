@@ -43,8 +43,10 @@ void Page_Load(object sender, EventArgs e)
     case "errs":
         var errs = new NLWebErrs();
         errs.TestEmail("no mail", "E-MAIL"); errs.TestEmail("jan@example.cz", "OK-MAIL"); errs.TestPsc("110 00", "PSC"); errs.TestTel("12", "TEL");
+        errs.AddError("Pole {jméno} chybí");
         string list = errs.GetErrorList();
-        r = new object[] { errs.TestIfErrors(), list.Contains("E-MAIL"), list.Contains("OK-MAIL"), list.Contains("PSC"), list.Contains("TEL") };
+        r = new object[] { errs.TestIfErrors(), list.Contains("E-MAIL"), list.Contains("OK-MAIL"), list.Contains("PSC"), list.Contains("TEL"),
+            list.Contains("Pole {jméno} chybí") };
         break;
     case "config":
         var s = WebConfigurationManager.AppSettings;
