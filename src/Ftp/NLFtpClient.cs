@@ -219,7 +219,7 @@ namespace ZalviTo.Ftp
         private void call_OnFtpSuccessfullyEnd(string result)
         {
             if (OnFtpSuccessfullyEnd == null) return;
-            // Here the sender is the result string, empty on success.
+            // Here the sender is the result string, always empty: the event fires only on success.
             OnFtpSuccessfullyEnd(result, EventArgs.Empty);
         }
         private void call_OnFtpProgress(int percent)
@@ -488,8 +488,8 @@ namespace ZalviTo.Ftp
                 // infomation: detail path set
                 updatePath(remote_folder, ref __remoteFile, true);
                 updatePath(local_folder, ref __localFile, false);
-                ftpStream = prepareFtpWebRequest(__remoteFile, WebRequestMethods.Ftp.UploadFile).GetRequestStream();
                 fileStream = new FileStream(__localFile, FileMode.Open, FileAccess.Read);
+                ftpStream = prepareFtpWebRequest(__remoteFile, WebRequestMethods.Ftp.UploadFile).GetRequestStream();
                 fileStream.Position = 0;
                 byte[] bytes = new byte[BufferSize];
                 int available = fileStream.Read(bytes, 0, BufferSize);

@@ -77,9 +77,9 @@ namespace ZalviTo.Tests
             Assert.StartsWith("d|d|7|7|", Page("case=redirect"));
             Assert.Equal("v1", Page("case=cache&v=v1"));
             Assert.Equal("v1", Page("case=cache"));
-            Assert.Equal("<table padding='0' spacing='0' border='0'><tr><td>a</td><td>b</td></tr><tr><td>c", Page("case=table"));
+            Assert.Equal("<table padding='0' spacing='0' border='0'><tr><td>a</td><td>b</td></tr><tr><td>c</td></tr></table>", Page("case=table"));
             Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
-            Assert.Equal("True|True|False|False|True", Page("case=errs"));
+            Assert.Equal("True|True|False|False|True|True", Page("case=errs"));
             Assert.Equal("12|5|True|12", Page("case=config"));
         }
 
@@ -88,10 +88,12 @@ namespace ZalviTo.Tests
         {
             string file = Path.Combine(host.Root, "regions.html");
             File.WriteAllText(file, "<html>#REGION[head]h#ENDREGION #REGION[body]one<!-- note -->#ENDREGION</html>");
-            Assert.Equal("one|one", Page("case=files&clear=1"));
+            string one = "one|one|<html>#REGION[head]h#ENDREGION #REGION[body]one#ENDREGION</html>";
+            Assert.Equal(one, Page("case=files&clear=1"));
             File.WriteAllText(file, "<html>#REGION[body]two#ENDREGION</html>");
-            Assert.Equal("one|one", Page("case=files"));
-            Assert.Equal("two|two", Page("case=files&clear=1&cache=reset"));
+            Assert.Equal(one, Page("case=files"));
+            Assert.Equal("two|two|<html>#REGION[body]two#ENDREGION</html>", Page("case=files&clear=1&cache=reset"));
+            Assert.Equal("two|two|<html>#REGION[body]two#ENDREGION</html>", Page("case=files"));
             Assert.Contains("'nosuch'", Page("case=noregion"));
         }
 
@@ -115,10 +117,17 @@ namespace ZalviTo.Tests
             Assert.Equal("False", Page("case=captcha&step=check&answer=0", cookies));
             string[] sum = Page("case=captcha&step=new", cookies).Split('+');
             int answer = int.Parse(sum[0].Trim()) + int.Parse(sum[1].Trim());
+            // the text is drawn (unwarped where libgdiplus cannot warp it): some 1500 dark grey pixels, the noise dots some 300
+            int dark = 0;
             Assert.Equal("200x50", Page("case=captcha&step=image", cookies, res =>
             {
-                using (var img = Image.FromStream(res.GetResponseStream())) return img.Width + "x" + img.Height;
+                using (var img = new Bitmap(res.GetResponseStream()))
+                {
+                    for (int x = 0; x < img.Width; x++) for (int y = 0; y < img.Height; y++) if (img.GetPixel(x, y).R < 190) dark++;
+                    return img.Width + "x" + img.Height;
+                }
             }));
+            Assert.True(dark > 1000, dark + " dark pixels");
             Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
             Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
         }
@@ -159,6 +168,10 @@ namespace ZalviTo.Tests
 
                 var texts = (RemoteArxTextList)CallArx("GetArxTexts", "langName", "cz").Result;
                 Assert.Equal(new[] { "hello Nazdar c 2 jan" }, texts.ConvertAll(t => string.Join(" ", t.Id, t.Text, t.Cfg, t.TextVersion, t.User)));
+                var byId = (RemoteArxTextList)CallArx("GetArxText", "orId", "hello", "langName", "cz").Result;
+                Assert.Equal(new[] { "Nazdar" }, byId.ConvertAll(t => t.Text));
+                var logs = (RemoteArxTextLogList)CallArx("GetArxLogs", "getId", "hello").Result;
+                Assert.Equal(new[] { "update hello Ahoj" }, logs.ConvertAll(l => string.Join(" ", l.Event, l.TextId, l.OldText)));
             }
             finally { File.Delete(db); }
         }

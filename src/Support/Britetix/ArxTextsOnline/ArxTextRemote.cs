@@ -14,6 +14,7 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
 {
 	[Serializable]
 	[System.Xml.Serialization.XmlInclude(typeof(RemoteArxTextList))]
+	[System.Xml.Serialization.XmlInclude(typeof(RemoteArxTextLogList))]
 	public class ArxTextRemote : VRemoteMethod
 	{
 		public static string ConnectionString = string.Empty;
@@ -305,7 +306,7 @@ namespace ZalviTo.Support.Britetix.ArxTextsOnline
 
 			if (!string.IsNullOrEmpty(orId))
 			{
-				index = 0;
+				index = -1;
 				sb.AppendFormat("TextId='{0}' AND ", sqlText(orId));
 			}
 
