@@ -218,23 +218,22 @@ namespace ZalviTo
         public static ArrayList Select(string select, params object[] args)
         {
             // These static Select and Update helpers always use the static ConnectionString, never
-            // a per-call one, and pass UseCzech and SetLanguage to each new instance. Language is
-            // not passed from here.
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.Select(select, args);
+            // a per-call one, and pass UseCzech, SetLanguage and Language to each new instance.
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.Select(select, args);
         }
         /// <summary>
         /// funkce vrati pomoci SqlDataReader jednoduchy ArrayList(ArrayList). Navic testuje false pokud je parametr NULL
         /// </summary>        
         public static ArrayList Select_OneRow(string select, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.Select_OneRow(select, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.Select_OneRow(select, args);
         }
         /// <summary>
         /// funkce vrati pomoci SqlDataReader jednoduchy ArrayList(ArrayList).
         /// </summary>       
         public static ArrayList Select_OneCol(string select, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.Select_OneCol(select, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.Select_OneCol(select, args);
         }
         /// <summary>
         /// funkce vrati prvni policko z tabulky
@@ -243,14 +242,14 @@ namespace ZalviTo
         /// <param name="args">args</param>        
         public static string Select_OneRowCol(string select, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.Select_OneRowCol(select, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.Select_OneRowCol(select, args);
         }
         /// <summary>
         /// simple SELECT, first column + first row - convert to decimal! If first row is null return int.MaxValue
         /// </summary> 
         public static decimal Select_Decimal(string select, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.Select_Decimal(select, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.Select_Decimal(select, args);
         }
         
         /// <summary>
@@ -279,14 +278,14 @@ namespace ZalviTo
         /// </summary>      
         public static decimal Update(string select, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, ReturnSelectIdentity = RETURN_SELECT_IDENTITY }.Update(select, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language, ReturnSelectIdentity = RETURN_SELECT_IDENTITY }.Update(select, args);
         }
         /// <summary>
         /// spusti dotaz INSERT, DELETE, UPDATE a vrati posledni vlozene ID.
         /// </summary>      
         public static decimal UpdateAndResult(string update, params object[] args)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, ReturnSelectIdentity = RETURN_SELECT_IDENTITY }.UpdateAndResult(update, args);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language, ReturnSelectIdentity = RETURN_SELECT_IDENTITY }.UpdateAndResult(update, args);
         }
         /// <summary>
         /// spusti dotaz typu INSERT, DELETE, UPDATE
@@ -296,7 +295,7 @@ namespace ZalviTo
         /// <returns>vraci pocet ovlivnenych radku</returns>
         public static int UpdateSP(string spName, SqlParameter[] pars)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.UpdateSP(spName, pars);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.UpdateSP(spName, pars);
         }
         /// <summary>
         /// spusti dotaz typu INSERT, DELETE, UPDATE
@@ -306,7 +305,7 @@ namespace ZalviTo
         /// <returns>vraci posledni vlozene ID !!!</returns>
         public static decimal UpdateSPAndResult(string spName, SqlParameter[] pars)
         {
-            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage }.UpdateSPAndResult(spName, pars);
+            return new NLSqlClass(ConnectionString) { UseCzech = UseCzech, SetLanguage = SetLanguage, Language = Language }.UpdateSPAndResult(spName, pars);
         }
 
 

@@ -89,12 +89,12 @@ namespace ZalviTo
             select = getFullSelect( select );
             var myCommand = new SqlCommand( select, myConnection );
             myCommand.CommandType = System.Data.CommandType.Text;
-            myConnection.Open();
-
-            var resoult = myCommand.ExecuteScalar();
-
-            myConnection.Close();
-            myConnection.Dispose();
+            object resoult;
+            using ( myConnection )
+            {
+                myConnection.Open();
+                resoult = myCommand.ExecuteScalar();
+            }
 
             LAST_SQL_OPERATION = select;
             return resoult;
@@ -114,12 +114,12 @@ namespace ZalviTo
             if ( pars != null ) foreach ( SqlParameter par in pars )
                     myCommand.Parameters.Add( par );
 
-            myConnection.Open();
-
-            var resoult = myCommand.ExecuteScalar();
-
-            myConnection.Close();
-            myConnection.Dispose();
+            object resoult;
+            using ( myConnection )
+            {
+                myConnection.Open();
+                resoult = myCommand.ExecuteScalar();
+            }
 
             LAST_SQL_OPERATION = spName;
             return resoult;
@@ -138,11 +138,12 @@ namespace ZalviTo
             foreach ( SqlParameter par in pars )
                 myCommand.Parameters.Add( par );
 
-            myConnection.Open();
-            int resoult = NLConvs.PInt( myCommand.ExecuteNonQuery(), 0 );
-
-            myConnection.Close();
-            myConnection.Dispose();
+            int resoult;
+            using ( myConnection )
+            {
+                myConnection.Open();
+                resoult = NLConvs.PInt( myCommand.ExecuteNonQuery(), 0 );
+            }
 
             LAST_SQL_OPERATION = spName;
             return resoult;
@@ -158,11 +159,12 @@ namespace ZalviTo
             var myCommand = new SqlCommand( select, myConnection );
             myCommand.CommandType = System.Data.CommandType.Text;
 
-            myConnection.Open();
-            decimal resoult = NLConvs.PDecimal( myCommand.ExecuteNonQuery(), decimal.Zero );
-
-            myConnection.Close();
-            myConnection.Dispose();
+            decimal resoult;
+            using ( myConnection )
+            {
+                myConnection.Open();
+                resoult = NLConvs.PDecimal( myCommand.ExecuteNonQuery(), decimal.Zero );
+            }
 
             LAST_SQL_OPERATION = select;
             return resoult;

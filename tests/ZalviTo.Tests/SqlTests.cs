@@ -59,6 +59,29 @@ namespace ZalviTo.Tests
             Assert.Equal(new[] { "b", "c" }, new[] { ((ArrayList)list[0])[0], ((ArrayList)list[1])[0] });
         }
 
+        [Fact]
+        public void J10_FailedStatementsGiveTheirConnectionBack_LanguageHandedOn()
+        {
+            NLSql.ConnectionString = db.ConnectionString + ";Max Pool Size=1;Connect Timeout=3";
+            var ctx = new NLSqlClass(NLSql.ConnectionString);
+            var none = new SqlParameter[0];
+            foreach (Action failing in new Action[] { () => ctx.ExecuteScalar("SELECT 1 FROM J10_None"), () => ctx.ExecuteScalar("P_NONE", none),
+                () => ctx.ExecuteNonQuery("P_NONE", none), () => ctx.ExecuteNonQuery("DELETE J10_None") })
+            {
+                Assert.ThrowsAny<SqlException>(failing);
+                Assert.Equal(1, NLSql.Select_Int("SELECT 1"));
+            }
+
+            NLSql.UseCzech = true;
+            NLSql.Language = "english";
+            try
+            {
+                Assert.Equal(1, NLSql.Select_Int("SELECT 1"));
+                Assert.StartsWith("SET LANGUAGE 'english' ", NLSql.LAST_SQL_OPERATION);
+            }
+            finally { NLSql.UseCzech = false; NLSql.Language = "czech"; }
+        }
+
         const string usersTable = "CREATE TABLE ZenteZa_Users ([ZenteZa_Users] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, "
             + "[App] [nvarchar](50) NOT NULL, [AppVer] [int] NOT NULL, [Panel] [tinyint] NOT NULL, [AppSpace] [int] NOT NULL, "
             + "[UserLevel] [tinyint] NOT NULL, [UserMode] [tinyint] NOT NULL, [Login] [nvarchar](50) NOT NULL, [Pass] [nvarchar](50) NOT NULL, "
