@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using ZalviTo;
@@ -164,8 +165,7 @@ namespace ZalviTo.SQL
             }
             if (!where.ToLower().StartsWith("where")) where = "WHERE " + where;
             where = where.Trim();
-            NLTexts.RemoveIfEnd(ref where, "and", false);
-            NLTexts.RemoveIfEnd(ref where, "or", false);
+            where = Regex.Replace(where, @"\b(and|or)$", "", RegexOptions.IgnoreCase);
             this.where = where.Trim();
             return true;
         }
@@ -223,7 +223,7 @@ namespace ZalviTo.SQL
                                     strbc.AppendFormat("{0} as {1},", it.ColName, it.ColNameAlias);
                             }
                             else
-                                strbc.AppendFormat("[{0}],", it.ColName);
+                                strbc.AppendFormat(NLTexts.IsEmptyText(it.ColNameAlias) ? "[{0}]," : "[{0}] as {1},", it.ColName, it.ColNameAlias);
                         }
                     }
                     NLTexts.RemoveIfEnd(ref strbc, ",");
@@ -382,7 +382,7 @@ namespace ZalviTo.SQL
                 this.ColName = colName;
                 this.ColNameLower = colName.ToLower();
                 this.ColNameAlias = null;
-                this.Value = NLConvs.PString(val);
+                this.Value = val is double || val is decimal ? NLSql.ToDbFloatStr(val) : NLConvs.PString(val);
                 this.IsReadonly = isReadOnly;
                 this.IsExpression = false;
                 bool apo = false;
