@@ -513,10 +513,11 @@ public class NLSqlEntityEngine {
             if (loaded_values != null)
             {
                 //optimalization: pokud neni zmena, tak se neuklada!!
-                if (NLConvs.PString(thisVal) == NLConvs.PString(loaded_values[i]))
+                if (NLConvs.PString(thisVal) == (entItem.IsFormattedAsString ? NLConvs.PString(loaded_values[i]) : NLSql.ToDbFloatStr(loaded_values[i])))
                 {
                     continue;
                 }
+                loaded_values[i] = thisVal;
             }
             saveMyColumns++;
             sql.AppendFormat("[{0}]=", colName);

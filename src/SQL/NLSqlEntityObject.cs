@@ -202,10 +202,11 @@ namespace ZalviTo.SQL
             NLSqlClass sqlAccess = NLSql.AllocateSqlAccess(NLSqlEntityEngine.myConnString);
             if (sqlAccess == null) return false;
             this.testSqlEntityEngine();
-            String sql = this.sqlEntEngine.CreateUpdateSql(this, this.ignore_columns, this.allow_columns, this.loaded_values);
+            Object[] saved_values = this.loaded_values == null ? null : (Object[])this.loaded_values.Clone();
+            String sql = this.sqlEntEngine.CreateUpdateSql(this, this.ignore_columns, this.allow_columns, saved_values);
             if (String.IsNullOrEmpty(sql)) { sqlAccess.DisposeSqlAccess(); return false; }
             bool ok = true;
-            try { sqlAccess.UseCzech = USE_CZECH_LANGUAGE; sqlAccess.Update(sql); }
+            try { sqlAccess.UseCzech = USE_CZECH_LANGUAGE; sqlAccess.Update(sql); this.loaded_values = saved_values; }
             catch (Exception ex) { ok = false; NLSqlEntityEngine.throwMyException("UpdateMe#208", sql, ex); }
             finally { sqlAccess.DisposeSqlAccess(); }
             return ok;
