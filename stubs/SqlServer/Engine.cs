@@ -165,6 +165,7 @@ namespace SqlServerStandIn
                 int seed;
                 run(TSql.CreateTable(t, currentDb, out table, out seed), t, ctx, 0);
                 if (seed != 1) nonQuery("INSERT INTO sqlite_sequence(name, seq) VALUES (@p0, @p1)", table, seed - 1);
+                bitColumns(table);
                 return;
             }
             if (st.Head == "ALTER" && t[1].Is("TABLE") && alterTable(TSql.Rewrite(t, currentDb), ctx)) return;
@@ -221,7 +222,21 @@ namespace SqlServerStandIn
                 int seed;
                 run("ALTER TABLE [" + table + "] ADD COLUMN " + TSql.ColumnDef(col, out seed), null, ctx, 0);
             }
+            bitColumns(table);
             return true;
+        }
+
+        /// <summary> Text written to a bit column ('True'/'False', as SQL Server converts it) is stored as 1/0, by triggers. </summary>
+        void bitColumns(string table)
+        {
+            string t = new Tok(TK.Ident, table).Render();
+            foreach (object[] c in rows("SELECT name FROM pragma_table_info(@p0) WHERE lower(type) LIKE 'bit%'", table))
+            {
+                string col = new Tok(TK.Ident, (string)c[0]).Render();
+                foreach (string on in new[] { "INSERT", "UPDATE OF " + col })
+                    nonQuery("CREATE TRIGGER IF NOT EXISTS " + new Tok(TK.Ident, "__bit_" + table + "_" + c[0] + "_" + on[0]).Render() + " AFTER " + on + " ON " + t
+                        + " WHEN typeof(NEW." + col + ")='text' BEGIN UPDATE " + t + " SET " + col + "=(lower(NEW." + col + ")='true') WHERE rowid=NEW.rowid; END");
+            }
         }
         #endregion
 

@@ -157,6 +157,56 @@ namespace ZalviTo.Tests
             [NLSqlEntity("Name")] public string Name;
         }
 
+        [NLSqlEntity("J11_Books:Id;LastUpdate:Changed")]
+        public class Book : NLSqlEntityObject
+        {
+            [NLSqlEntity("Id", false, false)] public int Id;
+            [NLSqlEntity("Title")] public string Title;
+            [NLSqlEntity("Price")] public decimal Price;
+            [NLSqlEntity("Weight")] public double Weight;
+            [NLSqlEntity("InStock")] public bool InStock;
+        }
+
+        [Fact]
+        public void J11_J12_OwnTable_HelperAndEntitiesUnderCzechCulture()
+        {
+            // the library's own culture (decimal comma); Dispose restores the culture
+            CultureInfo.CurrentCulture = new CultureInfo("cs-CZ");
+            NLSqlEntityEngine.SetConnectionString(db.ConnectionString);
+            NLSql.Update("CREATE TABLE J11_Books ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Title] [nvarchar](50) NULL, [Vendor] [nvarchar](50) NULL, "
+                + "[Price] [decimal](18,2) NULL, [Weight] [float] NULL, [InStock] [bit] NULL, [Changed] [datetime] NULL)");
+            var h = new NLSqlHelper("J11_Books", NLSqlHelper.TypeSql.INSERT);
+            h.AddColumn("Title", "Walden");
+            h.AddColumn("Vendor", "Ticknor");
+            h.AddColumn("Price", 12.5m);
+            h.AddColumn("Weight", 0.5);
+            h.AddColumn("InStock", 0);
+            Assert.Equal(1m, NLSql.Update(h.GetSql()));
+            h.SetColumn("Weight", 2.75);
+            h.AddWhere("[Id]={0}", 1);
+            Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.UPDATE)));
+            var select = new NLSqlHelper("J11_Books", NLSqlHelper.TypeSql.SELECT);
+            select.AddColumn("Vendor", columnAlias: "Seller");
+            select.AddWhere("[Price]>{0} ORDER BY Vendor", 1);
+            using (SqlDataReader reader = NLSql.ExecuteReader(null, select.GetSql()))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal(new object[] { "Seller", "Ticknor" }, new[] { reader.GetName(0), reader[0] });
+            }
+
+            var book = new Book();
+            Assert.True(book.ENTITY_LoadMe(1));
+            Assert.Equal(new object[] { "Walden", 12.5m, 2.75, false }, new object[] { book.Title, book.Price, book.Weight, book.InStock });
+            Assert.False(book.ENTITY_UpdateMe());
+            book.Title = "Walden Pond";
+            Assert.True(book.ENTITY_UpdateMe());
+            book.Title = "Walden";
+            Assert.True(book.ENTITY_UpdateMe());
+            Assert.Equal("Walden", NLSql.Select_OneRowCol("SELECT [Title] FROM J11_Books WHERE [Id]=1"));
+            Assert.True(new Book { Title = "Cape Cod", Price = 9.99m, Weight = 0.25, InStock = true }.ENTITY_InsertMe());
+            Assert.Equal(2, NLSql.Select_Int("SELECT [Id] FROM J11_Books WHERE [InStock]=1"));
+        }
+
         [Fact]
         public void FailingStatements_RaiseAndFreeThePoolSlot()
         {
