@@ -59,6 +59,29 @@ namespace ZalviTo.Tests
             Assert.Equal(new[] { "b", "c" }, new[] { ((ArrayList)list[0])[0], ((ArrayList)list[1])[0] });
         }
 
+        [Fact]
+        public void J10_FailedStatementsGiveTheirConnectionBack_LanguageHandedOn()
+        {
+            NLSql.ConnectionString = db.ConnectionString + ";Max Pool Size=1;Connect Timeout=3";
+            var ctx = new NLSqlClass(NLSql.ConnectionString);
+            var none = new SqlParameter[0];
+            foreach (Action failing in new Action[] { () => ctx.ExecuteScalar("SELECT 1 FROM J10_None"), () => ctx.ExecuteScalar("P_NONE", none),
+                () => ctx.ExecuteNonQuery("P_NONE", none), () => ctx.ExecuteNonQuery("DELETE J10_None") })
+            {
+                Assert.ThrowsAny<SqlException>(failing);
+                Assert.Equal(1, NLSql.Select_Int("SELECT 1"));
+            }
+
+            NLSql.UseCzech = true;
+            NLSql.Language = "english";
+            try
+            {
+                Assert.Equal(1, NLSql.Select_Int("SELECT 1"));
+                Assert.StartsWith("SET LANGUAGE 'english' ", NLSql.LAST_SQL_OPERATION);
+            }
+            finally { NLSql.UseCzech = false; NLSql.Language = "czech"; }
+        }
+
         const string usersTable = "CREATE TABLE ZenteZa_Users ([ZenteZa_Users] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, "
             + "[App] [nvarchar](50) NOT NULL, [AppVer] [int] NOT NULL, [Panel] [tinyint] NOT NULL, [AppSpace] [int] NOT NULL, "
             + "[UserLevel] [tinyint] NOT NULL, [UserMode] [tinyint] NOT NULL, [Login] [nvarchar](50) NOT NULL, [Pass] [nvarchar](50) NOT NULL, "
@@ -132,6 +155,56 @@ namespace ZalviTo.Tests
         {
             [NLSqlEntity("Id", false, false)] public int Id;
             [NLSqlEntity("Name")] public string Name;
+        }
+
+        [NLSqlEntity("J11_Books:Id;LastUpdate:Changed")]
+        public class Book : NLSqlEntityObject
+        {
+            [NLSqlEntity("Id", false, false)] public int Id;
+            [NLSqlEntity("Title")] public string Title;
+            [NLSqlEntity("Price")] public decimal Price;
+            [NLSqlEntity("Weight")] public double Weight;
+            [NLSqlEntity("InStock")] public bool InStock;
+        }
+
+        [Fact]
+        public void J11_J12_OwnTable_HelperAndEntitiesUnderCzechCulture()
+        {
+            // the library's own culture (decimal comma); Dispose restores the culture
+            CultureInfo.CurrentCulture = new CultureInfo("cs-CZ");
+            NLSqlEntityEngine.SetConnectionString(db.ConnectionString);
+            NLSql.Update("CREATE TABLE J11_Books ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Title] [nvarchar](50) NULL, [Vendor] [nvarchar](50) NULL, "
+                + "[Price] [decimal](18,2) NULL, [Weight] [float] NULL, [InStock] [bit] NULL, [Changed] [datetime] NULL)");
+            var h = new NLSqlHelper("J11_Books", NLSqlHelper.TypeSql.INSERT);
+            h.AddColumn("Title", "Walden");
+            h.AddColumn("Vendor", "Ticknor");
+            h.AddColumn("Price", 12.5m);
+            h.AddColumn("Weight", 0.5);
+            h.AddColumn("InStock", 0);
+            Assert.Equal(1m, NLSql.Update(h.GetSql()));
+            h.SetColumn("Weight", 2.75);
+            h.AddWhere("[Id]={0}", 1);
+            Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.UPDATE)));
+            var select = new NLSqlHelper("J11_Books", NLSqlHelper.TypeSql.SELECT);
+            select.AddColumn("Vendor", columnAlias: "Seller");
+            select.AddWhere("[Price]>{0} ORDER BY Vendor", 1);
+            using (SqlDataReader reader = NLSql.ExecuteReader(null, select.GetSql()))
+            {
+                Assert.True(reader.Read());
+                Assert.Equal(new object[] { "Seller", "Ticknor" }, new[] { reader.GetName(0), reader[0] });
+            }
+
+            var book = new Book();
+            Assert.True(book.ENTITY_LoadMe(1));
+            Assert.Equal(new object[] { "Walden", 12.5m, 2.75, false }, new object[] { book.Title, book.Price, book.Weight, book.InStock });
+            Assert.False(book.ENTITY_UpdateMe());
+            book.Title = "Walden Pond";
+            Assert.True(book.ENTITY_UpdateMe());
+            book.Title = "Walden";
+            Assert.True(book.ENTITY_UpdateMe());
+            Assert.Equal("Walden", NLSql.Select_OneRowCol("SELECT [Title] FROM J11_Books WHERE [Id]=1"));
+            Assert.True(new Book { Title = "Cape Cod", Price = 9.99m, Weight = 0.25, InStock = true }.ENTITY_InsertMe());
+            Assert.Equal(2, NLSql.Select_Int("SELECT [Id] FROM J11_Books WHERE [InStock]=1"));
         }
 
         [Fact]
