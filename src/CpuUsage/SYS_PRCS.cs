@@ -21,9 +21,9 @@ namespace ZalviTo.CpuUsage
         {
             public int Compare(ProcessInfo p1, ProcessInfo p2)
             {
-                if (p1 == null || p2 == null) return -1;
-                if (p1.CpuUsageNumber <= p2.CpuUsageNumber) return 1;
-                else return -1;
+                if (p1 == null) return p2 == null ? 0 : 1;
+                if (p2 == null) return -1;
+                return p2.CpuUsageNumber.CompareTo(p1.CpuUsageNumber);
             }
         }
     }
