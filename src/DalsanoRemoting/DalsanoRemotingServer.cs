@@ -85,6 +85,10 @@ namespace ZalviTo.DalsanoRemoting
             String result = DalsanoRemotingCore.setIVRemoteMethod(method);
             http_respone.ClearContent();
             http_respone.Write(result);
+            if (auto_cancel_request)
+            {
+                http_respone.End();
+            }
             return remoteSuccess;
         }
     }
