@@ -52,7 +52,7 @@ namespace ZalviTo.DalsanoSerializer
 			IsArray = type.IsArray;
 			IsGenericList = (
 				((type.IsGenericType) && (type.IsClass)) ||
-				((type.BaseType.IsGenericType)));
+				((type.BaseType != null) && (type.BaseType.IsGenericType)));
 			// IsClass and IsStruct are set only for types the serializer does not handle directly.
 			if (!DalsanoSerializer.IsSupportedType(type))
 			{
