@@ -1195,6 +1195,9 @@ namespace ZalviTo.DalsanoSerializer
 				case "double":
 					myObj = sLoader.Load_DOUBLE();
 					break;
+				case "decimal":
+					myObj = sLoader.Load_DECIMAL();
+					break;
 				#endregion
 
 				#region DateTime

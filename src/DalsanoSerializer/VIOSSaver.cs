@@ -987,6 +987,11 @@ namespace ZalviTo.DalsanoSerializer
                         ser.Save((double[])valueObject);
                         break;
                     }
+                case "decimal":
+                    {
+                        ser.Save((decimal)valueObject);
+                        break;
+                    }
                 case "decimal[]":
                     {
                         ser.Save((decimal[])valueObject);
