@@ -438,8 +438,9 @@ namespace ZalviTo.Ftp
                 catch (Exception ex2) {
                     last_exception = NLExcepts.GetExceptionString(ex2);
                     call_OnFtpFailed(last_exception);
-                    // Returns without reaching dispose, so the response and both streams stay open
-                    // after a failure while copying.
+                    // Closes the response and both streams before returning after a failure while
+                    // copying.
+                    dispose(ftpResponse, ftpStream, fileStream);
                     return last_exception;
                 }
             }
@@ -512,8 +513,9 @@ namespace ZalviTo.Ftp
                 catch (Exception ex2) {
                     last_exception = NLExcepts.GetExceptionString(ex2);
                     call_OnFtpFailed(last_exception);
-                    // As in download, an error during copying returns before dispose and leaves
+                    // As in download, an error during copying closes the streams, returns and leaves
                     // is_connected unchanged.
+                    dispose(ftpResponse, ftpStream, fileStream);
                     return last_exception;
                 }
                 
