@@ -111,12 +111,9 @@ namespace ZalviTo
             Image imageOut = null;
             try
             {
-                // The stream is closed after Image.FromStream, so the returned image no longer has
-                // its source stream behind it.
+                // The stream stays open, as the returned image reads from it for its whole life.
                 var ms = new MemoryStream(arrayIn);
                 imageOut = Image.FromStream(ms);
-                ms.Close();
-                ms.Dispose();
             }
             catch (Exception ex)
             {
@@ -375,9 +372,8 @@ namespace ZalviTo
             // BMP data.
             image.Save(data, System.Drawing.Imaging.ImageFormat.Bmp);
             data.Position = 0;
+            // The stream stays open, as the returned image reads from it for its whole life.
             image = Image.FromStream(data);
-            data.Close();
-            data.Dispose();
             return image;
         }
 

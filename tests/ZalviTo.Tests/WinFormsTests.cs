@@ -301,7 +301,7 @@ namespace ZalviTo.Tests
                     Assert.Equal(bmp.Size, back.Size);
                     Assert.Equal(Color.Red.ToArgb(), back.GetPixel(5, 5).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), back.GetPixel(35, 5).ToArgb());
-                    // The decoded image must still work after its stream was closed.
+                    // The decoded image must still work after ImageFromBytes returns.
                     Assert.NotNull(NLDraw.ImageToBytes(back, System.Drawing.Imaging.ImageFormat.Bmp));
                 }
 
