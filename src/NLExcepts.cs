@@ -115,9 +115,9 @@ namespace ZalviTo
             String internalMsg = "No details";
             try
             {
-                // With no inner exception this line throws a NullReferenceException, which is
-                // caught and leaves "No details".
-                internalMsg = string.Format("{0}, {1}, {2}", ex.InnerException.Message, ex.InnerException.Source, ex.InnerException.StackTrace);
+                // With no inner exception "No details" is kept.
+                if (ex.InnerException != null)
+                    internalMsg = string.Format("{0}, {1}, {2}", ex.InnerException.Message, ex.InnerException.Source, ex.InnerException.StackTrace);
             }
             catch (Exception e)
             {
