@@ -248,18 +248,18 @@ namespace ZalviTo
                 if (posit != -1)
                 {
                     posit = addTxt.IndexOf("=", posit);
-                    // With IgnoreExceptions set, a missing '=' leaves posit at -1 and the ';'
-                    // check below decides whether a region can still be taken.
+                    // With IgnoreExceptions set, a missing '=' leaves posit at -1 and the region
+                    // name stays as given.
                     if (posit == -1 && !IgnoreExceptions)
                     {
                         throw new Exception("ZalviTo: GetHtmlFile() : Neni spravne specifikovan retezec HtmlOutput. Chyba u '='.");
                     }
                     // The mapped region name must end with ';'. Without it the name stays as
                     // given, or an exception is thrown when exceptions are not ignored.
-                    posit2 = addTxt.IndexOf(";", posit);
+                    posit2 = posit == -1 ? -1 : addTxt.IndexOf(";", posit);
                     if (posit2 > posit)
                     {
-                        region = addTxt.Substring(posit + 1, posit2 - posit - 1);
+                        region = addTxt.Substring(posit + 1, posit2 - posit - 1).ToLower();
                     }
                     else if (!IgnoreExceptions)
                     {
