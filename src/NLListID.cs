@@ -40,7 +40,7 @@ namespace ZalviTo
 
     public virtual void Add(int id, object item)
     {
-      if (Dictionary[id] != null)
+      if (Dictionary.Contains(id))
       {
         SetItem(id, item);
         return;
