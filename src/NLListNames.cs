@@ -63,8 +63,8 @@ namespace ZalviTo
 
     public virtual void Add(string id, object item)
     {
-      // An existing key with a non-null value is overwritten instead of throwing.
-      if (Dictionary[id] != null)
+      // An existing key is overwritten instead of throwing.
+      if (Dictionary.Contains(id))
       {
         SetItem(id, item);
         return;
