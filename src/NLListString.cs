@@ -82,9 +82,9 @@ public class NLListString : List<string> {
 
         // case INSENSITIVE
         if (!caseSensitive) {
-            // Case-insensitive search compares by ordinal; a null item in the list throws here.
+            // Case-insensitive search compares by ordinal; a null item in the list never matches.
             foreach (string s in this) {
-                if (s.Equals(str, StringComparison.OrdinalIgnoreCase)) return true;
+                if (string.Equals(s, str, StringComparison.OrdinalIgnoreCase)) return true;
             }
         } else {
             // case SENSITIVE
