@@ -24,8 +24,8 @@ namespace ZalviTo
 			{
 				case TypeCode.Boolean:		return sizeof(Boolean);
 				case TypeCode.Byte:			return sizeof(Byte);
-				// DateTime is given a fixed size of 1 here, not its real storage size.
-				case TypeCode.DateTime:		return 1;
+				// DateTime is stored as a 64-bit value.
+				case TypeCode.DateTime:		return sizeof(Int64);
 				case TypeCode.Decimal:		return sizeof(Decimal);
 				case TypeCode.Double:		return sizeof(Double);
 				case TypeCode.Char:			return sizeof(Char);
