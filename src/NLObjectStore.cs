@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 namespace ZalviTo
@@ -84,9 +85,9 @@ namespace ZalviTo
             if (defl.StartsWith("select "))
             {
                 // Je to SQL, zda jsme na to usporne sami ?
-                defineCols = defineCols.Remove(0, "select ".Length).Trim();
+                defineCols = defineCols.Trim().Remove(0, "select ".Length).Trim();
                 defl = defineCols.ToLower();
-                if (defl.StartsWith("top"))
+                if (defl.StartsWith("top ") || defl.StartsWith("top("))
                 {
                     // After "top" is removed, everything up to the first space is dropped, which
                     // takes the row count with it. If no space follows, the count stays at the
@@ -334,11 +335,13 @@ namespace ZalviTo
         /// </summary>
         public ObjectRow GetRowBy(int indexId, int id)
         {
-            // The loop unboxes each value to int. Any value that is not a boxed int, such as null,
-            // a string or a long, throws InvalidCastException.
+            // The loop compares the invariant text of each value with the id. Null values never
+            // match.
+            string idText = id.ToString(CultureInfo.InvariantCulture);
             for (int i = 0; i < rows.Length; i++)
             {
-                if ((int)rows[i][indexId] == id) return rows[i];
+                object val = rows[i][indexId];
+                if (val != null && Convert.ToString(val, CultureInfo.InvariantCulture) == idText) return rows[i];
             }
             // When nothing matches, a default row is returned. Its IsEmpty is true, so callers
             // check that instead of null.
