@@ -43,6 +43,7 @@ namespace ZalviTo
         /// it.
         /// </summary>
         static NLSqlClass[] all_engines;
+        static readonly object all_engines_lock = new object();
         /// <summary>
         /// Used percents
         /// </summary>        
@@ -65,6 +66,8 @@ namespace ZalviTo
         /// <param name="conn_string">parametr je prazdny, pokud je je nastaven, nastavi se tato hodnota do inicialni hodnoty 'ConnectionString'</param>
         public static NLSqlClass AllocateSqlAccess(string conn_string = null)
         {
+            lock (all_engines_lock)
+            {
             // The pool starts with 32 slots and doubles whenever every slot is taken.
             if (all_engines == null) all_engines = new NLSqlClass[32];  //pocatecni v poli je 32 instanci
 
@@ -101,13 +104,14 @@ namespace ZalviTo
             {
                 // When all slots are busy, the array doubles and the search runs again; the new
                 // slots are empty, so the second call always succeeds. The scan and the
-                // reservation are not locked, so two threads can both take the same free instance.
+                // reservation run under a lock, so two threads cannot take the same free instance.
                 Array.Resize<NLSqlClass>(ref all_engines, all_engines.Length * 2);
                 return AllocateSqlAccess(conn_string);
             }
 
             res.nowUsed = true;
             return res;
+            }
         }
 
         #region Execute Scalar, NonQuery and Reader
