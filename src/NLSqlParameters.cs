@@ -27,7 +27,7 @@ namespace ZalviTo
                     return false;
             }
 
-            Add( new SqlParameter( name, val ) );
+            Add( new SqlParameter( name, val ?? DBNull.Value ) );
             return true;
         }
 
@@ -55,7 +55,7 @@ namespace ZalviTo
             {
                 if ( this[ i ].ParameterName.ToLower() == name.ToLower() )
                 {
-                    this[ i ] = new SqlParameter( name, val );
+                    this[ i ] = new SqlParameter( name, val ?? DBNull.Value );
                     return true;
                 }
             }
