@@ -155,6 +155,23 @@ namespace ZalviTo {
       if (str.IndexOf("]") != -1) { str = str.Replace("]", ""); }
     } // f.e.
 
+    /// <summary>
+    /// Position of find at the start of a key, outside of [ ] values, or -1
+    /// </summary>
+    private static int findCfgKey(string cfg, string find) {
+      bool open = false;
+      for (int i = 0; i < cfg.Length; i++) {
+        char ch = cfg[i];
+        if (open) { if (ch == ']') { open = false; } continue; }
+        if ((i == 0 || cfg[i - 1] == CfgSeparator || char.IsWhiteSpace(cfg[i - 1])) &&
+          cfg.Length - i >= find.Length && string.CompareOrdinal(cfg, i, find, 0, find.Length) == 0) {
+          return i;
+        }
+        if (ch == '[') { open = true; }
+      }
+      return -1;
+    } // f.e.
+
 
 
     /// <summary>
@@ -253,7 +270,7 @@ namespace ZalviTo {
     public static bool HaveCfg(string cfg, string key) {
       if (string.IsNullOrEmpty(key)) { return false; }
       if (string.IsNullOrEmpty(cfg)) { return false; }
-      // Plain substring search: key "ab" also matches inside "xab;" or inside a bracketed value
+      // Matches only at the start of a key, never inside "xab;" or a bracketed value
       // such as "k[ab;c]".
       cfg = cfg.ToLower();
 
@@ -261,8 +278,8 @@ namespace ZalviTo {
       key = key.ToLower();
 
       // something like key+";" or "key[xz]"
-      return cfg.IndexOf(key + CfgSeparator.ToString()) != -1 ||
-        cfg.IndexOf(key + "[") != -1;
+      return findCfgKey(cfg, key + CfgSeparator.ToString()) != -1 ||
+        findCfgKey(cfg, key + "[") != -1;
     } // f.e.
 
 
@@ -279,7 +296,7 @@ namespace ZalviTo {
       // The match position comes from the lower-cased copy but the substring is cut from the
       // original cfg, which keeps the value's case; both strings have the same length only when
       // lower-casing does not change it.
-      int index = cfg.ToLower().IndexOf(key + "[");
+      int index = findCfgKey(cfg.ToLower(), key + "[");
       if (index == -1) { return string.Empty; }
 
       index = cfg.IndexOf("[", index);
