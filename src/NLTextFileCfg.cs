@@ -81,7 +81,8 @@ public class NLTextFileCfg {
                 // Adding the remark marks the data as changed, so UpdateConfiguration writes the
                 // new file.
                 this.AddRemark(string.Format("File [{0}] auto-created at {1}", NLTexts.GetOnlyFile(cfgFile), DateTime.Now), false);
-                this.UpdateConfiguration();
+                string saveError = this.UpdateConfiguration();
+                if (!string.IsNullOrEmpty(saveError)) return saveError;
 
                 this.newFileCreated = true;
             }
