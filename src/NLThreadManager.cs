@@ -90,7 +90,7 @@ namespace ZalviTo
             if ( index >= list_thr_start.Count ) return false;
             if ( list_thr_start[ index ] == null ) return false;
 
-            if ( list_thr[ index ] == null )
+            if ( list_thr[ index ] == null || ( list_thr[ index ].ThreadState & ( ThreadState.Stopped | ThreadState.Aborted ) ) != 0 )
                 list_thr[ index ] = new Thread( list_thr_start[ index ] );
 
             if ( !NLThreads.ThreadIsDead( list_thr[ index ] ) ) return false;
@@ -137,6 +137,7 @@ namespace ZalviTo
         /// <summary> Zkontroluje, zda z tohoto tiketu bezi nejaky thread </summary>
         public bool IsRunningThread( int index )
         {
+            if ( index < 0 || index >= list_thr.Count ) return false;
             if ( list_thr[ index ] == null ) return false;
             return !NLThreads.ThreadIsDead( list_thr[ index ] );
         }
@@ -159,6 +160,7 @@ namespace ZalviTo
         /// <summary> Ukoncit vsechny bezici procesy z tohoto tiketu </summary>
         public bool EndThread( int index, bool useEvent )
         {
+            if ( index < 0 || index >= list_thr.Count ) return false;
             if ( list_thr[ index ] == null ) return false;
             list_thr[ index ].Abort();
 
