@@ -431,6 +431,7 @@ namespace ZalviTo
 			return url_bad_symbols_str;
 		}
 
+		[ThreadStatic]
 		public static bool DISABLE_URL_SAFETY = false;
 
 		private static string[] bad_words = null;
@@ -554,6 +555,8 @@ namespace ZalviTo
 
 							if (!checkedIt)
 							{
+								looks = itPos + 1;
+								n--;
 								continue;
 							}
 
@@ -576,10 +579,11 @@ namespace ZalviTo
 						resLo = res.ToLower();
 						found = true;
 
-						if (enlargySearch)
-						{
-							looks = 0;
-						}
+						looks = 0;
+					}
+					else
+					{
+						looks = 0;
 					}
 				}
 				if (found)
@@ -1035,7 +1039,7 @@ namespace ZalviTo
 				context.Cache.Insert(key, obj, null, DateTime.Now.AddMinutes(time), TimeSpan.Zero, priorita, null);
 				return true;
 			}
-			context.Cache[key] = obj;
+			context.Cache.Insert(key, obj, null, DateTime.Now.AddMinutes(time), TimeSpan.Zero, priorita, null);
 			return true;
 		}
 
