@@ -232,6 +232,9 @@ public class NLWebCaptcha {
                 break;
         }
 
+        // A solved challenge is removed, so its answer passes only once.
+        if (retVal) HttpContext.Current.Session.Remove(session_id);
+
         return retVal;
     }
 
