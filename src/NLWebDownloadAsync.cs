@@ -150,6 +150,7 @@ namespace ZalviTo
           }
           else
           {
+              ret = "No scheme found!";
               callError("AsyncDownload#234: No scheme found!", null);
           }
       }
@@ -279,6 +280,17 @@ namespace ZalviTo
       }
       catch (Exception ex)
       {
+        WebRequestState rsErr = asyncResult.AsyncState as WebRequestState;
+        if (rsErr != null)
+        {
+          if (rsErr.streamResponse != null)
+            rsErr.streamResponse.Close();
+          if (rsErr.response != null)
+            rsErr.response.Close();
+        }
+        if (fsFile != null)
+          fsFile.Close();
+        fsFile = null;
         callError("readCallback#399", ex);
       }
     }
