@@ -81,9 +81,11 @@ public class NLZip {
         GZipStream zip = new GZipStream(ms, System.IO.Compression.CompressionMode.Decompress);
 
         ms.Position = 0;
-        // A single Read call fills the buffer with what that call returns; the returned count is
-        // not checked.
-        zip.Read(orgData, 0, orgData.Length);
+        // Read is repeated until the buffer is full or the stream ends.
+        int got = 0, n;
+        while (got < orgData.Length && (n = zip.Read(orgData, got, orgData.Length - got)) > 0) {
+            got += n;
+        }
 
         zip.Flush();
         zip.Close();
