@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Reflection;
 using System.Text;
 
@@ -317,7 +318,7 @@ public class NLSqlEntityEngine {
         if (entityItem.info != null) type = entityItem.info.FieldType;
  
         String s = type.BaseType.FullName;
-        if (s == "System.Enum")
+        if (s == "System.Enum" && val != null)
         {
             val = Enum.Parse(type, val.ToString());
         }
@@ -513,7 +514,8 @@ public class NLSqlEntityEngine {
             if (loaded_values != null)
             {
                 //optimalization: pokud neni zmena, tak se neuklada!!
-                if (NLConvs.PString(thisVal) == (entItem.IsFormattedAsString ? NLConvs.PString(loaded_values[i]) : NLSql.ToDbFloatStr(loaded_values[i])))
+                Object loaded = loaded_values[i] is DateTime ? ((DateTime)loaded_values[i]).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) : loaded_values[i];
+                if (NLConvs.PString(thisVal) == (entItem.IsFormattedAsString ? NLConvs.PString(loaded) : NLSql.ToDbFloatStr(loaded)))
                 {
                     continue;
                 }
@@ -717,7 +719,7 @@ public class NLSqlEntityEngine {
                     DateTime date = NLConvs.PDateTime(val, DateTime.MinValue);
                     if (date < NLSql.MinDbValue) val = NLSql.MinDbValue;
                     if (date > NLSql.MaxDbValue) val = NLSql.MaxDbValue;
-                    list = val.ToString();
+                    list = NLConvs.PDateTime(val, DateTime.MinValue).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
                     break;
 
                 default:
