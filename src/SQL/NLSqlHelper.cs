@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Data.SqlClient;
+using System.Globalization;
 using ZalviTo;
 
 namespace ZalviTo.SQL
@@ -382,14 +383,14 @@ namespace ZalviTo.SQL
                 this.ColName = colName;
                 this.ColNameLower = colName.ToLower();
                 this.ColNameAlias = null;
-                this.Value = val is double || val is decimal ? NLSql.ToDbFloatStr(val) : NLConvs.PString(val);
+                this.Value = val is double || val is decimal ? NLSql.ToDbFloatStr(val) : val is DateTime ? ((DateTime)val).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) : NLConvs.PString(val);
                 this.IsReadonly = isReadOnly;
                 this.IsExpression = false;
                 bool apo = false;
                 if (apoUsing == TypeApostrophUsing.Use) apo = true;
                 if (apoUsing == TypeApostrophUsing.Autodetect)
                 {
-                    if (NLConvs.PDouble(Value, double.MinValue) != double.MinValue)
+                    if (!(val is string) && NLConvs.PDouble(Value, double.MinValue) != double.MinValue)
                         apo = false;
                     else
                         apo = true;
