@@ -157,6 +157,23 @@ namespace ZalviTo.Tests
             [NLSqlEntity("Name")] public string Name;
         }
 
+        [NLSqlEntity("Levels:Id")]
+        public class LevelEntity : NLSqlEntityObject
+        {
+            [NLSqlEntity("Id", false, false)] public int Id;
+            [NLSqlEntity("Level", true)] public ZenteZaUserLevel Level;
+        }
+
+        [Fact]
+        public void NullEnumColumnLoads()
+        {
+            NLSqlEntityEngine.SetConnectionString(db.ConnectionString);
+            NLSql.Update("CREATE TABLE Levels ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Level] [tinyint] NULL) INSERT Levels ([Level]) VALUES (NULL)");
+            var e = new LevelEntity { Level = ZenteZaUserLevel.Manager };
+            Assert.True(e.ENTITY_LoadMe(1));
+            Assert.Equal(ZenteZaUserLevel._NONE, e.Level);
+        }
+
         [NLSqlEntity("J11_Books:Id;LastUpdate:Changed")]
         public class Book : NLSqlEntityObject
         {
