@@ -7,3 +7,4 @@ void Page_Load(object sender, EventArgs e)
     new DalsanoRemotingServer(Request, Response).ListenMethodCalling();
 }
 </script>
+<html><body>remote calls</body></html>
