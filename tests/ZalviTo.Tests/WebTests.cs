@@ -81,6 +81,8 @@ namespace ZalviTo.Tests
             Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
             Assert.Equal("True|True|False|False|True|True", Page("case=errs"));
             Assert.Equal("12|5|True|12", Page("case=config"));
+            // a bad word inside an ordinary word does not hide its later standalone use
+            Assert.Equal("color_ or _1=1", NLWeb.GetSafeTextValue("color or 1=1", false));
         }
 
         [Fact]
