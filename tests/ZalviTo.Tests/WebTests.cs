@@ -132,6 +132,8 @@ namespace ZalviTo.Tests
             Assert.True(dark > 1000, dark + " dark pixels");
             Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
             Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
+            // a solved challenge passes only once
+            Assert.Equal("False", Page("case=captcha&step=check&answer=" + answer, cookies));
         }
 
         [Fact]
