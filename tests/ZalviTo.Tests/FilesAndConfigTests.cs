@@ -117,6 +117,7 @@ namespace ZalviTo.Tests
             Assert.Equal("[v]", new NLStringCfg(cfg.ToString()).GetCfg("d"));
             Assert.Equal("12", NLStringCfg.GetCfg("A;B[12];", "b"));
             Assert.False(NLStringCfg.HaveCfg("a;b[1];", "c"));
+            Assert.Equal("2", NLStringCfg.GetCfg("xb[1];b[2];", "b"));   // a key is matched whole, not as the tail of "xb"
             var flags = new NLStringCfg("y[ano];n[0];bare");
             Assert.Equal(new[] { true, false, true, false }, new[] { flags.GetCfgBool("y", false), flags.GetCfgBool("n", true), flags.GetCfgBool("bare", true), flags.GetCfgBool("none", false) });
         }

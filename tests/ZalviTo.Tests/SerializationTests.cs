@@ -42,6 +42,7 @@ namespace ZalviTo.Tests
             [VIOS("Part")] public VPart Part;
             [VIOS("Missing")] public VPart Missing;
             [VIOS("Spare")] public VPart Spare;
+            [VIOS("Price")] public decimal Price;
         }
 
         [VIOS("Typed")]
@@ -126,7 +127,7 @@ namespace ZalviTo.Tests
             Id = 7, Name = "žluťoučký", Big = 1L << 40, Ratio = 0.1 + 0.2, When = new DateTime(2020, 5, 9, 10, 11, 12),
             Where = new Point(-3, 4), Tint = Color.FromArgb(10, 20, 30, 40), Letter = 'Ř', Shade = Shade.High, Flag = true, Area = new RectangleF(0.5f, 1, 2, 3),
             Signed = new sbyte[] { -128, -1, 0, 127 }, Floats = new[] { 3.14159274f, -0.5f }, Nums = new int[] { 1, -2, 3 }, Words = new[] { "a", "", "c" },
-            Part = new VPart { Code = 99, Label = "inner" }, Spare = new VPart { Code = -5, Label = "spare" }
+            Part = new VPart { Code = 99, Label = "inner" }, Spare = new VPart { Code = -5, Label = "spare" }, Price = 12.25m
         };
 
         static void AssertSame(VRecord a, VRecord b)
@@ -136,7 +137,7 @@ namespace ZalviTo.Tests
             Assert.Equal(a.Letter, b.Letter); Assert.Equal(a.Shade, b.Shade); Assert.Equal(a.Flag, b.Flag); Assert.Equal(a.Area, b.Area);
             Assert.Equal(a.Signed, b.Signed); Assert.Equal(a.Floats, b.Floats); Assert.Equal(a.Nums, b.Nums); Assert.Equal(a.Words, b.Words);
             Assert.Equal(a.Part.Code, b.Part.Code); Assert.Equal(a.Part.Label, b.Part.Label); Assert.Null(b.Missing);
-            Assert.Equal(a.Spare.Code, b.Spare.Code); Assert.Equal(a.Spare.Label, b.Spare.Label);
+            Assert.Equal(a.Spare.Code, b.Spare.Code); Assert.Equal(a.Spare.Label, b.Spare.Label); Assert.Equal(a.Price, b.Price);
         }
 
         [Theory]
