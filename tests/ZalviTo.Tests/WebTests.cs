@@ -81,6 +81,8 @@ namespace ZalviTo.Tests
             Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
             Assert.Equal("True|True|False|False|True|True", Page("case=errs"));
             Assert.Equal("12|5|True|12", Page("case=config"));
+            // a bad word inside an ordinary word does not hide its later standalone use
+            Assert.Equal("color_ or _1=1", NLWeb.GetSafeTextValue("color or 1=1", false));
         }
 
         [Fact]
@@ -130,6 +132,8 @@ namespace ZalviTo.Tests
             Assert.True(dark > 1000, dark + " dark pixels");
             Assert.Equal("False", Page("case=captcha&step=check&answer=" + (answer + 1), cookies));
             Assert.Equal("True", Page("case=captcha&step=check&answer=" + answer, cookies));
+            // a solved challenge passes only once
+            Assert.Equal("False", Page("case=captcha&step=check&answer=" + answer, cookies));
         }
 
         [Fact]
