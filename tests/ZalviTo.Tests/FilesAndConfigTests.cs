@@ -7,7 +7,7 @@ using ZalviTo;
 
 namespace ZalviTo.Tests
 {
-    // J20: files and logging; J21: config stores.
+    // Files and logging; config stores.
     public class FilesAndConfigTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "zalvito_files_" + Guid.NewGuid().ToString("N"));

@@ -12,7 +12,7 @@ using ZalviTo.RemoteObjects;
 
 namespace ZalviTo.Tests
 {
-    // J24: threads; J25: small builders and helpers.
+    // Threads; small builders and helpers.
     public class HelpersTests
     {
         [Fact]

@@ -107,7 +107,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J29_DownloadsPageBytesImageAndFileWithProgress()
+        public void DownloadsPageBytesImageAndFileWithProgress()
         {
             string root = Path.Combine(dir, "www");
             Directory.CreateDirectory(root);
@@ -138,7 +138,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J29_ChunkedReplyComesBackWhole()
+        public void ChunkedReplyComesBackWhole()
         {
             int port = LoopbackServer.FreePort();
             using (var listener = new HttpListener())
@@ -160,7 +160,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J30_FtpUploadListSizeDownloadRenameDeleteSyncAndAsync()
+        public void FtpUploadListSizeDownloadRenameDeleteSyncAndAsync()
         {
             string ftpRoot = Path.Combine(dir, "ftp");
             Directory.CreateDirectory(ftpRoot);
@@ -195,7 +195,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J30_FailedTransfersReportOnlyFailure()
+        public void FailedTransfersReportOnlyFailure()
         {
             using (var server = FtpServer(dir))
             using (var ftp = new NLFtpClient("ftp://127.0.0.1:" + server.Port + "/", "tester", "wrong"))

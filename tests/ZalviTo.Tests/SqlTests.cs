@@ -10,7 +10,7 @@ using Xunit;
 
 namespace ZalviTo.Tests
 {
-    /// <summary> J10-J12 against the SQL Server stand-in (stubs/SqlServer). </summary>
+    /// <summary> Queries, entities and the table builder against the SQL Server stand-in (stubs/SqlServer). </summary>
     [Collection("SqlServer")]
     public class SqlTests : IDisposable
     {
@@ -28,45 +28,45 @@ namespace ZalviTo.Tests
         public void Dispose() { CultureInfo.CurrentCulture = culture; }
 
         [Fact]
-        public void J10_QueriesProceduresAndNewIds()
+        public void QueriesProceduresAndNewIds()
         {
-            NLSql.Update("CREATE TABLE J10 ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Name] [nvarchar](50) NULL, [Price] [decimal](18,2) NULL)");
+            NLSql.Update("CREATE TABLE Goods ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Name] [nvarchar](50) NULL, [Price] [decimal](18,2) NULL)");
             NLSql.RETURN_SELECT_IDENTITY = true;
             try
             {
-                Assert.Equal(1m, NLSql.UpdateAndResult("INSERT J10 ([Name],[Price]) VALUES ('{0}', {1})", "O''Neil", "1.50"));
-                Assert.Equal(2m, NLSql.UpdateAndResult("INSERT J10 ([Name],[Price]) VALUES ('b', 2.75)"));
+                Assert.Equal(1m, NLSql.UpdateAndResult("INSERT Goods ([Name],[Price]) VALUES ('{0}', {1})", "O''Neil", "1.50"));
+                Assert.Equal(2m, NLSql.UpdateAndResult("INSERT Goods ([Name],[Price]) VALUES ('b', 2.75)"));
             }
             finally { NLSql.RETURN_SELECT_IDENTITY = false; }
-            Assert.Equal(1m, NLSql.Update("UPDATE J10 SET [Price]=3 WHERE [Id]={0}", 2));
+            Assert.Equal(1m, NLSql.Update("UPDATE Goods SET [Price]=3 WHERE [Id]={0}", 2));
 
-            ArrayList rows = NLSql.Select("SELECT [Name],[Price] FROM J10 ORDER BY [Id]");
+            ArrayList rows = NLSql.Select("SELECT [Name],[Price] FROM Goods ORDER BY [Id]");
             Assert.Equal(2, rows.Count);
             Assert.Equal("O'Neil", ((ArrayList)rows[0])[0]);
             Assert.Equal(3m, ((ArrayList)rows[1])[1]);
-            Assert.Equal(2, NLSql.Select_Int("SELECT COUNT(*) FROM J10"));
-            Assert.Equal("b", NLSql.Select_OneRowCol("SELECT TOP 1 [Name] FROM J10 ORDER BY [Id] DESC"));
+            Assert.Equal(2, NLSql.Select_Int("SELECT COUNT(*) FROM Goods"));
+            Assert.Equal("b", NLSql.Select_OneRowCol("SELECT TOP 1 [Name] FROM Goods ORDER BY [Id] DESC"));
 
-            NLSql.Update("CREATE PROCEDURE P_J10_ADD @Name nvarchar(50), @Price decimal(18,2) AS SET NOCOUNT ON INSERT J10 ([Name],[Price]) VALUES (@Name, @Price) SELECT MAX([Id]) FROM J10");
-            NLSql.Update("CREATE PROCEDURE P_J10_LIST @MinPrice decimal(18,2) AS SELECT [Name] FROM J10 WHERE [Price] >= @MinPrice ORDER BY [Id]");
+            NLSql.Update("CREATE PROCEDURE P_GOODS_ADD @Name nvarchar(50), @Price decimal(18,2) AS SET NOCOUNT ON INSERT Goods ([Name],[Price]) VALUES (@Name, @Price) SELECT MAX([Id]) FROM Goods");
+            NLSql.Update("CREATE PROCEDURE P_GOODS_LIST @MinPrice decimal(18,2) AS SELECT [Name] FROM Goods WHERE [Price] >= @MinPrice ORDER BY [Id]");
             var pars = new NLSqlParameters();
             pars.AddParam("@Name", "c");
             pars.AddParam("@Price", 4.25m);
-            Assert.Equal(3m, NLSql.UpdateSPAndResult("P_J10_ADD", pars.ToArray()));
+            Assert.Equal(3m, NLSql.UpdateSPAndResult("P_GOODS_ADD", pars.ToArray()));
             pars = new NLSqlParameters();
             pars.AddParam("@MinPrice", 3m);
-            ArrayList list = NLSql.SelectSP("P_J10_LIST", pars.ToArray());
+            ArrayList list = NLSql.SelectSP("P_GOODS_LIST", pars.ToArray());
             Assert.Equal(new[] { "b", "c" }, new[] { ((ArrayList)list[0])[0], ((ArrayList)list[1])[0] });
         }
 
         [Fact]
-        public void J10_FailedStatementsGiveTheirConnectionBack_LanguageHandedOn()
+        public void FailedStatementsGiveTheirConnectionBack_LanguageHandedOn()
         {
             NLSql.ConnectionString = db.ConnectionString + ";Max Pool Size=1;Connect Timeout=3";
             var ctx = new NLSqlClass(NLSql.ConnectionString);
             var none = new SqlParameter[0];
-            foreach (Action failing in new Action[] { () => ctx.ExecuteScalar("SELECT 1 FROM J10_None"), () => ctx.ExecuteScalar("P_NONE", none),
-                () => ctx.ExecuteNonQuery("P_NONE", none), () => ctx.ExecuteNonQuery("DELETE J10_None") })
+            foreach (Action failing in new Action[] { () => ctx.ExecuteScalar("SELECT 1 FROM NoneTable"), () => ctx.ExecuteScalar("P_NONE", none),
+                () => ctx.ExecuteNonQuery("P_NONE", none), () => ctx.ExecuteNonQuery("DELETE NoneTable") })
             {
                 Assert.ThrowsAny<SqlException>(failing);
                 Assert.Equal(1, NLSql.Select_Int("SELECT 1"));
@@ -101,7 +101,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J11_EntitiesInsertedLoadedListedUpdated()
+        public void EntitiesInsertedLoadedListedUpdated()
         {
             users();
             var u = new ZenteZaUser();
@@ -120,21 +120,21 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J12_TableBuiltAndHelperSqlRun()
+        public void TableBuiltAndHelperSqlRun()
         {
             var tb = new NLSqlTableBuilder(db.ConnectionString);
-            Assert.False(tb.IsTableExists("J12"));
-            Assert.Equal("", tb.CreateTableStart("J12"));
-            tb.AddColumnUnique("J12");
+            Assert.False(tb.IsTableExists("Built"));
+            Assert.Equal("", tb.CreateTableStart("Built"));
+            tb.AddColumnUnique("Built");
             tb.AddColumn("Name", DataSqlTypes.NVarChar, 50, false, defaultValue: "none");
             tb.AddColumn("Qty", DataSqlTypes.Int, 0, false, defaultValue: 1);
             tb.AddColumn("Created", DataSqlTypes.DateTime, 0, false);
             tb.AddColumn("Note", DataSqlTypes.NVarChar, 100);
             Assert.Equal("", tb.CreateTableFinalize(true));
-            Assert.True(tb.IsTableExists("J12"));
+            Assert.True(tb.IsTableExists("Built"));
 
-            var h = new NLSqlHelper("J12", NLSqlHelper.TypeSql.INSERT);
-            h.AddColumn("J12", null, NLSqlHelper.TypeApostrophUsing.Autodetect, true);
+            var h = new NLSqlHelper("Built", NLSqlHelper.TypeSql.INSERT);
+            h.AddColumn("Built", null, NLSqlHelper.TypeApostrophUsing.Autodetect, true);
             h.AddColumn("Name", "pen");
             h.AddColumn("Qty", 3);
             h.AddWhere("[Name]='{0}'", "pen");
@@ -145,19 +145,19 @@ namespace ZalviTo.Tests
             h.AddTop(1);
             ArrayList row = NLSql.Select_OneRow(h.GetThisSql(NLSqlHelper.TypeSql.SELECT));
             Assert.Equal(new object[] { 1, "pen", 5 }, row.ToArray());
-            Assert.Equal(new DateTime(1900, 1, 1), NLSql.Select_OneRow("SELECT [Created] FROM J12")[0]);
+            Assert.Equal(new DateTime(1900, 1, 1), NLSql.Select_OneRow("SELECT [Created] FROM Built")[0]);
             Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.DELETE)));
-            Assert.Equal(0, NLSql.Select_Int("SELECT COUNT(*) FROM J12"));
+            Assert.Equal(0, NLSql.Select_Int("SELECT COUNT(*) FROM Built"));
         }
 
-        [NLSqlEntity("J11_Missing:Id")]
+        [NLSqlEntity("MissingTable:Id")]
         public class MissingEntity : NLSqlEntityObject
         {
             [NLSqlEntity("Id", false, false)] public int Id;
             [NLSqlEntity("Name")] public string Name;
         }
 
-        [NLSqlEntity("J11_Books:Id;LastUpdate:Changed")]
+        [NLSqlEntity("Books:Id;LastUpdate:Changed")]
         public class Book : NLSqlEntityObject
         {
             [NLSqlEntity("Id", false, false)] public int Id;
@@ -168,14 +168,14 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J11_J12_OwnTable_HelperAndEntitiesUnderCzechCulture()
+        public void OwnTable_HelperAndEntitiesUnderCzechCulture()
         {
             // the library's own culture (decimal comma); Dispose restores the culture
             CultureInfo.CurrentCulture = new CultureInfo("cs-CZ");
             NLSqlEntityEngine.SetConnectionString(db.ConnectionString);
-            NLSql.Update("CREATE TABLE J11_Books ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Title] [nvarchar](50) NULL, [Vendor] [nvarchar](50) NULL, "
+            NLSql.Update("CREATE TABLE Books ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY CLUSTERED, [Title] [nvarchar](50) NULL, [Vendor] [nvarchar](50) NULL, "
                 + "[Price] [decimal](18,2) NULL, [Weight] [float] NULL, [InStock] [bit] NULL, [Changed] [datetime] NULL)");
-            var h = new NLSqlHelper("J11_Books", NLSqlHelper.TypeSql.INSERT);
+            var h = new NLSqlHelper("Books", NLSqlHelper.TypeSql.INSERT);
             h.AddColumn("Title", "Walden");
             h.AddColumn("Vendor", "Ticknor");
             h.AddColumn("Price", 12.5m);
@@ -185,7 +185,7 @@ namespace ZalviTo.Tests
             h.SetColumn("Weight", 2.75);
             h.AddWhere("[Id]={0}", 1);
             Assert.Equal(1m, NLSql.Update(h.GetThisSql(NLSqlHelper.TypeSql.UPDATE)));
-            var select = new NLSqlHelper("J11_Books", NLSqlHelper.TypeSql.SELECT);
+            var select = new NLSqlHelper("Books", NLSqlHelper.TypeSql.SELECT);
             select.AddColumn("Vendor", columnAlias: "Seller");
             select.AddWhere("[Price]>{0} ORDER BY Vendor", 1);
             using (SqlDataReader reader = NLSql.ExecuteReader(null, select.GetSql()))
@@ -202,16 +202,16 @@ namespace ZalviTo.Tests
             Assert.True(book.ENTITY_UpdateMe());
             book.Title = "Walden";
             Assert.True(book.ENTITY_UpdateMe());
-            Assert.Equal("Walden", NLSql.Select_OneRowCol("SELECT [Title] FROM J11_Books WHERE [Id]=1"));
+            Assert.Equal("Walden", NLSql.Select_OneRowCol("SELECT [Title] FROM Books WHERE [Id]=1"));
             Assert.True(new Book { Title = "Cape Cod", Price = 9.99m, Weight = 0.25, InStock = true }.ENTITY_InsertMe());
-            Assert.Equal(2, NLSql.Select_Int("SELECT [Id] FROM J11_Books WHERE [InStock]=1"));
+            Assert.Equal(2, NLSql.Select_Int("SELECT [Id] FROM Books WHERE [InStock]=1"));
         }
 
         [Fact]
         public void FailingStatements_RaiseAndFreeThePoolSlot()
         {
             users();
-            Assert.Equal(208, Assert.Throws<SqlException>(() => NLSql.Update("INSERT J11_Missing ([Name]) VALUES ('x')")).Number);
+            Assert.Equal(208, Assert.Throws<SqlException>(() => NLSql.Update("INSERT MissingTable ([Name]) VALUES ('x')")).Number);
             Assert.Equal(2812, Assert.Throws<SqlException>(() => NLSql.UpdateSP("P_NONE", new SqlParameter[0])).Number);
             Assert.StartsWith("ERR#321", new NLSqlTableBuilder(db.ConnectionString, false).CreateTableStart("ZenteZa_Users"));
 

@@ -27,9 +27,9 @@ namespace ZalviTo.Tests
         public TelmeVelFixture()
         {
             Directory.CreateDirectory(Data);
-            File.WriteAllText(Path.Combine(Data, "apps.txt"), string.Join("|", App, Pass, Key, Admin, AdminPass) + "\np2app|p2pass|p2key|a|b\n");
+            File.WriteAllText(Path.Combine(Data, "apps.txt"), string.Join("|", App, Pass, Key, Admin, AdminPass) + "\nnextapp|nextpass|nextkey|a|b\n");
             File.WriteAllText(Path.Combine(Data, "news.txt"), "testapp|100020000|2026-01-02|[en]Second[/]|patch.vpa|0|[cz]Opravy[/][en]Fixes[/]\n"
-                + "testapp|100010000|2025-05-01|[en]First[/]||0|[en]Old[/]\np2app|100020000|2026-02-03|[en]P2[/]|p2.vpa|0|[en]New[/]\n");
+                + "testapp|100010000|2025-05-01|[en]First[/]||0|[en]Old[/]\nnextapp|100020000|2026-02-03|[en]Second[/]|next.vpa|0|[en]New[/]\n");
             File.WriteAllText(Path.Combine(Data, "patch.vpa"), "patch bytes");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -42,7 +42,7 @@ namespace ZalviTo.Tests
             Server.Start();
             NLWebDownload.PingAddresses = "127.0.0.1";
             Client().SetZenteZaServerUrl(Server.Url, false);
-            // for the updaters the tests start (ZenteZa.exe's P2)
+            // for the updaters the tests start (ZenteZa.exe finding the new version itself)
             Environment.SetEnvironmentVariable("ZENTEZA_SERVER_URL", Server.Url);
         }
 
@@ -109,7 +109,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J1_NewVersionIsOfferedAndTheUpdaterStarted()
+        public void NewVersionIsOfferedAndTheUpdaterStarted()
         {
             string dir = Path.Combine(Path.GetTempPath(), "zalvito_j1_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -122,7 +122,7 @@ namespace ZalviTo.Tests
             tv.OnNewVersionTested += (s, e) => offered = (string)s;
             try
             {
-                Assert.True(Answering(DialogResult.Yes, () => tv.TestNewVersionForm(100010000, dir, "J1 app", false, langVersion: "en", runAsAdmin: false, myMotherProcess: mother)));
+                Assert.True(Answering(DialogResult.Yes, () => tv.TestNewVersionForm(100010000, dir, "Demo app", false, langVersion: "en", runAsAdmin: false, myMotherProcess: mother)));
                 Assert.Contains("patch.vpa", offered);
                 Assert.True(File.Exists(cfg));
                 string args = tv.DEBUG_LastCallArguments;
@@ -133,9 +133,9 @@ namespace ZalviTo.Tests
 
                 // The library's example: nothing newer for this version, so no dialog; then the updater is started.
                 NLTelmeVel current = fx.Client(100020000);
-                Assert.False(current.TestNewVersionForm(100020000, dir, "J1 app", false));
-                Assert.Equal("", current.PrepareZenteZaCfg(dir, "J1 app (c)", null));
-                Assert.Equal("J1 app (c)", new ZenteZaCfgFile(cfg).Title);
+                Assert.False(current.TestNewVersionForm(100020000, dir, "Demo app", false));
+                Assert.Equal("", current.PrepareZenteZaCfg(dir, "Demo app (c)", null));
+                Assert.Equal("Demo app (c)", new ZenteZaCfgFile(cfg).Title);
                 Assert.Equal("", current.StartZenteZaExe(dir, null, null, null, 0));
                 Assert.Equal("100020000", Arg(current.DEBUG_LastCallArguments, "appver"));
                 Assert.True(EndStartedIn(dir) > 0);
@@ -159,10 +159,10 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void P2_TheUpdaterFindsDownloadsAndAppliesTheNewVersion()
+        public void TheUpdaterFindsDownloadsAndAppliesTheNewVersion()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "zalvito_p2_" + Guid.NewGuid().ToString("N"));
-            string work = Path.Combine(dir, "work"), vpa = Path.Combine(fx.Data, "p2.vpa");
+            string dir = Path.Combine(Path.GetTempPath(), "zalvito_next_" + Guid.NewGuid().ToString("N"));
+            string work = Path.Combine(dir, "work"), vpa = Path.Combine(fx.Data, "next.vpa");
             Directory.CreateDirectory(work);
             File.WriteAllText(Path.Combine(dir, "app.txt"), "old app");
             File.WriteAllText(Path.Combine(work, "app.txt"), "new app");
@@ -177,10 +177,10 @@ namespace ZalviTo.Tests
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(dir, f));
             try
             {
-                // No /patch: the updater asks the stand-in for news, downloads p2.vpa beside the app and applies it.
-                Assert.Equal("", new NLTelmeVel("p2app", "p2pass", 100010000, "p2key").StartZenteZaExe(dir, null, "pw", null, null, 0, NLTelmeVel.FILE_ZENTEZA_EXE, false, null, "en", false));
+                // No /patch: the updater asks the stand-in for news, downloads next.vpa beside the app and applies it.
+                Assert.Equal("", new NLTelmeVel("nextapp", "nextpass", 100010000, "nextkey").StartZenteZaExe(dir, null, "pw", null, null, 0, NLTelmeVel.FILE_ZENTEZA_EXE, false, null, "en", false));
                 Assert.True(WaitFor(() => File.ReadAllText(Path.Combine(dir, "app.txt")) == "new app"));
-                Assert.True(WaitFor(() => !File.Exists(Path.Combine(dir, "p2.vpa"))));
+                Assert.True(WaitFor(() => !File.Exists(Path.Combine(dir, "next.vpa"))));
             }
             finally
             {
@@ -191,7 +191,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J2_FindsTheServerReadsItsVersionAndTestsTheConnection()
+        public void FindsTheServerReadsItsVersionAndTestsTheConnection()
         {
             NLTelmeVel tv = fx.Client();
             Assert.Equal(fx.Server.Url, tv.FindTelmeVelServer(fx.Server.Url));
@@ -202,7 +202,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J3_NewsSettingsAndDownloadUrl()
+        public void NewsSettingsAndDownloadUrl()
         {
             NLTelmeVel tv = fx.Client();
             Assert.NotEqual("", tv.GetNews(int.MinValue, true, "en"));
@@ -224,13 +224,13 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J4_LogLineIsStored()
+        public void LogLineIsStored()
         {
-            Assert.Equal("", fx.Client().SendToLog(ZenteZaLogLevels.Warning, "joe", "J4 place", "J4 detail"));
+            Assert.Equal("", fx.Client().SendToLog(ZenteZaLogLevels.Warning, "joe", "log place", "log detail"));
         }
 
         [Fact]
-        public void J5_ScoresAreSentAndListedBest()
+        public void ScoresAreSentAndListedBest()
         {
             NLTelmeVel tv = fx.Client();
             ZenteZaScoreItem low = new ZenteZaScoreItem { UserNick = "low", SessionId = "s1" };
@@ -257,18 +257,18 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J6_MailLandsInThePickupFolder()
+        public void MailLandsInThePickupFolder()
         {
             NLTelmeVel tv = fx.Client();
-            Assert.Equal("", tv.SendEmail(fx.Executor(), "app@localhost", "joe@localhost", "J6 subject", "J6 body", false));
+            Assert.Equal("", tv.SendEmail(fx.Executor(), "app@localhost", "joe@localhost", "mail subject", "mail body", false));
             string mail = File.ReadAllText(Directory.GetFiles(Path.Combine(fx.Data, "mail")).Single());
             Assert.Contains("joe@localhost", mail);
-            Assert.Contains("J6 subject", mail);
-            Assert.Contains("J6 body", mail);
+            Assert.Contains("mail subject", mail);
+            Assert.Contains("mail body", mail);
         }
 
         [Fact]
-        public void J7_UsersAreAddedUpdatedReadAndLoggedInAndOut()
+        public void UsersAreAddedUpdatedReadAndLoggedInAndOut()
         {
             NLTelmeVel tv = fx.Client();
             ZenteZaUser exec = fx.Executor();
@@ -294,7 +294,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J8_DataStoreAddsUpdatesGetsAndFinds()
+        public void DataStoreAddsUpdatesGetsAndFinds()
         {
             NLTelmeVel tv = fx.Client();
             ZenteZaUser exec = fx.Executor();
@@ -310,15 +310,15 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J9_RemoteSelectRunsOnTheSqlServer()
+        public void RemoteSelectRunsOnTheSqlServer()
         {
             using (SqlConnection c = new SqlConnection(fx.SqlConnection))
             {
                 c.Open();
-                new SqlCommand("CREATE TABLE J9 ([Name] [nvarchar](50) NULL, [Qty] [int] NULL) INSERT J9 ([Name],[Qty]) VALUES ('pear', 3) INSERT J9 ([Name],[Qty]) VALUES ('fig', 1)", c).ExecuteNonQuery();
+                new SqlCommand("CREATE TABLE Fruit ([Name] [nvarchar](50) NULL, [Qty] [int] NULL) INSERT Fruit ([Name],[Qty]) VALUES ('pear', 3) INSERT Fruit ([Name],[Qty]) VALUES ('fig', 1)", c).ExecuteNonQuery();
             }
             NLTelmeVel tv = fx.Client();
-            ArrayList rows = tv.GetRemoteSelect("SELECT [Name], [Qty] FROM J9 ORDER BY [Qty]", "c", TelmeVelFixture.Pass);
+            ArrayList rows = tv.GetRemoteSelect("SELECT [Name], [Qty] FROM Fruit ORDER BY [Qty]", "c", TelmeVelFixture.Pass);
             Assert.Equal(new[] { "fig|1", "pear|3" }, rows.Cast<ArrayList>().Select(r => r[0] + "|" + r[1]));
             Assert.Null(tv.GetRemoteSelect("SELECT [Name] FROM Missing", "c", TelmeVelFixture.Pass));
         }

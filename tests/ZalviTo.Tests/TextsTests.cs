@@ -4,7 +4,7 @@ using ZalviTo;
 
 namespace ZalviTo.Tests
 {
-    // J19: texts, conversions, numbers, dates.
+    // Texts, conversions, numbers, dates.
     public class TextsTests
     {
         [Fact]

@@ -13,7 +13,7 @@ namespace ZalviTo.Tests
     [CollectionDefinition("web")]
     public class WebCollection : ICollectionFixture<AspNetHost> { }
 
-    /// <summary>The remote method of J26; the page finds it in the host's bin/ZalviTo.Tests.dll.</summary>
+    /// <summary>The remote method that the remoting test runs; the page finds it in the host's bin/ZalviTo.Tests.dll.</summary>
     public class AddNumbers : VRemoteMethod
     {
         public override VRemoteMethod MethodOnServer(string methodName)
@@ -41,7 +41,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J27_PacketGoesToThePageAndBack()
+        public void PacketGoesToThePageAndBack()
         {
             NLWebPacket packet = NLWebPacket.CreateMe(NLWebContentStatus.REQ, "ahoj světe", "app", "mode", "op", "pagepw");
             Assert.Equal("", NLWebComm.Send(ref packet, host.Url, "webcomm.aspx"));
@@ -50,14 +50,14 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J27_SendReportsAServerThatIsDown()
+        public void SendReportsAServerThatIsDown()
         {
             NLWebPacket packet = NLWebPacket.CreateMe(NLWebContentStatus.REQ, "x", "pagepw");
             Assert.NotEqual("", NLWebComm.Send(ref packet, "http://127.0.0.1:" + LoopbackServer.FreePort() + "/", "webcomm.aspx"));
         }
 
         [Fact]
-        public void J26_RemoteMethodRunsOnThePage()
+        public void RemoteMethodRunsOnThePage()
         {
             var method = new AddNumbers();
             method.AddPar("a", 2, typeof(int));
@@ -70,7 +70,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J31_HelpersWorkInsideARequest()
+        public void HelpersWorkInsideARequest()
         {
             Assert.Equal("a_b|d|3|7|True|1,2|1; _drop_ table x|<script type=\"text/javascript\"> var a = 5; </script>",
                 Page("case=url&s=a'b&n=3&b=true&l=1;2"));
@@ -84,7 +84,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J31_FileLoadersCacheTheRegionUntilCleared()
+        public void FileLoadersCacheTheRegionUntilCleared()
         {
             string file = Path.Combine(host.Root, "regions.html");
             File.WriteAllText(file, "<html>#REGION[head]h#ENDREGION #REGION[body]one<!-- note -->#ENDREGION</html>");
@@ -100,7 +100,7 @@ namespace ZalviTo.Tests
         [Theory]
         [InlineData(65, false)]
         [InlineData(5, true)]
-        public void J31_LoginCookieGivesTheIdentityAndIsRenewedNearItsEnd(int minutes, bool renewed)
+        public void LoginCookieGivesTheIdentityAndIsRenewedNearItsEnd(int minutes, bool renewed)
         {
             var cookies = new CookieContainer();
             Assert.Equal("False", Page("case=whoami", cookies));
@@ -111,7 +111,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J31_CaptchaChecksTheAnswerKeptInTheSession()
+        public void CaptchaChecksTheAnswerKeptInTheSession()
         {
             var cookies = new CookieContainer();
             Assert.Equal("False", Page("case=captcha&step=check&answer=0", cookies));
@@ -133,7 +133,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J28_ClientSeesAReachableServerAsReadyAndAnUnreachableOneAsNot()
+        public void ClientSeesAReachableServerAsReadyAndAnUnreachableOneAsNot()
         {
             var arx = new ArxTextsOnline();
             arx.CreateClientInstance("app", host.Url);
@@ -150,7 +150,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J28_TextsInstalledSavedAndReadThroughTheServer()
+        public void TextsInstalledSavedAndReadThroughTheServer()
         {
             string db = Path.Combine(host.Root, "arxdb.txt");
             using (var sql = new SqlServerFixture())

@@ -30,7 +30,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J32_ListViewSortsTextNumberAndDateColumns()
+        public void ListViewSortsTextNumberAndDateColumns()
         {
             OnSta(() =>
             {
@@ -65,7 +65,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J32_ControlValuesAndWindowPositionAreSavedAndRestored()
+        public void ControlValuesAndWindowPositionAreSavedAndRestored()
         {
             // NLFileCfg puts a name without a drive under the current folder.
             string name = "zalvito_wincfg_" + Guid.NewGuid().ToString("N") + ".bin";
@@ -124,7 +124,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J32_ArgumentsProcessAndWaitingWindows()
+        public void ArgumentsProcessAndWaitingWindows()
         {
             string[] args = { "/appname:Zed", "/DEBUG", "-x" };
             Assert.Equal(":Zed", NLWinForms.GetArg(args, "appname"));
@@ -177,7 +177,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J33_ListViewCreatorFillsAndUpdatesRows()
+        public void ListViewCreatorFillsAndUpdatesRows()
         {
             OnSta(() =>
             {
@@ -212,7 +212,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J33_TabPanellingRtbColoringAndDrawing()
+        public void TabPanellingRtbColoringAndDrawing()
         {
             OnSta(() =>
             {
@@ -286,7 +286,7 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void J33_ImageHelpers()
+        public void ImageHelpers()
         {
             using (var bmp = new Bitmap(40, 20))
             {

@@ -10,7 +10,7 @@ using ZalviTo.Languages;
 
 namespace ZalviTo.Tests
 {
-    // J22: simple XML; J23: languages.
+    // Simple XML; languages.
     public class XmlAndLangTests
     {
         [Fact]
@@ -151,7 +151,7 @@ namespace ZalviTo.Tests
         }
     }
 
-    // J23's download of the language list, on the TelmeVel stand-in of TelmeVelTests.cs.
+    // The download of the language list, on the TelmeVel stand-in of TelmeVelTests.cs.
     [Collection("TelmeVel")]
     public class LangServerTests
     {

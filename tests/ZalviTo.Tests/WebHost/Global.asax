@@ -1,6 +1,6 @@
 <%@ Application Language="C#" %>
 <script runat="server">
-// J31: NLWebLogin.GlobalAuthenticate puts the login cookie's identity on every request.
+// NLWebLogin.GlobalAuthenticate puts the login cookie's identity on every request.
 void Application_AuthenticateRequest(object sender, EventArgs e)
 {
     ZalviTo.NLWebLogin.GlobalAuthenticate("zl", this);

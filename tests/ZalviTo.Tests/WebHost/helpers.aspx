@@ -2,7 +2,7 @@
 <%@ Import Namespace="ZalviTo" %>
 <%@ Import Namespace="System.Web.Configuration" %>
 <script runat="server">
-// J31: the ASP.NET helpers inside a request; ?case= picks one, the answer is its results joined by '|'.
+// The ASP.NET helpers inside a request; ?case= picks one, the answer is its results joined by '|'.
 void Page_Load(object sender, EventArgs e)
 {
     object[] r = null;

@@ -2,7 +2,7 @@
 <%@ Import Namespace="ZalviTo.WebCommunication" %>
 <%@ Import Namespace="ZalviTo.Support.Britetix.ArxTextsOnline" %>
 <script runat="server">
-// J28 server side: ArxTextsOnline answers the client's packets; arxdb.txt holds the SQL connection string.
+// Server side of the online texts: ArxTextsOnline answers the client's packets; arxdb.txt holds the SQL connection string.
 void Page_Load(object sender, EventArgs e)
 {
     var arx = new ArxTextsOnline();

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="ZalviTo.DalsanoRemoting" %>
 <script runat="server">
-// J26 server side: run the posted VRemoteMethod.
+// Server side of the remoting: run the posted VRemoteMethod.
 void Page_Load(object sender, EventArgs e)
 {
     new DalsanoRemotingServer(Request, Response).ListenMethodCalling();

@@ -1,7 +1,7 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="ZalviTo.WebCommunication" %>
 <script runat="server">
-// J27 page side: unpack the client's packet with the shared password, answer with a packet.
+// Page side of the web communication: unpack the client's packet with the shared password, answer with a packet.
 void Page_Load(object sender, EventArgs e)
 {
     string input = NLWebComm.GetPageInputStream(Request);

@@ -12,7 +12,7 @@ using ZalviTo.TelmeVel;
 namespace Britetix.TelmeVel.ZenteZaClient
 {
     /// <summary>
-    /// main window: titles, images and colours from zenteza.cfg; applies the patch (P3) and restarts the application (P4)
+    /// main window: titles, images and colours from zenteza.cfg; applies the patch and restarts the application
     /// </summary>
     internal class ZenteZaForm : Form
     {
@@ -66,7 +66,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// the update: P2 (with no /patch, finds and downloads the new version), P3 (patch), then P4 (restart the application)
+        /// the update: with no /patch, finds and downloads the new version, then applies the patch and restarts the application
         /// </summary>
         internal void RunUpdate()
         {
@@ -89,7 +89,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         }
 
         /// <summary>
-        /// P2: finds the new version (NLTelmeVel.GetNews) and downloads its Url into appFolder; returns the downloaded patch or null.
+        /// finds the new version (NLTelmeVel.GetNews) and downloads its Url into appFolder; returns the downloaded patch or null.
         /// Server: the environment variable ZENTEZA_SERVER_URL, else NLTelmeVel.GetTelmeVelURL.
         /// </summary>
         internal string FindNewVersion()
