@@ -10,12 +10,12 @@ namespace ZalviTo
     public class NLFileArgumentBuilder
     {
         /// <summary>
-        /// Obsahuje nazvy argumentu
+        /// Obsahuje hodnoty pod argumentama jak jsou v poli: args
         /// </summary>
         NLListString values;
 
         /// <summary>
-        /// Obsahuje hodnoty pod argumentama jak jsou v poli: values
+        /// Obsahuje nazvy argumentu
         /// </summary>
         NLListString args;
 
@@ -23,10 +23,10 @@ namespace ZalviTo
         /// [*DEF: "/"]
         /// Pokud je prazdny ok,
         /// Pokud je neprazdny, pak je defaultne kazdy novy argument zacinat tímto separatem a do retezce je vlozen retezec v args
-        /// napr. pokud je separator: "/", pak se argumenty Add vzdy zobrazuji jakko: /jmenoArgumentu hodnotaArgumemtu
+        /// napr. pokud je separator: "/", pak se argumenty Add vzdy zobrazuji jakko: /jmenoArgumentuhodnotaArgumemtu
         /// popr. pokud se pouzije add: Add("jmenoArgumentu2", "hodnotaArgumemta2")
         /// a po tomto radku se provede 
-        /// ToString() metody pak dojde k zobrazeni: /jmenoArgumentu hodnotaArgumemta /jmenoArgumentu hodnotaArgumemta2
+        /// ToString() metody pak dojde k zobrazeni: /jmenoArgumentuhodnotaArgumemta /jmenoArgumentu2hodnotaArgumemta2
         /// </summary>
         public string DefaultSeparator = "/";
 
