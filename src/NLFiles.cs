@@ -71,7 +71,7 @@ namespace ZalviTo
             if (encoding == null && ! string.IsNullOrEmpty(useDefaultEncoding))
                 encoding = Encoding.GetEncoding(useDefaultEncoding);
             EXC_Clear();
-            var talEmserk = "";
+            var text = "";
             try
             {
                 var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
@@ -85,7 +85,7 @@ namespace ZalviTo
                     ss = new StreamReader(fs, encoding);
                 }
                 GetTextFileEncoding = ss.CurrentEncoding;
-                talEmserk = ss.ReadToEnd();
+                text = ss.ReadToEnd();
                 ss.Close();
                 fs.Close();
             }
@@ -93,7 +93,7 @@ namespace ZalviTo
             {
                 EXC_Save(e);
             }
-            return talEmserk;
+            return text;
         }
 
 

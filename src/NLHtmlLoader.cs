@@ -233,8 +233,8 @@ namespace ZalviTo
                 diskFilePath = NLTexts.PathCombine(HtmlFolder, diskFilePath);
             }
 
-            // Kovejs pro nacteni celeho souboru:
-            string fileCovej = string.Empty;
+            // obsah celeho souboru:
+            string fileContent = string.Empty;
 
             // ...........
             // Cache:
@@ -257,26 +257,26 @@ namespace ZalviTo
                 object co = NLWeb.CacheLoad(MyKey(fileName, ""));
                 if (co != null)
                 {
-                    fileCovej = co.ToString();
+                    fileContent = co.ToString();
                 }
             }
             #endregion
 
             // Zde nezachazim do DataProtectionu (pokud je v nastaveni):
-            if (string.IsNullOrEmpty(fileCovej))
+            if (string.IsNullOrEmpty(fileContent))
             {
                 // Files are read as Windows-1250.
-                fileCovej = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
-                if (fileCovej != string.Empty)
+                fileContent = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
+                if (fileContent != string.Empty)
                 {
                     if (UseCache)
                     {
-                        NLWeb.CacheSave(MyKey(fileName, ""), fileCovej, CacheTime);
+                        NLWeb.CacheSave(MyKey(fileName, ""), fileContent, CacheTime);
                     }
                 }
             }
 
-            if (string.IsNullOrEmpty(fileCovej))
+            if (string.IsNullOrEmpty(fileContent))
             {
                 if (!IgnoreExceptions)
                 {
@@ -289,7 +289,7 @@ namespace ZalviTo
             // Ziskej zadanou sekci z Html souboru:
             //    (Pokud je predana region sekce, anebo pokud se ma cachovat)
             //
-            if (!(fileCovej.IndexOf(RegStart) == -1) && !string.IsNullOrEmpty(region))
+            if (!(fileContent.IndexOf(RegStart) == -1) && !string.IsNullOrEmpty(region))
             {
                 bool search = false; bool found = false;
                 int startFromPos = 0;
@@ -301,23 +301,23 @@ namespace ZalviTo
                 {
                     // Each RegStart marker is checked in turn. The name between the first [ and ]
                     // after the marker is compared with the region, ignoring case.
-                    if (startFromPos > fileCovej.Length) break;
-                    regInHtml = fileCovej.IndexOf(RegStart, startFromPos);
+                    if (startFromPos > fileContent.Length) break;
+                    regInHtml = fileContent.IndexOf(RegStart, startFromPos);
                     search = false;
                     if (regInHtml != -1)
                     {
                         // Test na region ..  nacteni hranatych zavorek
                         cregion = "";
-                        squa1 = fileCovej.IndexOf("[", regInHtml);
-                        squa2 = squa1; if (squa1 != -1) squa2 = fileCovej.IndexOf("]", squa1);
-                        if (squa2 > squa1) cregion = fileCovej.Substring(squa1 + 1, squa2 - squa1 - 1);
+                        squa1 = fileContent.IndexOf("[", regInHtml);
+                        squa2 = squa1; if (squa1 != -1) squa2 = fileContent.IndexOf("]", squa1);
+                        if (squa2 > squa1) cregion = fileContent.Substring(squa1 + 1, squa2 - squa1 - 1);
                         if (cregion.ToLower() == region)
                         {
-                            squa1 = fileCovej.IndexOf(RegEnd, squa2);
-                            // The region text runs from after "]" up to the next RegEnd. fileCovej
+                            squa1 = fileContent.IndexOf(RegEnd, squa2);
+                            // The region text runs from after "]" up to the next RegEnd. fileContent
                             // is replaced with it, but the loop goes on scanning the shortened
                             // text.
-                            fileCovej = fileCovej.Substring(squa2 + 1, squa1 - squa2 - 1);
+                            fileContent = fileContent.Substring(squa2 + 1, squa1 - squa2 - 1);
                             found = true;
                         }
                         // Prepis zpet
@@ -334,7 +334,7 @@ namespace ZalviTo
             }
 
             // Opet test na HTML tagy => [EP]
-            if (fileCovej.IndexOf(NoTabsRemove) != -1)
+            if (fileContent.IndexOf(NoTabsRemove) != -1)
             {
                 removeTabs = false;
             }
@@ -342,19 +342,19 @@ namespace ZalviTo
             if (removeTabs)
             {
                 // Odstraneni taxu [PPP] cache ::
-                fileCovej = fileCovej.Replace("\r\n", "").Replace("\t", "");
+                fileContent = fileContent.Replace("\r\n", "").Replace("\t", "");
             }
 
-            fileCovej = NLTexts.RemoveWebRems(fileCovej, false);
+            fileContent = NLTexts.RemoveWebRems(fileContent, false);
 
 
             if (UseCache)
             {
                 // The result after processing is cached under the region key. An empty region
                 // shares the key of the raw whole file and overwrites it with the processed text.
-                NLWeb.CacheSave(MyKey(fileName, region), fileCovej, CacheTime);
+                NLWeb.CacheSave(MyKey(fileName, region), fileContent, CacheTime);
             }
-            return fileCovej;
+            return fileContent;
         }
 
         /// <summary>
@@ -394,9 +394,9 @@ namespace ZalviTo
                 }
             }
 
-            string fileCovej = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
+            string fileContent = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
             // Zde nezachazim do DataProtectionu (pokud je v nastaveni):
-            if (string.IsNullOrEmpty(fileCovej))
+            if (string.IsNullOrEmpty(fileContent))
             {
                 if (!IgnoreExceptions)
                 {
@@ -406,7 +406,7 @@ namespace ZalviTo
             }
 
             // Opet test na HTML tagy => [EP]
-            if (fileCovej.IndexOf("*NO_TABS_REMOVE") != -1)
+            if (fileContent.IndexOf("*NO_TABS_REMOVE") != -1)
             {
                 removeTabs = false;
             }
@@ -414,19 +414,19 @@ namespace ZalviTo
             if (removeTabs)
             {
                 // Odstraneni taxu [PPP] cache ::
-                fileCovej = fileCovej.Replace("\r\n", "").Replace("\t", "");
+                fileContent = fileContent.Replace("\r\n", "").Replace("\t", "");
             }
 
-            fileCovej = NLTexts.RemoveWebRems(fileCovej, false);
+            fileContent = NLTexts.RemoveWebRems(fileContent, false);
 
 
             // This tests UseCache and not thisUseCache, so a cache=reset request still saves its
             // result.
             if (UseCache)
             {
-                NLWeb.CacheSave(MyKey(diskFilePath, string.Empty), fileCovej, CacheTime);
+                NLWeb.CacheSave(MyKey(diskFilePath, string.Empty), fileContent, CacheTime);
             }
-            return fileCovej;
+            return fileContent;
         }
 
     }

@@ -213,8 +213,8 @@ namespace ZalviTo
                         // Numeric columns get a boxed int 0, not a value of the column type. Date
                         // columns get DateTime.MinValue, and all other columns get an empty
                         // string.
-                        string sddd = colTypes[i].Name.ToLower();
-                        switch (sddd)
+                        string typeName = colTypes[i].Name.ToLower();
+                        switch (typeName)
                         {
                             case "int":
                             case "int32":
@@ -572,9 +572,9 @@ namespace ZalviTo
                         // Values that convert to an int are printed as numbers. Everything else is
                         // printed as quoted text when shorter than 16 characters, otherwise as its
                         // length only.
-                        int asd = NLConvs.PInt(values[i], int.MinValue);
+                        int intValue = NLConvs.PInt(values[i], int.MinValue);
                         sb.AppendFormat("[{0}]=", columns[i]);
-                        if (asd == int.MinValue)
+                        if (intValue == int.MinValue)
                         {
                             stx = NLConvs.PString(values[i]);
                             if (stx.Length < 16)
@@ -584,7 +584,7 @@ namespace ZalviTo
                         }
                         else
                         {
-                            sb.Append(asd.ToString());
+                            sb.Append(intValue.ToString());
                         }
 
                         if (i < columns.Length - 1) sb.Append(", ");

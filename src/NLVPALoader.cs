@@ -627,17 +627,17 @@ namespace ZalviTo
         /// <returns>sada stringů odkazující na name souborů v paku</returns>
         public string[] GetPakFiles(string startWith, string endWith)
         {
-            bool ben = false;
+            bool matches = false;
             string that = string.Empty;
 
             NLListString lsr = new NLListString();
             foreach (VPAPackItem pi in this.headerData)
             {
-                ben = true;
+                matches = true;
                 that = pi.FileNameFull.ToLower();
-                if (!string.IsNullOrEmpty(startWith)) if (!that.StartsWith(startWith)) ben = false;
-                if (!string.IsNullOrEmpty(endWith)) if (!that.EndsWith(endWith)) ben = false;
-                if (ben)
+                if (!string.IsNullOrEmpty(startWith)) if (!that.StartsWith(startWith)) matches = false;
+                if (!string.IsNullOrEmpty(endWith)) if (!that.EndsWith(endWith)) matches = false;
+                if (matches)
                     lsr.Add(pi.FileNameFull);
             }
 

@@ -69,11 +69,11 @@ namespace ZalviTo
 				}
 			}
 
-			var tio = list.ToString();
-			NLTexts.RemoveIfEnd(ref tio, "\r\n");
-			NLTexts.RemoveIfEnd(ref tio, ",");
+			var result = list.ToString();
+			NLTexts.RemoveIfEnd(ref result, "\r\n");
+			NLTexts.RemoveIfEnd(ref result, ",");
 
-			return tio;
+			return result;
 		}
 
 		public static string JS_AddScriptTag(string source)

@@ -2582,13 +2582,13 @@ namespace ZalviTo
                 {
                     return false;
                 }
-                string[] water = cutt[0].Split(',');
+                string[] pair = cutt[0].Split(',');
                 // Missing numbers after the comma throw IndexOutOfRangeException, which is caught
                 // below and gives false.
-                size = new Size(NLConvs.PInt(water[0]), NLConvs.PInt(water[1]));
+                size = new Size(NLConvs.PInt(pair[0]), NLConvs.PInt(pair[1]));
 
-                water = cutt[1].Split(',');
-                location = new Point(NLConvs.PInt(water[0]), NLConvs.PInt(water[1]));
+                pair = cutt[1].Split(',');
+                location = new Point(NLConvs.PInt(pair[0]), NLConvs.PInt(pair[1]));
 
                 if (cutt.Length > 2)
                 {

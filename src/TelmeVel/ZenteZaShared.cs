@@ -72,12 +72,12 @@ namespace ZalviTo.TelmeVel
         {
             NLListString nls = new NLListString();
             string s = null;
-            int clever = 0;
+            int attempts = 0;
 
             do
             {
-                clever++;
-                if (clever > countCodes * 1000)
+                attempts++;
+                if (attempts > countCodes * 1000)
                     throw new Exception("generateRndCodes#379: Pozadovane mnozstvi nelze vygenerovat!");
                 s = GenerateRndChars(chars);
                 if (!nls.Contains(s))

@@ -34,7 +34,7 @@ namespace ZalviTo.Tests
 
             Program.ReadArgs(tv.DEBUG_LastCallArguments.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
             Assert.Equal(new object[] { "TestApp", "apppw", 1020304, me.MainModule.ModuleName, me.Id, "/tmp/new.vpa", "vpapw", "key123", ZenteZaAppLevels.Level2_Registered, "de", true },
-                new object[] { Program.AppName, Program.Appp, Program.AppVersion, Program.StartAfter, Program.MotherPid, Program.PatchFile, Program.Password, Program.AppKey, Program.AppLevel, Program.Lang, Program.UseDebug });
+                new object[] { Program.AppName, Program.AppPassword, Program.AppVersion, Program.StartAfter, Program.MotherPid, Program.PatchFile, Program.Password, Program.AppKey, Program.AppLevel, Program.Lang, Program.UseDebug });
             Assert.Equal("Die neue Version wurde gepatcht.\nX starten ?", ZenteZaForm.text("ending", "X"));
             Program.ReadArgs(new[] { "/langpl" });
             Assert.StartsWith("New ver. was installed.", ZenteZaForm.text("ending"));

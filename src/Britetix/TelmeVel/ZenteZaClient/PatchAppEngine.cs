@@ -159,10 +159,10 @@ namespace Britetix.TelmeVel.ZenteZaClient
 
             if (!File.Exists(vpaOriginal))
             {
-                string fXmutt = NLTexts.PathCombine(appFolderOrig, vpaName);
-                if (File.Exists(fXmutt))
+                string vpaInOrigFolder = NLTexts.PathCombine(appFolderOrig, vpaName);
+                if (File.Exists(vpaInOrigFolder))
                 {
-                    File.Copy(fXmutt, vpaOriginal);
+                    File.Copy(vpaInOrigFolder, vpaOriginal);
                 }
             }
 

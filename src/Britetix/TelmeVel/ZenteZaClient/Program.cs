@@ -9,7 +9,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
 {
     static class Program
     {
-        internal static string AppName, Appp, StartAfter, PatchFile, Password, AppKey, Lang;
+        internal static string AppName, AppPassword, StartAfter, PatchFile, Password, AppKey, Lang;
         internal static int AppVersion, MotherPid;
         internal static ZenteZaAppLevels AppLevel;
         internal static bool UseDebug;
@@ -30,7 +30,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         {
             string[] app = decrypt(NLWinForms.GetArg(args, "appname")).Split(new char[] { '*' }, 2);
             AppName = app[0];
-            Appp = app.Length > 1 ? app[1] : string.Empty;
+            AppPassword = app.Length > 1 ? app[1] : string.Empty;
             AppVersion = NLConvs.PInt(NLWinForms.GetArg(args, "appver"), 0);
             StartAfter = decrypt(NLWinForms.GetArg(args, "startafter"));
             MotherPid = NLConvs.PInt(NLWinForms.GetArg(args, "mpid"), 0);

@@ -94,7 +94,7 @@ namespace Britetix.TelmeVel.ZenteZaClient
         /// </summary>
         internal string FindNewVersion()
         {
-            NLTelmeVel tv = new NLTelmeVel(Program.AppName, Program.Appp, Program.AppVersion, Program.AppKey, ZenteZaAppEditionType.Free, Program.AppLevel);
+            NLTelmeVel tv = new NLTelmeVel(Program.AppName, Program.AppPassword, Program.AppVersion, Program.AppKey, ZenteZaAppEditionType.Free, Program.AppLevel);
             string server = Environment.GetEnvironmentVariable("ZENTEZA_SERVER_URL");
             if (!string.IsNullOrEmpty(server)) tv.SetZenteZaServerUrl(server, false);
             setStatus(text("zenteza_search_new_ver", NLTelmeVel.GetZenteZaVersion(Program.AppVersion), Program.AppName));
