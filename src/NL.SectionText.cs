@@ -116,8 +116,7 @@ namespace ZalviTo
             if (posEnd == -1)
                 posEnd = __text.Length;
 
-            Point p = new Point(pos, posEnd - pos);
-            return p;
+            return new Point(pos, posEnd - pos);
         }
 
         public override string ToString()

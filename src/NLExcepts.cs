@@ -125,8 +125,7 @@ namespace ZalviTo
                     throw new Exception(e.Message, e.InnerException);
             }
 
-            String excStr = string.Format("Exception: {0}, {1}, {2}. Internal exception: {3}", ex.Message, ex.Source, ex.StackTrace, internalMsg);
-            return excStr;
+            return string.Format("Exception: {0}, {1}, {2}. Internal exception: {3}", ex.Message, ex.Source, ex.StackTrace, internalMsg);
         }
 
         /// <summary>

@@ -2310,8 +2310,7 @@ namespace ZalviTo
             }
             // A new Font with only Bold is made, so italic, underline and the unit are dropped.
             // The caller owns and should dispose the new font.
-            Font fontn = new Font(orig.FontFamily, orig.Size, FontStyle.Bold); 
-            return fontn;
+            return new Font(orig.FontFamily, orig.Size, FontStyle.Bold); 
         }
         /// <summary>
         /// zruší italic nebo přidá bold
@@ -2349,8 +2348,7 @@ namespace ZalviTo
             }
             // A new Regular font is created when the original is bold or italic; underline or
             // strikeout alone keep the original.
-            Font fontn = new Font(orig.FontFamily, orig.Size, FontStyle.Regular);
-            return fontn;
+            return new Font(orig.FontFamily, orig.Size, FontStyle.Regular);
         }
         /// <summary>
         /// vraci zda bold/italic byl nahrazen za normal
@@ -2386,8 +2384,7 @@ namespace ZalviTo
                 return orig;
             }
             // Italic replaces every other style, so a bold font becomes plain italic.
-            Font fontn = new Font(orig.FontFamily, orig.Size, FontStyle.Italic);
-            return fontn;
+            return new Font(orig.FontFamily, orig.Size, FontStyle.Italic);
         }
         /// <summary>
         /// zruší bold nebo přidá italic a vraci rizeni v reference

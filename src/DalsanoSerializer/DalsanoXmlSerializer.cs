@@ -444,8 +444,7 @@ namespace ZalviTo.DalsanoSerializer
 
 				case "datetime":
 					DateTime dtData = NLConvs.PDateTime(data);
-					long ldata = dtData.Ticks;
-					return ldata.ToString();
+					return dtData.Ticks.ToString();
 				
 				case "string":
 					return NLConvs.PString(data);
@@ -1087,8 +1086,7 @@ namespace ZalviTo.DalsanoSerializer
 		private XmlElement getLastInDeeps()
 		{
 			if (xml_deep.Count == 0) return null;
-			XmlElement val = xml_deep[xml_deep.Count - 1];
-			return val;
+			return xml_deep[xml_deep.Count - 1];
 		}
 
 		private string getLogValue(object data)

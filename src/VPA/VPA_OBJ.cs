@@ -204,13 +204,11 @@ namespace ZalviTo.VPA
 
         internal static string MyCrypting(string normalStr)
         {
-            var x = ZalviTo.NLCrypts.GetCryptCA24R11_String(normalStr, MyVector);
-            return x;
+            return ZalviTo.NLCrypts.GetCryptCA24R11_String(normalStr, MyVector);
         }
         internal static string MyDecrypting(string cryptedStr)
         {
-            var x = ZalviTo.NLCrypts.GetDecryptCA24R11_String(cryptedStr, MyVector);
-            return x;
+            return ZalviTo.NLCrypts.GetDecryptCA24R11_String(cryptedStr, MyVector);
         }
 
         /// <summary>

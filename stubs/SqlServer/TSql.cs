@@ -263,8 +263,7 @@ namespace SqlServerStandIn
         /// <summary> Rewrites one statement's tokens into SQLite text. </summary>
         internal static string Translate(List<Tok> src, string db)
         {
-            var t = Rewrite(src, db);
-            return Render(t);
+            return Render(Rewrite(src, db));
         }
 
         internal static List<Tok> Rewrite(List<Tok> src, string db)
