@@ -356,7 +356,7 @@ namespace ZalviTo
             for (int i = 0; i < original.Length; i++)
             {
                 int znak = original[i];
-                znak = CodingMech((int)znak, i);
+                znak = CodingMech(znak, i);
 
                 if (AcceptChar(znak))
                 {
@@ -380,7 +380,7 @@ namespace ZalviTo
                             corready = 0;
                         }
                     }
-                    vysl.AppendFormat("{0}{1}", nPitch, IntToAzaz((int)znak));
+                    vysl.AppendFormat("{0}{1}", nPitch, IntToAzaz(znak));
                     paralel = true;
                 }
             }// and while
@@ -404,9 +404,9 @@ namespace ZalviTo
             {
                 int znak = crypt[i];
 
-                if (!IsNula((int)znak))
+                if (!IsNula(znak))
                 {
-                    if (IsSpecial((int)znak))
+                    if (IsSpecial(znak))
                     {
                         int next = NextSpecial(crypt, i);
                         if (next == -1) { next = crypt.Length; }
@@ -568,7 +568,7 @@ namespace ZalviTo
                 count++;
                 if (count >= pass.Length) { count = 0; }
 
-                znak = CodingMech((int)znak, i);
+                znak = CodingMech(znak, i);
 
                 if (AcceptChar(znak))
                 {
@@ -592,7 +592,7 @@ namespace ZalviTo
                             corready = 0;
                         }
                     }
-                    retV.AppendFormat("{0}{1}", nPitch, IntToAzaz((int)znak));
+                    retV.AppendFormat("{0}{1}", nPitch, IntToAzaz(znak));
                     paralel = true;
                 }
             }// and while
@@ -625,9 +625,9 @@ namespace ZalviTo
             {
                 int znak = crypt[i];
 
-                if (!IsNula((int)znak))
+                if (!IsNula(znak))
                 {
-                    if (IsSpecial((int)znak))
+                    if (IsSpecial(znak))
                     {
                         int next = NextSpecial(crypt, i);
                         if (next == -1) { next = crypt.Length; }

@@ -146,7 +146,7 @@ namespace ZalviTo
           {
               rs.fileURI = fileURI;
               rs.transferStart = DateTime.Now;
-              IAsyncResult r = (IAsyncResult)request.BeginGetResponse(new AsyncCallback(respCallback), rs);
+              IAsyncResult r = request.BeginGetResponse(new AsyncCallback(respCallback), rs);
           }
           else
           {
@@ -220,14 +220,14 @@ namespace ZalviTo
           rs.request = ftpReq;
           rs.FTPMethod = "RETR";
 
-          IAsyncResult r = (IAsyncResult)ftpReq.BeginGetResponse(new AsyncCallback(respCallback), rs);
+          IAsyncResult r = ftpReq.BeginGetResponse(new AsyncCallback(respCallback), rs);
         }
         else
         {
           //Assign the Response Stream from the Response Object to RequestState Object
           Stream responseStream = rs.response.GetResponseStream();
           rs.streamResponse = responseStream;
-          IAsyncResult r = (IAsyncResult)responseStream.BeginRead(rs.bufferRead, 0, this.DownloadBufferSize, new AsyncCallback(readCallback), rs);
+          IAsyncResult r = responseStream.BeginRead(rs.bufferRead, 0, this.DownloadBufferSize, new AsyncCallback(readCallback), rs);
         }
       }
       catch (Exception ex)
@@ -263,7 +263,7 @@ namespace ZalviTo
           if (this.OnProgress != null)
             this.OnProgress(this, EventArgs.Empty);
 
-          IAsyncResult r = (IAsyncResult)responseStream.BeginRead(rs.bufferRead, 0, this.DownloadBufferSize, new AsyncCallback(readCallback), rs);
+          IAsyncResult r = responseStream.BeginRead(rs.bufferRead, 0, this.DownloadBufferSize, new AsyncCallback(readCallback), rs);
         }
         else
         {

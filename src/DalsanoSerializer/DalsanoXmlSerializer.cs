@@ -743,7 +743,7 @@ namespace ZalviTo.DalsanoSerializer
 
 				case "int[]":
 				case "int32[]":
-					return Array.ConvertAll(data.ToString().Split(';'), item => (int)NLConvs.PInt(item, 0));
+					return Array.ConvertAll(data.ToString().Split(';'), item => NLConvs.PInt(item, 0));
 
 				case "uint[]":
 				case "uint32[]":

@@ -929,7 +929,7 @@ namespace ZalviTo.DalsanoSerializer
 		public PointF Load_POINTF()
 		{
 			if (!checkData())
-				return (PointF) PointF.Empty;
+				return PointF.Empty;
 			
 			PointF p;
 
@@ -959,7 +959,7 @@ namespace ZalviTo.DalsanoSerializer
 		public SizeF Load_SIZEF()
 		{
 			if (!checkData())
-				return (SizeF) SizeF.Empty;
+				return SizeF.Empty;
 			
 			SizeF s;
 
