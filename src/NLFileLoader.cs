@@ -306,7 +306,7 @@ namespace ZalviTo
             {
                 // Files are read in the Windows-1250 code page. An empty result counts the same as
                 // a missing file.
-                html = NLFiles.LoadTextFile(path, null, "Windows-1250");
+                html = NLFiles.LoadTextFile(path, null, NLFiles.DEFAULT_WINDOWS_ENCODING);
                 if (html != string.Empty && UseCache)
                     saveCache(MyKey(path, ""), html);
             }
@@ -456,7 +456,7 @@ namespace ZalviTo
             // B ... no je to v cachi ?
             if (string.IsNullOrEmpty(html))
             {
-                html = NLFiles.LoadTextFile(path, null, "Windows-1250");
+                html = NLFiles.LoadTextFile(path, null, NLFiles.DEFAULT_WINDOWS_ENCODING);
             }
 
             // C ... vypust, neni to v cachi, ani se tam nepovedlo najit ...

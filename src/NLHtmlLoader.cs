@@ -266,7 +266,7 @@ namespace ZalviTo
             if (string.IsNullOrEmpty(fileContent))
             {
                 // Files are read as Windows-1250.
-                fileContent = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
+                fileContent = NLFiles.LoadTextFile(diskFilePath, null, NLFiles.DEFAULT_WINDOWS_ENCODING);
                 if (fileContent != string.Empty)
                 {
                     if (UseCache)
@@ -394,7 +394,7 @@ namespace ZalviTo
                 }
             }
 
-            string fileContent = NLFiles.LoadTextFile(diskFilePath, null, "Windows-1250");
+            string fileContent = NLFiles.LoadTextFile(diskFilePath, null, NLFiles.DEFAULT_WINDOWS_ENCODING);
             // Zde nezachazim do DataProtectionu (pokud je v nastaveni):
             if (string.IsNullOrEmpty(fileContent))
             {

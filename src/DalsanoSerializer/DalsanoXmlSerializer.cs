@@ -1773,7 +1773,7 @@ namespace ZalviTo.DalsanoSerializer
 			if (isXmlFile.Value == true)
 			{
 				// xml data as text
-				string xmlStr = NLFiles.LoadTextFile(fileName, null, "Windows-1250");
+				string xmlStr = NLFiles.LoadTextFile(fileName, null, NLFiles.DEFAULT_WINDOWS_ENCODING);
 				return Deserialize(xmlStr, o);
 			}
 			else

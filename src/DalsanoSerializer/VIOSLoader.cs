@@ -283,7 +283,7 @@ namespace ZalviTo.DalsanoSerializer
         public bool LoadNULL()
         {
             countBytes();
-            if (Load_BYTE() == 0)
+            if (Load_BYTE() == DalsanoSerializer.FLAG_IS_NULL)
                 return true;
 
             return false;

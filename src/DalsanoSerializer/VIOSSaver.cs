@@ -211,10 +211,10 @@ namespace ZalviTo.DalsanoSerializer
         {
             if (obj != null)
             {
-                this.ms.WriteByte(1);
+                this.ms.WriteByte(DalsanoSerializer.FLAG_IS_NOT_NULL);
                 return false;
             }
-            this.ms.WriteByte(0);
+            this.ms.WriteByte(DalsanoSerializer.FLAG_IS_NULL);
             return true;
         }
 

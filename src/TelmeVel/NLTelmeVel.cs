@@ -1614,7 +1614,7 @@ namespace ZalviTo.TelmeVel {
 		private static string getZenteZaFormattedVersion5( int appVersion, bool removeNulls ) {
 			NLNums.ClampInt( ref appVersion, 0, 99999 );
 			string tt = appVersion.ToString();
-			if ( tt.Length < 5 ) tt = tt.PadLeft( 5, '0' );
+			if ( tt.Length < ZENTEZA5_VER_SIZE ) tt = tt.PadLeft( ZENTEZA5_VER_SIZE, '0' );
 			try {
 				if ( removeNulls ) {
 					int xx = 0;
@@ -1649,8 +1649,8 @@ namespace ZalviTo.TelmeVel {
 		public static string GetZenteZaIntVersion5( string version ) {
 			if ( string.IsNullOrEmpty( version ) ) version = "0";
 			version = NLConvs.PInt( version, 0 ).ToString();
-			if ( version.Length > 5 ) version = version.Substring( 0, 5 );
-			else if ( version.Length < 5 ) version = version.PadLeft( 5, '0' );
+			if ( version.Length > ZENTEZA5_VER_SIZE ) version = version.Substring( 0, ZENTEZA5_VER_SIZE );
+			else if ( version.Length < ZENTEZA5_VER_SIZE ) version = version.PadLeft( ZENTEZA5_VER_SIZE, '0' );
 			return version;
 		}
 		[Obsolete( "Use newer version: GetZenteZaVersion()", true )]
