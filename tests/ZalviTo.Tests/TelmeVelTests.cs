@@ -37,7 +37,7 @@ namespace ZalviTo.Tests
             probe.Stop();
             Sql = new TdsServer(0, Path.Combine(Data, "sql"));
             Sql.Start();
-            SqlConnection = "server=127.0.0.1," + Sql.Port + ";database=j9;user id=tester;password=secret;Connect Timeout=10";
+            SqlConnection = "server=127.0.0.1," + Sql.Port + ";database=telmevel;user id=tester;password=secret;Connect Timeout=10";
             Server = new TelmeVelStandIn(port, Data, SqlConnection);
             Server.Start();
             NLWebDownload.PingAddresses = "127.0.0.1";
@@ -111,7 +111,7 @@ namespace ZalviTo.Tests
         [Fact]
         public void NewVersionIsOfferedAndTheUpdaterStarted()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "zalvito_j1_" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "zalvito_offer_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             foreach (string f in new[] { "ZenteZa.exe", "ZalviTo.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, f), Path.Combine(dir, f));
@@ -238,14 +238,14 @@ namespace ZalviTo.Tests
             ZenteZaScoreItem high = new ZenteZaScoreItem { UserNick = "high", SessionId = "s2", GameID = "g" };
             high.SetScore(0, 99);
             ZenteZaScoreList back;
-            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore(low.CreateTextData(false), 0, null, "j5", out back));
-            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore(high.CreateTextData(true), 5, "score0", "j5", out back));
+            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore(low.CreateTextData(false), 0, null, "scorecfg", out back));
+            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore(high.CreateTextData(true), 5, "score0", "scorecfg", out back));
             Assert.Equal(new[] { "high" }, back.Select(s => s.UserNick));
             Assert.Equal(1, back[0].Place);
 #pragma warning disable 618
-            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore("old", "info", "comm", "g", "j5", 50, 7));
+            Assert.Equal(NLTelmeVel.ERRCODE_OK, tv.SendScore("old", "info", "comm", "g", "scorecfg", 50, 7));
 #pragma warning restore 618
-            ZenteZaScoreList all = tv.GetScores(null, 10, "score0", "j5");
+            ZenteZaScoreList all = tv.GetScores(null, 10, "score0", "scorecfg");
             Assert.Equal(new[] { "high", "old", "low" }, all.Select(s => s.UserNick));
             Assert.Equal(new[] { 1, 2, 3 }, all.Select(s => s.Place));
             Assert.Equal(7, all[1].GetScore(1));
@@ -272,23 +272,23 @@ namespace ZalviTo.Tests
         {
             NLTelmeVel tv = fx.Client();
             ZenteZaUser exec = fx.Executor();
-            ZenteZaUser joe = new ZenteZaUser(tv, "joe7", "pw7") { UserNick = "Joe", Lang = "en", AppSpace = tv.GetAppSpace(exec, "j7space") };
+            ZenteZaUser joe = new ZenteZaUser(tv, "joeuser", "joepw") { UserNick = "Joe", Lang = "en", AppSpace = tv.GetAppSpace(exec, "userspace") };
             Assert.Equal(1, joe.AppSpace);
             Assert.Equal("", tv.AddUser(exec, joe));
 
-            ZenteZaUser got = tv.GetUser("joe7", "pw7", true);
+            ZenteZaUser got = tv.GetUser("joeuser", "joepw", true);
             Assert.Equal("Joe", got.UserNick);
             Assert.Equal((byte)ZenteZaUserLevel.User, got.UserLevel);
 
             got.PrepareForUpdate();
             got.UserNick = "Jo*seph";
-            Assert.Equal("", tv.UpdateUser(exec, got, null, "pw7b"));
+            Assert.Equal("", tv.UpdateUser(exec, got, null, "joepw2"));
 
-            ZenteZaUser logged = tv.LoginUser("joe7", "pw7b");
+            ZenteZaUser logged = tv.LoginUser("joeuser", "joepw2");
             Assert.Equal("Jo*seph", logged.UserNick);
             Assert.Equal(got.ID, logged.ID);
             Assert.Equal("en", logged.Lang);
-            Assert.Equal(new[] { "joe7" }, tv.GetUsers(exec, 1).Select(u => u.Login));
+            Assert.Equal(new[] { "joeuser" }, tv.GetUsers(exec, 1).Select(u => u.Login));
             Assert.True(tv.LogoutUser(logged));
             Assert.False(tv.LogoutUser(logged));
         }
@@ -298,13 +298,13 @@ namespace ZalviTo.Tests
         {
             NLTelmeVel tv = fx.Client();
             ZenteZaUser exec = fx.Executor();
-            Assert.True(tv.DataStore_Add(exec, "j8", "a", "apple"));
-            Assert.True(tv.DataStore_Add(exec, "j8", "b", "banana", "x"));
-            Assert.False(tv.DataStore_Add(exec, "j8", "a", "again"));
-            Assert.True(tv.DataStore_Update(exec, "j8", "a", "apricot"));
-            Assert.Equal("apricot", tv.DataStore_Get("j8", "a"));
-            Assert.Equal("", tv.DataStore_Get("j8", "c"));
-            NLArraySquare found = tv.DataStore_Find("j8", "ban");
+            Assert.True(tv.DataStore_Add(exec, "fruits", "a", "apple"));
+            Assert.True(tv.DataStore_Add(exec, "fruits", "b", "banana", "x"));
+            Assert.False(tv.DataStore_Add(exec, "fruits", "a", "again"));
+            Assert.True(tv.DataStore_Update(exec, "fruits", "a", "apricot"));
+            Assert.Equal("apricot", tv.DataStore_Get("fruits", "a"));
+            Assert.Equal("", tv.DataStore_Get("fruits", "c"));
+            NLArraySquare found = tv.DataStore_Find("fruits", "ban");
             Assert.Equal(1, found.Rows);
             Assert.Equal("x", found.Get(1, 0));
         }
