@@ -656,16 +656,16 @@ namespace ZalviTo
 
         public VPAFileInfo[] GetPakDetailFiles(string startWith, string endWith)
         {
-            bool ben = false;
+            bool matches = false;
             string that = string.Empty;
             List<VPAFileInfo> list = new List<VPAFileInfo>();
             foreach (VPAPackItem pi in this.headerData) 
             {
-                ben = true;
+                matches = true;
                 that = pi.FileNameFull.ToLower();
-                if (!string.IsNullOrEmpty(startWith)) if (!that.StartsWith(startWith)) ben = false;
-                if (!string.IsNullOrEmpty(endWith)) if (!that.EndsWith(endWith)) ben = false;
-                if (ben)
+                if (!string.IsNullOrEmpty(startWith)) if (!that.StartsWith(startWith)) matches = false;
+                if (!string.IsNullOrEmpty(endWith)) if (!that.EndsWith(endWith)) matches = false;
+                if (matches)
                 {
                     list.Add(pi.GetFileInfo);
                 }
