@@ -444,8 +444,7 @@ namespace ZalviTo.DalsanoSerializer
 
 				case "datetime":
 					DateTime dtData = NLConvs.PDateTime(data);
-					long ldata = dtData.Ticks;
-					return ldata.ToString();
+					return dtData.Ticks.ToString();
 				
 				case "string":
 					return NLConvs.PString(data);
@@ -744,7 +743,7 @@ namespace ZalviTo.DalsanoSerializer
 
 				case "int[]":
 				case "int32[]":
-					return Array.ConvertAll(data.ToString().Split(';'), item => (int)NLConvs.PInt(item, 0));
+					return Array.ConvertAll(data.ToString().Split(';'), item => NLConvs.PInt(item, 0));
 
 				case "uint[]":
 				case "uint32[]":
@@ -1087,8 +1086,7 @@ namespace ZalviTo.DalsanoSerializer
 		private XmlElement getLastInDeeps()
 		{
 			if (xml_deep.Count == 0) return null;
-			XmlElement val = xml_deep[xml_deep.Count - 1];
-			return val;
+			return xml_deep[xml_deep.Count - 1];
 		}
 
 		private string getLogValue(object data)
@@ -1775,7 +1773,7 @@ namespace ZalviTo.DalsanoSerializer
 			if (isXmlFile.Value == true)
 			{
 				// xml data as text
-				string xmlStr = NLFiles.LoadTextFile(fileName, null, "Windows-1250");
+				string xmlStr = NLFiles.LoadTextFile(fileName, null, NLFiles.DEFAULT_WINDOWS_ENCODING);
 				return Deserialize(xmlStr, o);
 			}
 			else
