@@ -1748,8 +1748,8 @@ namespace ZalviTo.DalsanoSerializer
 				if (firstbytes[start] != 60) return false; // not '<'
 				for (int i = 0; i < firstbytes.Length; i++)
 				{
-					// control characters cannot be part of XML strings
-					if (firstbytes[i] < 32) return false;
+					// control characters other than tab, LF and CR cannot be part of XML strings
+					if (firstbytes[i] < 32 && firstbytes[i] != 9 && firstbytes[i] != 10 && firstbytes[i] != 13) return false;
 				}
 			}
 			catch (Exception ex)

@@ -247,14 +247,15 @@ namespace ZalviTo.Tests
         {
             var x = XmlWithVersions();
             x.Serialize(XSample());
-            string xmlFile = System.IO.Path.GetTempFileName(), binFile = System.IO.Path.GetTempFileName();
+            string xmlFile = System.IO.Path.GetTempFileName(), binFile = System.IO.Path.GetTempFileName(), linesFile = System.IO.Path.GetTempFileName();
             try
             {
                 Assert.True(x.SaveXml(xmlFile));
                 Assert.True(x.SaveBinary(binFile));
+                Assert.True(NLFiles.SaveFile(linesFile, x.GetXml(true).Replace("><", ">\r\n\t<")));
                 foreach (Func<DalsanoXmlSerializer, bool> load in new Func<DalsanoXmlSerializer, bool>[] {
                     r => r.Deserialize(x.GetXml(false), new XDoc()), r => r.Deserialize(x.GetXmlZipped(), new XDoc()),
-                    r => r.DeserializeFile(xmlFile, new XDoc()), r => r.DeserializeFile(binFile, new XDoc()),
+                    r => r.DeserializeFile(xmlFile, new XDoc()), r => r.DeserializeFile(binFile, new XDoc()), r => r.DeserializeFile(linesFile, new XDoc()),
                     r => r.Deserialize(x.GetXml(true), null, typeof(XDoc)) })
                 {
                     var r = XmlWithVersions();
@@ -263,7 +264,7 @@ namespace ZalviTo.Tests
                     Assert.Equal(1L << 40, d.Big); Assert.Equal("a <b> & č", d.Name); Assert.Equal(new Version(1, 2, 3), d.Ver);
                 }
             }
-            finally { System.IO.File.Delete(xmlFile); System.IO.File.Delete(binFile); }
+            finally { System.IO.File.Delete(xmlFile); System.IO.File.Delete(binFile); System.IO.File.Delete(linesFile); }
         }
 
         [Fact]
