@@ -1317,6 +1317,8 @@ namespace ZalviTo.DalsanoSerializer
 		public string Serialize(object o)
 		{
 			this.ItemsWorkeds = 0;
+			this.logErrors.Clear();
+			this.logWarnings.Clear();
 			DateTime start = DateTime.Now;
 
 			VIOS_Object vo = this.getScannedObject(o);

@@ -270,8 +270,10 @@ namespace ZalviTo.Tests
         [Fact]
         public void XmlRefusesUnsupportedFieldsAndLoadsWhatAForeignDocumentHas()
         {
-            var ex = Assert.Throws<Exception>(() => new DalsanoXmlSerializer().Serialize(new XOdd { Link = new Uri("http://localhost/") }));
+            var x = XmlWithVersions();
+            var ex = Assert.Throws<Exception>(() => x.Serialize(new XOdd { Link = new Uri("http://localhost/") }));
             Assert.Contains("Unsupported type", ex.Message);
+            Assert.NotNull(x.Serialize(XSample()));
             var d = new XDoc { Name = "kept" };
             Assert.True(new DalsanoXmlSerializer().Deserialize("<Other><Id>5</Id><Tags><ARI>z</ARI></Tags></Other>", d));
             Assert.Equal(5, d.Id); Assert.Equal("kept", d.Name); Assert.Equal(new[] { "z" }, d.Tags);
