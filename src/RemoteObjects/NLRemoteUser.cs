@@ -32,6 +32,7 @@ namespace ZalviTo.RemoteObjects
         }
 
         internal string clear_login;
+        [NonSerialized]
         internal string clear_pass;
         internal int clear_role;
 

@@ -142,6 +142,21 @@ namespace ZalviTo.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void RemoteUserIsSentWithoutItsPlainPassword()
+        {
+            var des = System.Security.Cryptography.TripleDES.Create();
+            var user = new NLRemoteUser("jana", "Heslo-123", 2, Convert.ToBase64String(des.Key), Convert.ToBase64String(des.IV));
+            var stream = new MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, user);
+            string raw = System.Text.Encoding.GetEncoding(28591).GetString(stream.ToArray());
+            Assert.DoesNotContain("Heslo-123", raw);
+            Assert.DoesNotContain(string.Join("\0", "Heslo-123".ToCharArray()), raw);
+            var twin = new NLRemoteUser("petr", "jine", 1, null, null);
+            twin.DEBUG_Login(user);
+            Assert.Equal(user.GetPass, twin.GetPass);
+        }
     }
 
     // Run alone: ZalvitoExceptions keeps one static slot that every library call clears or sets, and Mono's
