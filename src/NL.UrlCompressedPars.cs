@@ -263,7 +263,7 @@ namespace ZalviTo
             parName += "=";
 
             string val = defaultValue;
-            for (int x = 1; x < _values.Length; x++)
+            for (int x = 0; x < _values.Length; x++)
             {
                 if (_values[x].ToLower().StartsWith(parName))
                 {

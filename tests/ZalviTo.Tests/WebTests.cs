@@ -79,6 +79,7 @@ namespace ZalviTo.Tests
             Assert.Equal("v1", Page("case=cache"));
             Assert.Equal("<table padding='0' spacing='0' border='0'><tr><td>a</td><td>b</td></tr><tr><td>c</td></tr></table>", Page("case=table"));
             Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
+            Assert.Equal("bb", new NLUrlCompressedPars("test", "aa=bb-cc=dd").GetValue("aa"));   // the first pair
             Assert.Equal("True|True|False|False|True|True", Page("case=errs"));
             Assert.Equal("12|5|True|12", Page("case=config"));
             // a bad word inside an ordinary word does not hide its later standalone use
