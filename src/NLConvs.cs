@@ -95,7 +95,7 @@ namespace ZalviTo
 
             string tst = "123.456";
             float tf = 0;
-            if (float.TryParse(tst, out tf))
+            if (float.TryParse(tst, NumberStyles.Float, CultureInfo.CurrentCulture, out tf))
             { symbolFP = "."; }
             else if (float.TryParse("123,456", out tf))
             { symbolFP = ","; }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Xunit;
 using ZalviTo;
 
@@ -139,6 +140,23 @@ namespace ZalviTo.Tests
             Assert.Equal(new DateTime(2023, 12, 24), NLConvs.PDateTime("24.12.2023"));   // dd.MM.yyyy, any culture
             Assert.Equal(new DateTime(2023, 12, 25), NLConvs.PDateTime("25.12.2023"));   // and again
             Assert.Equal(new DateTime(2000, 1, 1), NLConvs.PDateTime("no date", new DateTime(2000, 1, 1)));
+        }
+
+        [Fact]
+        public void DecimalCommaIsDetectedWhereTheDotGroupsThousands()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(",", NLConvs.AutodetectFloatingPoint());
+                Assert.Equal(1.5m, NLConvs.PDecimal("1,5"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                NLConvs.AutodetectFloatingPoint();
+            }
         }
 
         [Fact]
