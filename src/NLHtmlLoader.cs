@@ -197,9 +197,9 @@ namespace ZalviTo
                 {
                     p = formula.IndexOf("=", p);
                     if (p == -1 && !IgnoreExceptions) throw new Exception("ZalviTo: GetHtmlFile() : Neni spravne specifikovan retezec HtmlOutput. Chyba u '='.");
-                    // When "=" is missing and exceptions are ignored, p is -1, so the ";" search
-                    // starts at the beginning.
-                    int endin = formula.IndexOf(";", p);
+                    // The ";" search starts after the "=", or at the beginning when "=" is missing
+                    // and exceptions are ignored (p is -1).
+                    int endin = formula.IndexOf(";", p + 1);
                     if (endin > p)
                     {
                         region = formula.Substring(p + 1, endin - p - 1);

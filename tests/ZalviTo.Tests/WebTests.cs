@@ -100,6 +100,18 @@ namespace ZalviTo.Tests
             Assert.Contains("'nosuch'", Page("case=noregion"));
         }
 
+        [Fact]
+        public void RegionMapWithoutEqualsIsReadFromItsStartWhenExceptionsAreIgnored()
+        {
+            string folder = NLHtmlLoader.HtmlFolder;
+            bool ignore = NLHtmlLoader.IgnoreExceptions;
+            NLHtmlLoader.HtmlFolder = host.Root;
+            NLHtmlLoader.IgnoreExceptions = true;
+            File.WriteAllText(Path.Combine(host.Root, "nomap.html"), "#REGION[a]one#ENDREGION #REGION[b]two#ENDREGION");
+            try { Assert.Equal("one", NLHtmlLoader.GetHtmlFile("nomap:a;", "a", false, null)); }
+            finally { NLHtmlLoader.HtmlFolder = folder; NLHtmlLoader.IgnoreExceptions = ignore; }
+        }
+
         [Theory]
         [InlineData(65, false)]
         [InlineData(5, true)]
