@@ -81,9 +81,6 @@ namespace ZalviTo
         /// </summary>
         public static string GetHtml(string fileName, string region, System.Web.HttpRequest req)
         {
-            // Only an exact empty string returns empty here. A null region is passed on to
-            // GetHtmlFile, which reads the whole file.
-            if (region == string.Empty) return string.Empty;
             return GetHtmlFile(fileName, region, UseRemoveTabs, req);
         }
 

@@ -112,6 +112,16 @@ namespace ZalviTo.Tests
             finally { NLHtmlLoader.HtmlFolder = folder; NLHtmlLoader.IgnoreExceptions = ignore; }
         }
 
+        [Fact]
+        public void EmptyRegionGivesTheWholeHtmlFile()
+        {
+            string folder = NLHtmlLoader.HtmlFolder;
+            NLHtmlLoader.HtmlFolder = host.Root;
+            File.WriteAllText(Path.Combine(host.Root, "whole.html"), "<p>#REGION[a]one#ENDREGION</p>");
+            try { Assert.Equal("<p>#REGION[a]one#ENDREGION</p>", NLHtmlLoader.GetHtml("whole", "", null)); }
+            finally { NLHtmlLoader.HtmlFolder = folder; }
+        }
+
         [Theory]
         [InlineData(65, false)]
         [InlineData(5, true)]
