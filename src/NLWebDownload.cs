@@ -124,14 +124,13 @@ namespace ZalviTo
                         int timeout = 1000;
                         PingOptions options = new PingOptions();
                         Ping pinger = new Ping();
-                        PingReply reply = pinger.Send(pap, timeout, data, options);
+                        PingReply reply = pinger.Send(pap.Contains("://") ? new Uri(pap).Host : pap, timeout, data, options);
 
                         if (reply.Status == IPStatus.Success)
                         {
                             connnect = true;
                             break;
                         }
-                        break;
                     }
                 }
             }

@@ -199,6 +199,14 @@ namespace ZalviTo.Tests
             Assert.True(tv.SetZenteZaServerUrl(fx.Server.Url, true));
             Assert.Equal(fx.Server.Url, NLTelmeVel.GetTelmeVelURL);
             Assert.True(tv.TestInternetConnection());
+            string pings = NLWebDownload.PingAddresses;
+            try
+            {
+                // a URL entry is pinged by its host
+                NLWebDownload.PingAddresses = "http://127.0.0.1";
+                Assert.True(NLWebDownload.CheckForInternetConnection());
+            }
+            finally { NLWebDownload.PingAddresses = pings; }
         }
 
         [Fact]
