@@ -337,7 +337,10 @@ namespace ZalviTo
 
                 WebResponse webResponse = webRequestObject.GetResponse();
                 Stream dataStream = webResponse.GetResponseStream();
-                outImg = System.Drawing.Image.FromStream(dataStream);
+                // The copy stays open, as the returned image reads from it for its whole life.
+                MemoryStream imageStream = new MemoryStream();
+                dataStream.CopyTo(imageStream);
+                outImg = System.Drawing.Image.FromStream(imageStream);
 
 
                 dataStream.Close();
