@@ -1568,7 +1568,7 @@ namespace ZalviTo.TelmeVel {
 				if ( n >= 0 ) {
 					if ( n > 99 && !withSpaces ) {
 						if ( n > 9999 ) n = 9999;
-						string ss = n.ToString();
+						string ss = n.ToString( "0000" );
 						li.Add( NLConvs.PInt( ss.Substring( 0, 2 ), 0 ) );
 						li.Add( NLConvs.PInt( ss.Substring( 2, 2 ), 0 ) );
 					} else {

@@ -210,6 +210,15 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void VersionTextsBecomeVersionNumbers()
+        {
+            Assert.Equal(101123400, NLTelmeVel.CreateZenteZaVersion("1.1234"));
+            // a part of three digits, or four with a leading zero, is two two-digit parts too
+            Assert.Equal(101012300, NLTelmeVel.CreateZenteZaVersion("1.0123"));
+            Assert.Equal("1.1.23", NLTelmeVel.GetZenteZaVersion("1.123"));
+        }
+
+        [Fact]
         public void NewsSettingsAndDownloadUrl()
         {
             NLTelmeVel tv = fx.Client();
