@@ -80,17 +80,17 @@ namespace ZalviTo.WebCommunication {
 		internal void setMyId(string id) { this.id = id; }
 		#region --- Equals, GetHashCode -------
 		/// <summary>
-		/// if(p1 == p2) OR ... OR.... HashCode return always TRUE!
+		/// True when both packets hold the same values in all fields.
 		/// </summary>
-		public static bool operator ==(NLWebPacket p1, NLWebPacket p2) { return p1.GetHashCode() == p2.GetHashCode(); }
+		public static bool operator ==(NLWebPacket p1, NLWebPacket p2) { return p1.Equals(p2); }
 		/// <summary>
-		/// if(p1 != p2) OR ... OR.... HashCode return always FALSE!
+		/// True when the packets differ in any field.
 		/// </summary>
-		public static bool operator !=(NLWebPacket p1, NLWebPacket p2) { return p1.GetHashCode() != p2.GetHashCode(); }
+		public static bool operator !=(NLWebPacket p1, NLWebPacket p2) { return !p1.Equals(p2); }
 		/// <summary>
-		/// Override for Equals().
+		/// Compares the values of all fields.
 		/// </summary>
-		public override bool Equals(object obj) { return (NLWebPacket)obj == this; }
+		public override bool Equals(object obj) { return base.Equals(obj); }
 		/// <summary>
 		/// Virtual HashCode usable for Equals().
 		/// </summary>

@@ -47,6 +47,12 @@ namespace ZalviTo.Tests
             Assert.Equal("", NLWebComm.Send(ref packet, host.Url, "webcomm.aspx"));
             Assert.Equal(NLWebContentStatus.OK, packet.Status);
             Assert.Equal("REQ app/mode/op: ahoj světe", packet.Content);
+            // packets are equal only when all their values are
+            Assert.True(NLWebPacket.CreateMe(NLWebContentStatus.REQ, "a", "b") != NLWebPacket.CreateMe(NLWebContentStatus.REQ, "b", "a"));
+            NLWebPacket numbered = NLWebPacket.Empty;
+            numbered.MessageId = 1;
+            numbered.VersionId = 1;
+            Assert.Equal("", NLWebComm.Send(ref numbered, host.Url, "webcomm.aspx"));
         }
 
         [Fact]
