@@ -564,8 +564,8 @@ namespace ZalviTo.WindowsForms
                 lvi = new ListViewItem();
             }
             lvi.Tag = tag;
-            // Clearing SubItems also removes the item's text cell, and the new values are appended
-            // after it, so the column alignment may differ from rows built by addItemCore. No
+            // Clearing SubItems also removes the item's text cell; the next SubItems access puts back
+            // an empty one, so the values land in columns 1.. as in rows built by addItemCore. No
             // styles are applied here.
             lvi.SubItems.Clear();
             for (int j = 0; j < items.Length; j++)
