@@ -107,25 +107,21 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void RegionMapWithoutEqualsIsReadFromItsStartWhenExceptionsAreIgnored()
+        public void HtmlLoaderReadsTheWholeFileAndRegionMapsWithoutEquals()
         {
             string folder = NLHtmlLoader.HtmlFolder;
             bool ignore = NLHtmlLoader.IgnoreExceptions;
             NLHtmlLoader.HtmlFolder = host.Root;
-            NLHtmlLoader.IgnoreExceptions = true;
-            File.WriteAllText(Path.Combine(host.Root, "nomap.html"), "#REGION[a]one#ENDREGION #REGION[b]two#ENDREGION");
-            try { Assert.Equal("one", NLHtmlLoader.GetHtmlFile("nomap:a;", "a", false, null)); }
-            finally { NLHtmlLoader.HtmlFolder = folder; NLHtmlLoader.IgnoreExceptions = ignore; }
-        }
-
-        [Fact]
-        public void EmptyRegionGivesTheWholeHtmlFile()
-        {
-            string folder = NLHtmlLoader.HtmlFolder;
-            NLHtmlLoader.HtmlFolder = host.Root;
             File.WriteAllText(Path.Combine(host.Root, "whole.html"), "<p>#REGION[a]one#ENDREGION</p>");
-            try { Assert.Equal("<p>#REGION[a]one#ENDREGION</p>", NLHtmlLoader.GetHtml("whole", "", null)); }
-            finally { NLHtmlLoader.HtmlFolder = folder; }
+            try
+            {
+                // an empty region gives the whole file
+                Assert.Equal("<p>#REGION[a]one#ENDREGION</p>", NLHtmlLoader.GetHtml("whole", "", null));
+                // a region map without '=' is read from its start when exceptions are ignored
+                NLHtmlLoader.IgnoreExceptions = true;
+                Assert.Equal("one", NLHtmlLoader.GetHtmlFile("whole:a;", "a", false, null));
+            }
+            finally { NLHtmlLoader.HtmlFolder = folder; NLHtmlLoader.IgnoreExceptions = ignore; }
         }
 
         [Theory]
