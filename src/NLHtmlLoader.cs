@@ -81,9 +81,6 @@ namespace ZalviTo
         /// </summary>
         public static string GetHtml(string fileName, string region, System.Web.HttpRequest req)
         {
-            // Only an exact empty string returns empty here. A null region is passed on to
-            // GetHtmlFile, which reads the whole file.
-            if (region == string.Empty) return string.Empty;
             return GetHtmlFile(fileName, region, UseRemoveTabs, req);
         }
 
@@ -197,9 +194,9 @@ namespace ZalviTo
                 {
                     p = formula.IndexOf("=", p);
                     if (p == -1 && !IgnoreExceptions) throw new Exception("ZalviTo: GetHtmlFile() : Neni spravne specifikovan retezec HtmlOutput. Chyba u '='.");
-                    // When "=" is missing and exceptions are ignored, p is -1, so the ";" search
-                    // starts at the beginning.
-                    int endin = formula.IndexOf(";", p);
+                    // The ";" search starts after the "=", or at the beginning when "=" is missing
+                    // and exceptions are ignored (p is -1).
+                    int endin = formula.IndexOf(";", p + 1);
                     if (endin > p)
                     {
                         region = formula.Substring(p + 1, endin - p - 1);

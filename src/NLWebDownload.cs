@@ -124,14 +124,13 @@ namespace ZalviTo
                         int timeout = 1000;
                         PingOptions options = new PingOptions();
                         Ping pinger = new Ping();
-                        PingReply reply = pinger.Send(pap, timeout, data, options);
+                        PingReply reply = pinger.Send(pap.Contains("://") ? new Uri(pap).Host : pap, timeout, data, options);
 
                         if (reply.Status == IPStatus.Success)
                         {
                             connnect = true;
                             break;
                         }
-                        break;
                     }
                 }
             }
@@ -338,7 +337,10 @@ namespace ZalviTo
 
                 WebResponse webResponse = webRequestObject.GetResponse();
                 Stream dataStream = webResponse.GetResponseStream();
-                outImg = System.Drawing.Image.FromStream(dataStream);
+                // The copy stays open, as the returned image reads from it for its whole life.
+                MemoryStream imageStream = new MemoryStream();
+                dataStream.CopyTo(imageStream);
+                outImg = System.Drawing.Image.FromStream(imageStream);
 
 
                 dataStream.Close();

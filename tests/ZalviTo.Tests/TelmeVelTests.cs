@@ -199,6 +199,23 @@ namespace ZalviTo.Tests
             Assert.True(tv.SetZenteZaServerUrl(fx.Server.Url, true));
             Assert.Equal(fx.Server.Url, NLTelmeVel.GetTelmeVelURL);
             Assert.True(tv.TestInternetConnection());
+            string pings = NLWebDownload.PingAddresses;
+            try
+            {
+                // a URL entry is pinged by its host
+                NLWebDownload.PingAddresses = "http://127.0.0.1";
+                Assert.True(NLWebDownload.CheckForInternetConnection());
+            }
+            finally { NLWebDownload.PingAddresses = pings; }
+        }
+
+        [Fact]
+        public void VersionTextsBecomeVersionNumbers()
+        {
+            Assert.Equal(101123400, NLTelmeVel.CreateZenteZaVersion("1.1234"));
+            // a part of three digits, or four with a leading zero, is two two-digit parts too
+            Assert.Equal(101012300, NLTelmeVel.CreateZenteZaVersion("1.0123"));
+            Assert.Equal("1.1.23", NLTelmeVel.GetZenteZaVersion("1.123"));
         }
 
         [Fact]

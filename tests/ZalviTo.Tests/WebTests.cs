@@ -47,6 +47,12 @@ namespace ZalviTo.Tests
             Assert.Equal("", NLWebComm.Send(ref packet, host.Url, "webcomm.aspx"));
             Assert.Equal(NLWebContentStatus.OK, packet.Status);
             Assert.Equal("REQ app/mode/op: ahoj světe", packet.Content);
+            // packets are equal only when all their values are
+            Assert.True(NLWebPacket.CreateMe(NLWebContentStatus.REQ, "a", "b") != NLWebPacket.CreateMe(NLWebContentStatus.REQ, "b", "a"));
+            NLWebPacket numbered = NLWebPacket.Empty;
+            numbered.MessageId = 1;
+            numbered.VersionId = 1;
+            Assert.Equal("", NLWebComm.Send(ref numbered, host.Url, "webcomm.aspx"));
         }
 
         [Fact]
@@ -79,6 +85,7 @@ namespace ZalviTo.Tests
             Assert.Equal("v1", Page("case=cache"));
             Assert.Equal("<table padding='0' spacing='0' border='0'><tr><td>a</td><td>b</td></tr><tr><td>c</td></tr></table>", Page("case=table"));
             Assert.Equal("p=5-b=2|5|2|none|9|True", Page("case=urlpars&p=5-b=2"));
+            Assert.Equal("bb", new NLUrlCompressedPars("test", "aa=bb-cc=dd").GetValue("aa"));   // the first pair
             Assert.Equal("True|True|False|False|True|True", Page("case=errs"));
             Assert.Equal("12|5|True|12", Page("case=config"));
             // a bad word inside an ordinary word does not hide its later standalone use
@@ -97,6 +104,24 @@ namespace ZalviTo.Tests
             Assert.Equal("two|two|<html>#REGION[body]two#ENDREGION</html>", Page("case=files&clear=1&cache=reset"));
             Assert.Equal("two|two|<html>#REGION[body]two#ENDREGION</html>", Page("case=files"));
             Assert.Contains("'nosuch'", Page("case=noregion"));
+        }
+
+        [Fact]
+        public void HtmlLoaderReadsTheWholeFileAndRegionMapsWithoutEquals()
+        {
+            string folder = NLHtmlLoader.HtmlFolder;
+            bool ignore = NLHtmlLoader.IgnoreExceptions;
+            NLHtmlLoader.HtmlFolder = host.Root;
+            File.WriteAllText(Path.Combine(host.Root, "whole.html"), "<p>#REGION[a]one#ENDREGION</p>");
+            try
+            {
+                // an empty region gives the whole file
+                Assert.Equal("<p>#REGION[a]one#ENDREGION</p>", NLHtmlLoader.GetHtml("whole", "", null));
+                // a region map without '=' is read from its start when exceptions are ignored
+                NLHtmlLoader.IgnoreExceptions = true;
+                Assert.Equal("one", NLHtmlLoader.GetHtmlFile("whole:a;", "a", false, null));
+            }
+            finally { NLHtmlLoader.HtmlFolder = folder; NLHtmlLoader.IgnoreExceptions = ignore; }
         }
 
         [Theory]
