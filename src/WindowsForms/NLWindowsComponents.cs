@@ -1038,7 +1038,7 @@ namespace ZalviTo.WindowsForms
             rtb.SelectionLength = rtb.Text.Length;
             rtb.SelectionColor = ColText;
             rtb.SelectionBackColor = ColBack;
-            rtb.SelectionFont = this.myFont;
+            rtb.SelectionFont = getSelectionFont();
         }
 
         /// <summary>Provadi precomputace indixu poovych radku, je realizovano eventem rtb.TextChanged</summary>

@@ -263,6 +263,12 @@ namespace ZalviTo.Tests
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 1).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 2).ToArgb());
                     Assert.Equal(Color.Black.ToArgb(), colorAt(l2 + 3).ToArgb());
+                    // RestartDesign puts the default font back, not the last row's bold, bigger one.
+                    rc.SetRow(1, Color.Red, isBold: true, fontSizeDelta: 4);
+                    rc.RestartDesign();
+                    rtb.Select(l1 + 1, 1);
+                    Assert.False(rtb.SelectionFont.Bold);
+                    Assert.Equal(rtb.Font.Size, rtb.SelectionFont.Size);
 
                     // NLWinDraws puts a ViewPanel in place of a panel and paints its buffer on it.
                     var placeholder = new Panel { Location = new Point(5, 5), Size = new Size(60, 40) };
