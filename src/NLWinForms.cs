@@ -1041,10 +1041,8 @@ namespace ZalviTo
                 // tableName must match the mapping name used in ApplyStyle; an unknown name makes
                 // the indexer return null.
                 GridColumnStylesCollection cols = dataGrid.TableStyles[tableName].GridColumnStyles;
-                // The loop starts at index 1 and stops before the last index, so the first and
-                // last column styles are never resized. With 5 columns only indexes 1, 2 and 3 are
-                // measured.
-                for (int c = 1; c < cols.Count - 1; c++)
+                // Every column style is measured, the first and the last included.
+                for (int c = 0; c < cols.Count; c++)
                 {
                     DataGridColumnStyle cs = cols[c];
                     // Columns with width 0 are treated as hidden and left alone.

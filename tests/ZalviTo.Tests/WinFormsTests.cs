@@ -292,6 +292,32 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void DataGridStylingSizesColumnsToContent()
+        {
+            OnSta(() =>
+            {
+                using (var form = new Form { ClientSize = new Size(400, 200) })
+                {
+                    var table = new System.Data.DataTable("t");
+                    table.Columns.Add("a"); table.Columns.Add("b");
+                    table.Rows.Add("a rather long first value", "a rather long last value");
+                    var grid = new DataGrid { Dock = DockStyle.Fill, DataSource = table };
+                    form.Controls.Add(grid);
+                    form.Show();
+                    var st = new NLWinForms.DataGridStyling();
+                    st.AddColumnStyle("a", "A", 5);
+                    st.AddColumnStyle("b", "B", 5);
+                    Assert.Equal(string.Empty, st.ApplyStyle(grid));
+                    st.AutoWidthOfColumns(grid, "t");
+                    var cols = grid.TableStyles["t"].GridColumnStyles;
+                    Assert.True(cols[0].Width > 50);
+                    Assert.True(cols[1].Width > 50);
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
         public void ImageHelpers()
         {
             using (var bmp = new Bitmap(40, 20))
