@@ -202,7 +202,7 @@ namespace ZalviTo.DalsanoSerializer
 
 			// deep pre-information
 			StringBuilder sb = new StringBuilder();
-			for (int i = 0; i < xml_deep.Count-1; i++) sb.Append("  ");
+			for (int i = 0; xml_deep != null && i < xml_deep.Count-1; i++) sb.Append("  ");
 
 			flog.AddLog(sb.ToString() + info, args);
 			return true;

@@ -277,6 +277,15 @@ namespace ZalviTo.Tests
             var d = new XDoc { Name = "kept" };
             Assert.True(new DalsanoXmlSerializer().Deserialize("<Other><Id>5</Id><Tags><ARI>z</ARI></Tags></Other>", d));
             Assert.Equal(5, d.Id); Assert.Equal("kept", d.Name); Assert.Equal(new[] { "z" }, d.Tags);
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(dir);
+            try
+            {
+                var logged = new DalsanoXmlSerializer { SET_LogDetail = true, SET_LogFolder = dir };
+                Assert.True(logged.Deserialize("<Other><Id>6</Id></Other>", d));
+                Assert.Equal(6, d.Id);
+            }
+            finally { System.IO.Directory.Delete(dir, true); }
         }
 
         [VIOS("Exact")]
