@@ -91,10 +91,6 @@ namespace ZalviTo.DalsanoSerializer
 			// the engine must not throw any exceptions, because I want serialize
 			// also icomplete objects - without this flag, engine will throw exception and end
 			DalsanoSerializer.ENGINE__IGNORE_EXCEPTIONS = true;
-			
-			// add all engine exceptions to me, so all exceptions will be saved in log
-			DalsanoSerializer.ON_EXCEPTION_THROWED -= new EventHandler(DalsanoSerializer_ON_EXCEPTION_THROWED);
-			DalsanoSerializer.ON_EXCEPTION_THROWED += DalsanoSerializer_ON_EXCEPTION_THROWED;
 		}
 
 		// destructors
@@ -299,6 +295,7 @@ namespace ZalviTo.DalsanoSerializer
 				flog.CloseLog();
 				flog = null;
 			}
+			DalsanoSerializer.ON_EXCEPTION_THROWED -= DalsanoSerializer_ON_EXCEPTION_THROWED;
 		}
 
 		/// <summary>
@@ -1321,6 +1318,10 @@ namespace ZalviTo.DalsanoSerializer
 			this.logWarnings.Clear();
 			DateTime start = DateTime.Now;
 
+			// add the engine exceptions to me while I work (closeLog removes me), so they will be saved in log
+			DalsanoSerializer.ON_EXCEPTION_THROWED -= DalsanoSerializer_ON_EXCEPTION_THROWED;
+			DalsanoSerializer.ON_EXCEPTION_THROWED += DalsanoSerializer_ON_EXCEPTION_THROWED;
+
 			VIOS_Object vo = this.getScannedObject(o);
 			string classname = DalsanoSerializer.getClassName(o);
 			string classname2 = vo.ClassName.Replace(":", "-");
@@ -1360,6 +1361,7 @@ namespace ZalviTo.DalsanoSerializer
 					sb.AppendLine(nerr);
 				}
 
+				closeLog();
 				throw new Exception(sb.ToString());
 			}
 
@@ -1704,6 +1706,10 @@ namespace ZalviTo.DalsanoSerializer
 				
 				if (string.IsNullOrEmpty(xml)) return false;
 			}
+
+			// add the engine exceptions to me while I work (closeLog removes me), so they will be saved in log
+			DalsanoSerializer.ON_EXCEPTION_THROWED -= DalsanoSerializer_ON_EXCEPTION_THROWED;
+			DalsanoSerializer.ON_EXCEPTION_THROWED += DalsanoSerializer_ON_EXCEPTION_THROWED;
 
 			// creates class name for scan pre-found objects
 			VIOS_Object scanObject = this.getScannedObject(o);

@@ -274,6 +274,10 @@ namespace ZalviTo.Tests
             var ex = Assert.Throws<Exception>(() => x.Serialize(new XOdd { Link = new Uri("http://localhost/") }));
             Assert.Contains("Unsupported type", ex.Message);
             Assert.NotNull(x.Serialize(XSample()));
+            var other = new DalsanoXmlSerializer();
+            Assert.ThrowsAny<Exception>(() => other.Serialize(new Version(1, 0)));
+            Assert.Contains("GetClassName", other.GetSerializedLog());
+            Assert.Contains("Errors: 0", x.GetSerializedLog());
             var d = new XDoc { Name = "kept" };
             Assert.True(new DalsanoXmlSerializer().Deserialize("<Other><Id>5</Id><Tags><ARI>z</ARI></Tags></Other>", d));
             Assert.Equal(5, d.Id); Assert.Equal("kept", d.Name); Assert.Equal(new[] { "z" }, d.Tags);
