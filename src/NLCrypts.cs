@@ -430,7 +430,7 @@ namespace ZalviTo
         /// <param name="key">Klíč přístupu</param>
         /// <returns>Výsledek ve 3DES kódování</returns>
         public string Crypt(string str, string key)
-        { return Crypt(str, key, string.Empty); }
+        { return Crypt(str, key, MyEncoding); }
 
         /// <summary>
         /// Kryptuje vstuní string do výstupu konverzí kryptografie

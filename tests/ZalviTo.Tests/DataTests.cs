@@ -118,6 +118,8 @@ namespace ZalviTo.Tests
             Assert.Equal(Czech, new NLCrypts().Decrypt(new NLCrypts().Crypt(Czech, key), key));
             Assert.Equal(longText, crypts.Decrypt(crypts.Crypt(longText)));
             Assert.Equal("日本 ☃", crypts.DecryptEnc(crypts.CryptEnc("日本 ☃", "utf-8"), "utf-8"));
+            var utf8 = new NLCrypts(key) { MyEncoding = "utf-8" };
+            Assert.Equal("日本 ☃", utf8.Decrypt(utf8.Crypt("日本 ☃", key), key));
             Assert.NotEqual(Czech, crypts.Decrypt(secret, other));
         }
 
