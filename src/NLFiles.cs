@@ -84,8 +84,8 @@ namespace ZalviTo
                 {
                     ss = new StreamReader(fs, encoding);
                 }
-                GetTextFileEncoding = ss.CurrentEncoding;
                 text = ss.ReadToEnd();
+                GetTextFileEncoding = ss.CurrentEncoding;
                 ss.Close();
                 fs.Close();
             }

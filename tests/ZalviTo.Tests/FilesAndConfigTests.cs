@@ -25,6 +25,9 @@ namespace ZalviTo.Tests
             Assert.Equal("Žluťoučký kůň", NLFiles.LoadTextFile(F("t.txt")));
             Assert.True(NLFiles.AppendToFile(F("t.txt"), "!"));
             Assert.Equal("Žluťoučký kůň!", NLFiles.LoadTextFile(F("t.txt")));
+            File.WriteAllText(F("u.txt"), "Žluťoučký kůň", new UTF8Encoding(true));   // with a byte order mark
+            Assert.Equal("Žluťoučký kůň", NLFiles.LoadTextFile(F("u.txt")));
+            Assert.Equal(Encoding.UTF8.WebName, NLFiles.GetTextFileEncoding.WebName);
 
             Assert.True(NLFiles.SaveBinaryFile(F("b.bin"), new[] { "a", "b" }));
             Assert.Equal(new[] { "a", "b" }, (string[])NLFiles.LoadBinaryFile(F("b.bin")));
