@@ -98,6 +98,7 @@ namespace ZalviTo
 		public string InitCfg( string[] rowsInMemory )
 		{
 			changed_data = false;
+			myRegion = null;
 			cfgData = new NLListString();
 			cfgDataKeys = new NLListString();
 

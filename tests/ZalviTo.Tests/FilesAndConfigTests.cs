@@ -158,6 +158,9 @@ namespace ZalviTo.Tests
             Assert.True(cfg.WriteCfg("w", "4", false));
             Assert.Equal("4", cfg.ReadCfg("w"));
             Assert.Equal("@a\nx = 1;\nz = 3;\n@b\ny = 2;\nw = 4;\n", cfg.ToString().Replace("\r", ""));
+            cfg.InitCfg(new[] { "k = 5;" });   // new text drops the selected region
+            Assert.Equal(5, cfg.ReadCfgInt("k"));
+            Assert.Equal("", cfg.GetSelectedRegion);
         }
 
         [Fact]
