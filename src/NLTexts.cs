@@ -1383,9 +1383,9 @@ namespace ZalviTo
     {
      _bokTestu = false;
     }
-    // The next search starts one character after the removed comment's old start; the text has
-    // already moved left.
-    _rem_from = _rem_start + 1;
+    // The next search starts where the removed comment began, as the text has already moved left
+    // and a comment right after it now starts there.
+    _rem_from = _rem_start;
     if ( _rem_from >= obsah.Length )
     {
      _bokTestu = false;

@@ -81,6 +81,14 @@ namespace ZalviTo.Tests
         }
 
         [Theory]
+        [InlineData("a<!--1--><!--2-->b<!--3-->", true, "ab")]   // two comments next to each other
+        [InlineData("a<!--1--><!--2-->b", false, "a<!--2-->b")]
+        public void RemoveWebRemsRemovesComments(string html, bool all, string expected)
+        {
+            Assert.Equal(expected, NLTexts.RemoveWebRems(html, all));
+        }
+
+        [Theory]
         [InlineData("WHERE a=1", "and b=2", "(a=1)AND(b=2)")]
         [InlineData("andx=1", "origin=2", "(andx=1)AND(origin=2)")]
         [InlineData("", "OR b=2", "b=2")]
