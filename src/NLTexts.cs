@@ -2337,6 +2337,10 @@ namespace ZalviTo
    if ( clearHtml )
    {
     str = NLTexts.GetPureText( str );
+    if ( str.Length <= len )
+    {
+     return str;
+    }
    }
    // The cut keeps len - endString.Length characters, so the total length equals len. For example,
    // len 10 with " ..." keeps 6 characters.
@@ -2371,6 +2375,10 @@ namespace ZalviTo
    if ( clearHtml )
    {
     str = NLTexts.GetPureText( str );
+    if ( str.Length <= len )
+    {
+     return str;
+    }
    }
    str = str.Substring( str.Length - ( len - startString.Length ) );
    return startString + str;

@@ -69,6 +69,8 @@ namespace ZalviTo.Tests
             Assert.Equal("012345 ...", NLTexts.StringCut("0123456789ABC", 10));
             Assert.Equal(" ...9ABC", NLTexts.StringCutRight("0123456789ABC", 8));
             Assert.Equal("short", NLTexts.StringCutRight("short", 8));
+            Assert.Equal("short", NLTexts.StringCut("<b>short</b>", 10, " ...", true));   // shorter once the tags are gone
+            Assert.Equal("short", NLTexts.StringCutRight("<b>short</b>", 10, " ...", true));
         }
 
         [Theory]
