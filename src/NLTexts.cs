@@ -3742,9 +3742,9 @@ namespace ZalviTo
     }
     beg++;
     find = text.Substring( beg, end - beg );
-    // testFrom moves forward by the length of the bracket content, so brackets that are not
-    // numbers are skipped.
-    testFrom = testFrom + find.Length + 1;
+    // testFrom moves past the bracket content and its ']', so brackets that are not numbers are
+    // skipped.
+    testFrom = beg + find.Length + 1;
     if ( NLConvs.PInt( find, int.MinValue ) >= 0 )
     {
      beg--;

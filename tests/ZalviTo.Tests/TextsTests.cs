@@ -91,6 +91,14 @@ namespace ZalviTo.Tests
         }
 
         [Theory]
+        [InlineData("[1]The first section is longer than twenty checks [n] end[2]two", 1, "The first section is longer than twenty checks [n] end")]
+        [InlineData("[1]one[2]two", 2, "two")]
+        public void GetIndexedTextSkipsBracketsThatAreNotNumbers(string text, int index, string expected)
+        {
+            Assert.Equal(expected, NLTexts.GetIndexedText(text, index));
+        }
+
+        [Theory]
         [InlineData("WHERE a=1", "and b=2", "(a=1)AND(b=2)")]
         [InlineData("andx=1", "origin=2", "(andx=1)AND(origin=2)")]
         [InlineData("", "OR b=2", "b=2")]
