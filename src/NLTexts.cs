@@ -558,7 +558,7 @@ namespace ZalviTo
    int i = url.IndexOf( "/" );
    if ( i == -1 )
    {
-    return String.Empty;
+    i = url.Length;
    }
    url = url.Substring( 0, i );
    url = url.Replace( "**", "//" );

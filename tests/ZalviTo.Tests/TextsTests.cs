@@ -16,6 +16,8 @@ namespace ZalviTo.Tests
             Assert.Equal("http://localhost/list.aspx?id=7&name=x#top", NLTexts.UrlCompose(url, "id", 7));
             Assert.Equal("http://localhost/list.aspx?name=x#top", NLTexts.UrlRemovePar(url, "id"));
             Assert.Equal("list.aspx", NLTexts.GetUrlScript(url, false));
+            Assert.Equal("http://localhost", NLTexts.GetUrlDomain(url));
+            Assert.Equal("http://localhost", NLTexts.GetUrlDomain("http://localhost"));   // no path after the host
         }
 
         [Theory]
