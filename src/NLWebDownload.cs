@@ -381,6 +381,8 @@ namespace ZalviTo
 
                 StreamReader reader = new StreamReader(webRequestObject.GetResponse().GetResponseStream());
                 string xmlscript = reader.ReadToEnd();
+                // Closing the reader closes the response stream and gives the connection back.
+                reader.Close();
 
                 doc = new XmlDocument();
                 doc.XmlResolver = null;
