@@ -379,7 +379,7 @@ namespace ZalviTo
                 webRequestObject.UserAgent = getMyUserAgent();
                 webRequestObject.Referer = getMyReferrer();
 
-                StreamReader reader = new StreamReader(webRequestObject.GetResponse().GetResponseStream());
+                StreamReader reader = new StreamReader(webRequestObject.GetResponse().GetResponseStream(), myEncoding);
                 string xmlscript = reader.ReadToEnd();
                 // Closing the reader closes the response stream and gives the connection back.
                 reader.Close();

@@ -160,14 +160,14 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
-        public void XmlScriptsDownloadOneAfterAnother()
+        public void XmlScriptsDownloadInTheirEncodingOneAfterAnother()
         {
             int port = LoopbackServer.FreePort();
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
                 listener.Start();
-                byte[] xml = Encoding.UTF8.GetBytes("<a>x</a>");
+                byte[] xml = Encoding.GetEncoding(1250).GetBytes("<a>Dobrý den</a>");
                 new Thread(() =>
                 {
                     try { while (true) { var ctx = listener.GetContext(); ctx.Response.ContentLength64 = xml.Length; ctx.Response.OutputStream.Write(xml, 0, xml.Length); ctx.Response.Close(); } }
@@ -176,7 +176,7 @@ namespace ZalviTo.Tests
                 // the replies keep their connection open; more downloads than the two connections a host
                 // gets pass only when each download gives its connection back
                 for (int i = 0; i < 3; i++)
-                    Assert.Equal("x", NLWebDownload.DownloadXmlScript("http://127.0.0.1:" + port + "/a.xml")?.DocumentElement.InnerText);
+                    Assert.Equal("Dobrý den", NLWebDownload.DownloadXmlScript("http://127.0.0.1:" + port + "/a.xml", null, null, Encoding.GetEncoding(1250))?.DocumentElement.InnerText);
             }
         }
 
