@@ -69,7 +69,11 @@ namespace ZalviTo
 
             NLTexts.AddIfNotStart(ref url, "http://", false);
 
+            // Only an "@" before the path, query or fragment ends a login; one after them is part
+            // of the address.
             int idx2 = url.IndexOf("@");
+            int pathStart = url.IndexOfAny(new char[] { '/', '?', '#' }, url.IndexOf("//") + 2);
+            if (pathStart != -1 && idx2 > pathStart) idx2 = -1;
             if (idx2 != -1)
             {
                 try

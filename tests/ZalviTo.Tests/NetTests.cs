@@ -160,6 +160,21 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void LoginAndPasswordAreTakenFromTheHostPartOnly()
+        {
+            string url = "http://jan:tajne@host.cz/a", login, pass;
+            Assert.True(NLWebDownload.AcquireLoginPass(ref url, true, out login, out pass));
+            Assert.Equal("http://host.cz/a jan tajne", url + " " + login + " " + pass);
+            // an at-sign in the path of an address without a login
+            foreach (string noLogin in new[] { "http://host.cz/mail@home", "http://host.cz:8080/mail@home" })
+            {
+                url = noLogin;
+                Assert.False(NLWebDownload.AcquireLoginPass(ref url, true, out login, out pass));
+                Assert.Equal(noLogin + "  ", url + " " + login + " " + pass);
+            }
+        }
+
+        [Fact]
         public void XmlScriptsDownloadInTheirEncodingOneAfterAnother()
         {
             int port = LoopbackServer.FreePort();
