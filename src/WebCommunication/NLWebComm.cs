@@ -262,6 +262,7 @@ namespace ZalviTo.WebCommunication {
 				}// if PASSWORD - for: R1.1
 				packet.Content = content;
 			} catch(Exception exc) { returnStatus = NLWebContentStatus.EXCEPTION; packet.Message = "LOCAL_EXC: " + NLExcepts.GetExceptionString(exc); }
+			packet.Status = returnStatus;
 			return returnStatus;
 		}// GetContent
 		

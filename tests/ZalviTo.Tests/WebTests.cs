@@ -47,6 +47,11 @@ namespace ZalviTo.Tests
             Assert.Equal("", NLWebComm.Send(ref packet, host.Url, "webcomm.aspx"));
             Assert.Equal(NLWebContentStatus.OK, packet.Status);
             Assert.Equal("REQ app/mode/op: ahoj světe", packet.Content);
+            // the status read from a reply's header is in the packet too
+            string reply = NLWebComm.CreateContent(NLWebContentStatus.ERR, NLWebPacket.CreateMe(NLWebContentStatus.REQ, "x"));
+            NLWebPacket read;
+            Assert.Equal(NLWebContentStatus.ERR, NLWebComm.GetContent(ref reply, out read));
+            Assert.Equal(NLWebContentStatus.ERR, read.Status);
             // packets are equal only when all their values are
             Assert.True(NLWebPacket.CreateMe(NLWebContentStatus.REQ, "a", "b") != NLWebPacket.CreateMe(NLWebContentStatus.REQ, "b", "a"));
             NLWebPacket numbered = NLWebPacket.Empty;
