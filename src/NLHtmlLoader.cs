@@ -67,7 +67,8 @@ namespace ZalviTo
         public static bool UseRemoveTabs = true;
 
         /// <summary>
-        /// The whole file is cached under the key with an empty region. For "a.html" it is
+        /// The whole file is cached as read under the region "]", which no region name can hold,
+        /// and as processed under the empty region. For "a.html" these are "NLHL_a.html_]" and
         /// "NLHL_a.html_", and a region "top" gives "NLHL_a.html_top".
         /// </summary>
         private static string MyKey(string fileName, string controlRegion)
@@ -251,7 +252,7 @@ namespace ZalviTo
             {
                 // When the region itself is not cached, the whole file is taken from the cache, so
                 // that several regions of one file need only one disk read.
-                object co = NLWeb.CacheLoad(MyKey(fileName, ""));
+                object co = NLWeb.CacheLoad(MyKey(fileName, "]"));
                 if (co != null)
                 {
                     fileContent = co.ToString();
@@ -268,7 +269,7 @@ namespace ZalviTo
                 {
                     if (UseCache)
                     {
-                        NLWeb.CacheSave(MyKey(fileName, ""), fileContent, CacheTime);
+                        NLWeb.CacheSave(MyKey(fileName, "]"), fileContent, CacheTime);
                     }
                 }
             }
@@ -347,8 +348,8 @@ namespace ZalviTo
 
             if (UseCache)
             {
-                // The result after processing is cached under the region key. An empty region
-                // shares the key of the raw whole file and overwrites it with the processed text.
+                // The result after processing is cached under the region key, apart from the raw
+                // whole file.
                 NLWeb.CacheSave(MyKey(fileName, region), fileContent, CacheTime);
             }
             return fileContent;

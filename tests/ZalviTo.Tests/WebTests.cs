@@ -122,6 +122,9 @@ namespace ZalviTo.Tests
             {
                 // an empty region gives the whole file
                 Assert.Equal("<p>#REGION[a]one#ENDREGION</p>", NLHtmlLoader.GetHtml("whole", "", null));
+                // in a request the whole file is cached, and a region read after it is still cut from the file as read
+                File.WriteAllText(Path.Combine(host.Root, "cached.html"), "<p>#REGION[a]<!--*NO_TABS_REMOVE-->\tone#ENDREGION</p>");
+                Assert.Equal("<p>#REGION[a]\tone#ENDREGION</p>|\tone", Page("case=whole"));
                 // a region map without '=' is read from its start when exceptions are ignored
                 NLHtmlLoader.IgnoreExceptions = true;
                 Assert.Equal("one", NLHtmlLoader.GetHtmlFile("whole:a;", "a", false, null));

@@ -25,6 +25,9 @@ void Page_Load(object sender, EventArgs e)
         if (Request.QueryString["clear"] != null) NLFileLoader.ClearCache();
         r = new object[] { NLFileLoader.GetText("regions.html", "body"), NLHtmlLoader.GetHtml("regions", "body", Request), NLFileLoader.GetText("regions.html") };
         break;
+    case "whole":
+        r = new object[] { NLHtmlLoader.GetHtml("cached", "", Request), NLHtmlLoader.GetHtml("cached", "a", Request) };
+        break;
     case "noregion":
         try { NLFileLoader.GetText("regions.html", "nosuch"); } catch (Exception x) { r = new object[] { x.Message }; }
         break;
