@@ -558,7 +558,7 @@ namespace ZalviTo
    int i = url.IndexOf( "/" );
    if ( i == -1 )
    {
-    return String.Empty;
+    i = url.Length;
    }
    url = url.Substring( 0, i );
    url = url.Replace( "**", "//" );
@@ -1383,9 +1383,9 @@ namespace ZalviTo
     {
      _bokTestu = false;
     }
-    // The next search starts one character after the removed comment's old start; the text has
-    // already moved left.
-    _rem_from = _rem_start + 1;
+    // The next search starts where the removed comment began, as the text has already moved left
+    // and a comment right after it now starts there.
+    _rem_from = _rem_start;
     if ( _rem_from >= obsah.Length )
     {
      _bokTestu = false;
@@ -2337,6 +2337,10 @@ namespace ZalviTo
    if ( clearHtml )
    {
     str = NLTexts.GetPureText( str );
+    if ( str.Length <= len )
+    {
+     return str;
+    }
    }
    // The cut keeps len - endString.Length characters, so the total length equals len. For example,
    // len 10 with " ..." keeps 6 characters.
@@ -2371,6 +2375,10 @@ namespace ZalviTo
    if ( clearHtml )
    {
     str = NLTexts.GetPureText( str );
+    if ( str.Length <= len )
+    {
+     return str;
+    }
    }
    str = str.Substring( str.Length - ( len - startString.Length ) );
    return startString + str;
@@ -3734,9 +3742,9 @@ namespace ZalviTo
     }
     beg++;
     find = text.Substring( beg, end - beg );
-    // testFrom moves forward by the length of the bracket content, so brackets that are not
-    // numbers are skipped.
-    testFrom = testFrom + find.Length + 1;
+    // testFrom moves past the bracket content and its ']', so brackets that are not numbers are
+    // skipped.
+    testFrom = beg + find.Length + 1;
     if ( NLConvs.PInt( find, int.MinValue ) >= 0 )
     {
      beg--;

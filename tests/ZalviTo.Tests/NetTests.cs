@@ -160,6 +160,42 @@ namespace ZalviTo.Tests
         }
 
         [Fact]
+        public void LoginAndPasswordAreTakenFromTheHostPartOnly()
+        {
+            string url = "http://jan:tajne@host.cz/a", login, pass;
+            Assert.True(NLWebDownload.AcquireLoginPass(ref url, true, out login, out pass));
+            Assert.Equal("http://host.cz/a jan tajne", url + " " + login + " " + pass);
+            // an at-sign in the path of an address without a login
+            foreach (string noLogin in new[] { "http://host.cz/mail@home", "http://host.cz:8080/mail@home" })
+            {
+                url = noLogin;
+                Assert.False(NLWebDownload.AcquireLoginPass(ref url, true, out login, out pass));
+                Assert.Equal(noLogin + "  ", url + " " + login + " " + pass);
+            }
+        }
+
+        [Fact]
+        public void XmlScriptsDownloadInTheirEncodingOneAfterAnother()
+        {
+            int port = LoopbackServer.FreePort();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                byte[] xml = Encoding.GetEncoding(1250).GetBytes("<a>Dobrý den</a>");
+                new Thread(() =>
+                {
+                    try { while (true) { var ctx = listener.GetContext(); ctx.Response.ContentLength64 = xml.Length; ctx.Response.OutputStream.Write(xml, 0, xml.Length); ctx.Response.Close(); } }
+                    catch { }
+                }) { IsBackground = true }.Start();
+                // the replies keep their connection open; more downloads than the two connections a host
+                // gets pass only when each download gives its connection back
+                for (int i = 0; i < 3; i++)
+                    Assert.Equal("Dobrý den", NLWebDownload.DownloadXmlScript("http://127.0.0.1:" + port + "/a.xml", null, null, Encoding.GetEncoding(1250))?.DocumentElement.InnerText);
+            }
+        }
+
+        [Fact]
         public void FtpUploadListSizeDownloadRenameDeleteSyncAndAsync()
         {
             string ftpRoot = Path.Combine(dir, "ftp");

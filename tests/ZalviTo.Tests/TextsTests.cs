@@ -16,6 +16,8 @@ namespace ZalviTo.Tests
             Assert.Equal("http://localhost/list.aspx?id=7&name=x#top", NLTexts.UrlCompose(url, "id", 7));
             Assert.Equal("http://localhost/list.aspx?name=x#top", NLTexts.UrlRemovePar(url, "id"));
             Assert.Equal("list.aspx", NLTexts.GetUrlScript(url, false));
+            Assert.Equal("http://localhost", NLTexts.GetUrlDomain(url));
+            Assert.Equal("http://localhost", NLTexts.GetUrlDomain("http://localhost"));   // no path after the host
         }
 
         [Theory]
@@ -69,6 +71,8 @@ namespace ZalviTo.Tests
             Assert.Equal("012345 ...", NLTexts.StringCut("0123456789ABC", 10));
             Assert.Equal(" ...9ABC", NLTexts.StringCutRight("0123456789ABC", 8));
             Assert.Equal("short", NLTexts.StringCutRight("short", 8));
+            Assert.Equal("short", NLTexts.StringCut("<b>short</b>", 10, " ...", true));   // shorter once the tags are gone
+            Assert.Equal("short", NLTexts.StringCutRight("<b>short</b>", 10, " ...", true));
         }
 
         [Theory]
@@ -78,6 +82,22 @@ namespace ZalviTo.Tests
         public void RemoveBetweenAllRemovesEveryPart(string text, string expected)
         {
             Assert.Equal(expected, NLTexts.RemoveBetweenAll(text, "[", "]"));
+        }
+
+        [Theory]
+        [InlineData("a<!--1--><!--2-->b<!--3-->", true, "ab")]   // two comments next to each other
+        [InlineData("a<!--1--><!--2-->b", false, "a<!--2-->b")]
+        public void RemoveWebRemsRemovesComments(string html, bool all, string expected)
+        {
+            Assert.Equal(expected, NLTexts.RemoveWebRems(html, all));
+        }
+
+        [Theory]
+        [InlineData("[1]The first section is longer than twenty checks [n] end[2]two", 1, "The first section is longer than twenty checks [n] end")]
+        [InlineData("[1]one[2]two", 2, "two")]
+        public void GetIndexedTextSkipsBracketsThatAreNotNumbers(string text, int index, string expected)
+        {
+            Assert.Equal(expected, NLTexts.GetIndexedText(text, index));
         }
 
         [Theory]

@@ -47,6 +47,11 @@ namespace ZalviTo.Tests
             Assert.Equal("", NLWebComm.Send(ref packet, host.Url, "webcomm.aspx"));
             Assert.Equal(NLWebContentStatus.OK, packet.Status);
             Assert.Equal("REQ app/mode/op: ahoj světe", packet.Content);
+            // the status read from a reply's header is in the packet too
+            string reply = NLWebComm.CreateContent(NLWebContentStatus.ERR, NLWebPacket.CreateMe(NLWebContentStatus.REQ, "x"));
+            NLWebPacket read;
+            Assert.Equal(NLWebContentStatus.ERR, NLWebComm.GetContent(ref reply, out read));
+            Assert.Equal(NLWebContentStatus.ERR, read.Status);
             // packets are equal only when all their values are
             Assert.True(NLWebPacket.CreateMe(NLWebContentStatus.REQ, "a", "b") != NLWebPacket.CreateMe(NLWebContentStatus.REQ, "b", "a"));
             NLWebPacket numbered = NLWebPacket.Empty;
@@ -117,6 +122,9 @@ namespace ZalviTo.Tests
             {
                 // an empty region gives the whole file
                 Assert.Equal("<p>#REGION[a]one#ENDREGION</p>", NLHtmlLoader.GetHtml("whole", "", null));
+                // in a request the whole file is cached, and a region read after it is still cut from the file as read
+                File.WriteAllText(Path.Combine(host.Root, "cached.html"), "<p>#REGION[a]<!--*NO_TABS_REMOVE-->\tone#ENDREGION</p>");
+                Assert.Equal("<p>#REGION[a]\tone#ENDREGION</p>|\tone", Page("case=whole"));
                 // a region map without '=' is read from its start when exceptions are ignored
                 NLHtmlLoader.IgnoreExceptions = true;
                 Assert.Equal("one", NLHtmlLoader.GetHtmlFile("whole:a;", "a", false, null));

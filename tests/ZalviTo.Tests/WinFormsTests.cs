@@ -263,6 +263,12 @@ namespace ZalviTo.Tests
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 1).ToArgb());
                     Assert.Equal(Color.Blue.ToArgb(), colorAt(l2 + 2).ToArgb());
                     Assert.Equal(Color.Black.ToArgb(), colorAt(l2 + 3).ToArgb());
+                    // RestartDesign puts the default font back, not the last row's bold, bigger one.
+                    rc.SetRow(1, Color.Red, isBold: true, fontSizeDelta: 4);
+                    rc.RestartDesign();
+                    rtb.Select(l1 + 1, 1);
+                    Assert.False(rtb.SelectionFont.Bold);
+                    Assert.Equal(rtb.Font.Size, rtb.SelectionFont.Size);
 
                     // NLWinDraws puts a ViewPanel in place of a panel and paints its buffer on it.
                     var placeholder = new Panel { Location = new Point(5, 5), Size = new Size(60, 40) };
@@ -280,6 +286,32 @@ namespace ZalviTo.Tests
                         Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(20, 20).ToArgb());
                         Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(40, 30).ToArgb());
                     }
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void DataGridStylingSizesColumnsToContent()
+        {
+            OnSta(() =>
+            {
+                using (var form = new Form { ClientSize = new Size(400, 200) })
+                {
+                    var table = new System.Data.DataTable("t");
+                    table.Columns.Add("a"); table.Columns.Add("b");
+                    table.Rows.Add("a rather long first value", "a rather long last value");
+                    var grid = new DataGrid { Dock = DockStyle.Fill, DataSource = table };
+                    form.Controls.Add(grid);
+                    form.Show();
+                    var st = new NLWinForms.DataGridStyling();
+                    st.AddColumnStyle("a", "A", 5);
+                    st.AddColumnStyle("b", "B", 5);
+                    Assert.Equal(string.Empty, st.ApplyStyle(grid));
+                    st.AutoWidthOfColumns(grid, "t");
+                    var cols = grid.TableStyles["t"].GridColumnStyles;
+                    Assert.True(cols[0].Width > 50);
+                    Assert.True(cols[1].Width > 50);
                     form.Close();
                 }
             });
